@@ -1,0 +1,207 @@
+using System.Collections;
+using System.Collections.Generic;
+using DalneLio.Magnetism;
+using BraraLio;
+using UnityEngine;
+
+namespace DalneLio.Magnetism
+{
+    public class AssetLoadManager : MonoBehaviour
+    {
+        public static AssetLoadManager Instance;
+
+        Queue<System.Action> ants;
+        DJAssetManager da;
+        bool isChecking = false;    //是否在检查 开始下载
+
+        int preActionNum = 0;
+
+        void Awake()
+        {
+            Instance = this;
+            ants = new Queue<System.Action>();
+        }
+
+        public void LoadObject<T>(string objPath, string objName, System.Action<T> setObjNotNullReturn) where T : Object
+        {
+            ants.Enqueue(() => {
+                LoadAnt<T>(objPath, objName, setObjNotNullReturn);
+            });
+
+            if (!isChecking)
+            {
+                isChecking = true;
+                StartCoroutine(CoCheckShoudStart());
+            }
+        }
+
+        IEnumerator CoCheckShoudStart()
+        {
+            yield return null;
+            if (preActionNum < ants.Count)
+            {
+                preActionNum = ants.Count;
+                StartCoroutine(CoCheckShoudStart());
+            }
+            else
+                LoadAll();
+        }
+
+        void LoadAnt<T>(string objPath, string objName, System.Action<T> setObjNotNullReturn) where T : Object
+        {
+            string[] pathArray = objPath.Split('/');
+            string ext = objPath.ToLower();
+
+            StartCoroutine(LoadObj(ext, objName, setObjNotNullReturn));
+        }
+
+        protected IEnumerator LoadObj<T>(string assetBundleName, string objName, System.Action<T> ac) where T : Object
+        {
+            IEnumerator c = da.LoadAssetAsync(assetBundleName, objName, typeof(T));
+            yield return StartCoroutine(c);
+
+            if (ac != null)
+            {
+                T go = da.GetAsset<T>(assetBundleName, objName);
+                ac(go);
+            }
+
+            StartCoroutine(CoLoadOneByOne());
+        }
+
+        void LoadAll()
+        {
+            DJAssetManager.URI = "http://203.0.113.10/UnityFiles/iOS/";
+            DJAssetManager.ManifestName = "iOS";
+
+            DJAssetManager.InitBlock = (bundleObj) =>
+            {
+                if (bundleObj)
+                    StartCoroutine(CoLoadOneByOne());
+            };
+
+            da = DJAssetManager.DefaultAssetManager;
+        }
+
+        IEnumerator CoLoadOneByOne()
+        {
+            yield return null;
+            if (ants.Count > 0)
+            {
+                System.Action ac = ants.Dequeue();
+                ac();
+            }
+            else
+            {
+                ClearManager();
+            }
+        }
+
+        void ClearManager()
+        {
+            isChecking = false;
+            ants.Clear();
+            preActionNum = 0;
+            Destroy(da.gameObject);
+        }
+
+
+        /// <summary>
+        /// for test
+        /// </summary>
+        public void LoadTarget()
+        {
+            if (ants.Count > 0)
+                ants.Clear();
+
+            ants.Enqueue(() => {
+                LoadAnt<GameObject>("newprefabs/maps.prefab", "UIMap_Day_7", (obj) => { loadedNum++; });
+            });
+
+            ants.Enqueue(() => {
+                LoadAnt<GameObject>("newprefabs/seciton3.prefab", "ThreeIronBar", (obj) => { loadedNum++; });
+            });
+
+            ants.Enqueue(() => {
+                LoadAnt<GameObject>("newprefabs/seciton4.prefab", "FourIronBar", (obj) => { loadedNum++; });
+            });
+
+            ants.Enqueue(() => {
+                LoadAnt<GameObject>("newprefabs/seciton5.prefab", "FiveIronBar", (obj) => { loadedNum++; });
+            });
+
+            ants.Enqueue(() => {
+                LoadAnt<GameObject>("newprefabs/seciton6.prefab", "SixIronBar", (obj) => { loadedNum++; });
+            });
+
+            ants.Enqueue(() => {
+                LoadAnt<GameObject>("newprefabs/seciton7.prefab", "SevenIronBar", (obj) => { loadedNum++; });
+            });
+
+            Debug.Log(ants.Count);
+            timeFlag = Time.time;
+            LoadAll();
+        }
+
+        int loadedNum;
+        float timeFlag;
+        bool showTime = true;
+
+        void OnGUI()
+        {
+            GUILayout.Label("\n\n\n\n\n\n");
+            if (GUILayout.Button("lllllloadalllllll"))
+            {
+                LoadTarget();
+            }
+            GUILayout.Label("load percent:" + loadedNum + "/" + 6);
+
+            if (loadedNum == 6 && showTime)
+            {
+                showTime = false;
+                timeFlag = Time.time;
+            }
+
+            if (timeFlag != 0)
+            {
+                if (showTime)
+                {
+                    GUILayout.Label((Time.time - timeFlag).ToString());
+                }
+                else
+                {
+                    GUILayout.Label(timeFlag.ToString());
+                }
+            }
+        }
+
+        public DJAssetBundle[] GetAllBundleCachValue()
+        {
+            DJAssetBundle[] values = new DJAssetBundle[DJAssetCache.BundleCache.Count];
+            int index = 0;
+            foreach (KeyValuePair<string, DJAssetBundle> keyvalue in DJAssetCache.BundleCache)
+            {
+                values[index] = keyvalue.Value;
+                index += 1;
+            }
+            return values;
+        }
+
+        public string[] GetAllBundleCachKey()
+        {
+            string[] values = new string[DJAssetCache.BundleCache.Count];
+            int index = 0;
+            foreach (KeyValuePair<string, DJAssetBundle> keyvalue in DJAssetCache.BundleCache)
+            {
+                values[index] = keyvalue.Key;
+                index += 1;
+            }
+            return values;
+        }
+
+        public Dictionary<string, DJAssetBundle> GetAllBundleCachWithDic()
+        {
+            return DJAssetCache.BundleCache;
+        }
+    }
+}

@@ -1,0 +1,35 @@
+namespace DalneLio.Magnetism.Battle
+{
+    using UnityEngine;
+    using UnityEngine.UI;
+
+    public class EndlessUIView : MonoBehaviour
+    {
+        public float HieghtTime;
+        public Text Score;
+        bool IsPlay;
+        
+        void Start()
+        {
+            EndlessBattleController.Instance.OnInScene();
+        }
+
+        public void OnClickPause()
+        {
+            EndlessBattleController.Instance.IsPause = true;
+            EndlessBattleController.Instance.StopAllObstacle();
+            string _path = "Window/Pause/PauseWindow";
+            GameObject _window = Resources.Load<GameObject>(_path);
+            DisplayUtil.OpenWindow(_window, null, 0.5f);
+        }
+
+        public void FixedUpdate()
+        {
+            EndlessBattleController.Instance.Update();
+            string str = string.Format("{0} {1}"
+                , EndlessBattleController.Instance.Score.ToString("N0")
+                , LanguageHandler.IsCurrentChinese() ? "米" : "m");
+            Score.text = str;
+        }
+    }
+}

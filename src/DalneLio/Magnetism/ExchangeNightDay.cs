@@ -1,0 +1,42 @@
+using DalneLio.Magnetism.Battle;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace DalneLio.Magnetism
+{
+    public class ExchangeNightDay : MonoBehaviour
+    {
+        public Sprite DaySprite;
+        public Sprite NightSprite;
+        public SpriteRenderer spriteRenderer;
+
+        public void Awake()
+        {
+            SignalManager.ExChangeModeSignal.AddListener(OnExChangeMode);
+        }
+
+        private void Start()
+        {
+            OnExChangeMode(BattleManager.Instance.CurrentPlayMode);
+        }
+
+        private void OnExChangeMode(PlayMode mode)
+        {
+            switch (mode)
+            {
+                case PlayMode.Day:
+                    spriteRenderer.sprite = DaySprite;
+                    break;
+                case PlayMode.Night:
+                    spriteRenderer.sprite = NightSprite;
+                    break;
+            }
+        }
+
+
+        private void OnDestroy()
+        {
+            SignalManager.ExChangeModeSignal.RemoveListener(OnExChangeMode);
+        }
+    }
+}

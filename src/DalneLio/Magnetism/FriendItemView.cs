@@ -1,0 +1,15 @@
+using UnityEngine;
+using UnityEngine.UI;
+using DG.Tweening;
+
+namespace DalneLio.Magnetism
+{
+    public class FriendItemView : MonoBehaviour
+    {
+
+        public FriendItemView()
+        {
+        }
+
+    }
+}

@@ -1,0 +1,26 @@
+using UnityEngine;
+using System.Collections;
+
+namespace DalneLio.Magnetism
+{
+	public class LogoParticleView : MonoBehaviour {
+		public ParticleSystem ps;
+		
+		private void Awake()
+		{
+			ps.enableEmission = false;
+		}
+		
+		private void Start()
+		{
+			StartCoroutine(CoEmiision());
+		}
+		
+		private IEnumerator CoEmiision()
+		{
+			yield return new WaitForEndOfFrame();
+			
+			ps.enableEmission = true;
+		}
+	}
+}

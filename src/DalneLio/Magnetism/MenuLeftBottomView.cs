@@ -1,0 +1,123 @@
+using UnityEngine;
+using UnityEngine.UI;
+using DG.Tweening;
+
+namespace DalneLio.Magnetism
+{
+	public class MenuLeftBottomView : MonoBehaviour {
+		public RectTransform SettingListTransform;
+		
+		public Sprite AudioOnSprite;
+		
+		public Sprite AudioOffSprite;
+		
+		public Image AudioImage;
+		
+		const int SETTING_MENU_ID = 1;
+		DG.Tweening.Tweener settingBackTweener;
+		DG.Tweening.Tweener settingPopTweener;
+		bool settingOpen;
+		private Vector3 originVec = Vector3.zero;
+		private Vector3 targetVec = Vector3.zero;
+		private const string archieveWindowPrefPath = "Window/GooglePlayWindow";
+
+		GameObject achievementWindowPref;
+
+		void Awake ()
+		{
+			achievementWindowPref = Resources.Load<GameObject> (archieveWindowPrefPath);
+		}
+
+		void Start()
+		{
+			originVec = SettingListTransform.localPosition;
+			targetVec = new Vector3 (originVec.x, 185, originVec.z);
+
+			SignalManager.MenuPopUpSignal.AddListener (OnMenuPopUp);
+
+			AudioImage.sprite = AudioManager.Instance.SoundOff? AudioOffSprite:AudioOnSprite;
+		}
+
+		void OnMenuPopUp(int menuId)
+		{
+			if(menuId != SETTING_MENU_ID && settingOpen)
+			{
+				settingOpen = false;
+				SettingMenuBack();
+			}
+		}
+
+		public void SettingButtonAction()
+		{
+			if(settingOpen)
+			{
+				SettingMenuBack();
+			}
+			else
+			{
+				SignalManager.MenuPopUpSignal.Dispatch(SETTING_MENU_ID);
+				
+				SettingMenuPop ();
+			}
+
+			settingOpen = !settingOpen;
+		}
+
+		void SettingMenuBack()
+		{
+			if(settingPopTweener == null){
+				settingPopTweener = MenuUIController.CreateDoTweenMove (SettingListTransform.localPosition, SettingListTransform, originVec, 0.25f);
+			}
+			else{
+				settingPopTweener.ChangeStartValue(SettingListTransform.localPosition);
+				
+				settingPopTweener.Restart();
+			}
+		}
+
+		void SettingMenuPop()
+		{
+			if(settingBackTweener == null){
+				settingBackTweener = MenuUIController.CreateDoTweenMove (SettingListTransform.localPosition, SettingListTransform, targetVec, 0.25f);
+			}
+			else{
+				settingBackTweener.Restart();
+			}
+
+		}
+
+		public void SoundButtonAction()
+		{
+			AudioManager.Instance.ChangeAudioState(!AudioManager.Instance.SoundOff);
+			
+			AudioImage.sprite = AudioManager.Instance.SoundOff? AudioOffSprite:AudioOnSprite;
+
+			SettingButtonAction();
+		}
+
+		public void DeveloperButtonAction()
+		{
+			DisplayUtil.ShowDeveloperWindow();
+			
+			SettingButtonAction();
+		}
+		
+		public void GameCenterButtonAction()
+		{
+			DisplayUtil.OpenWindow(achievementWindowPref, null, 0.5f);
+			SettingButtonAction();
+		}
+
+		public void OnClickLanguage()
+		{
+			DisplayUtil.OpenWindow(Resources.Load<GameObject>("Window/LanguageWindow"),null,0.5f);
+
+			SettingButtonAction();
+		}
+
+		void OnDestroy()
+		{
+			SignalManager.MenuPopUpSignal.RemoveListener (OnMenuPopUp);			
+		}
+	}
+}

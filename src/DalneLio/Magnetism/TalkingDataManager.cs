@@ -1,0 +1,11 @@
+using UnityEngine;
+using DalneLio.Magnetism;
+
+
+namespace DalneLio.Magnetism
+{
+    public class TalkingDataManager
+    {
+       
+    }
+}
