@@ -9,6 +9,11 @@ using System;
  */
 class HttpCommunicator{
 
+	// Field names of the Kakao Story REST API: the isstoryuser reply and the photo post's parameters.
+	public const string RECEIVED_KEYWORD_ISSTORYUSER = "isStoryUser";
+	public const string SEND_KEYWORD_IMAGEURLLIST = "image_url_list";
+	public const string SEND_KEYWORD_CONTENT = "content";
+
 	private HttpCommunicator(){
 
 	}

@@ -124,7 +124,7 @@ namespace DalneLio.Magnetism
             LocalRotation = cd.LocalRotation;
 
             是否镜像翻转 = cd.IsMirrorRotate;
-            if (idata.ComponentType == ComponentType.Section)
+            if (idata.ComponentType == ElementComponentType.Hero)
             {
                 // Section pieces keep their sprite on a child named Hero, so the sorting order is
                 // written there. Every other piece needs a SpriteRenderer on itself.

@@ -8,7 +8,6 @@
  * dependency order, starts audio, and then signals that data is ready.
  */
 using UnityEngine;
-using Client.DotweenExtend;
 using System.Collections;
 using DalneLio;
 using DalneLio.Magnetism;

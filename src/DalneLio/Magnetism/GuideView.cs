@@ -104,7 +104,7 @@ namespace DalneLio.Magnetism
 
         private void WaitMaskClearThenPlayAnimation()
         {
-            if (BlackMaskView.Instance.State != ViewState.Opened)
+            if (BlackMaskView.Instance.State != BlackMaskView.FadeState.Normal)
             {
                 SignalManager.EnterMapSignal.AddListener(DisplayGuideFingerAndUfoDrop);
             }

@@ -192,7 +192,7 @@ namespace DalneLio.Magnetism
         private IEnumerator CoCheckRequestOutTime()
         {
             yield return new WaitForSeconds(shareOutTime);
-            if (LoadingWait.Instance.loadingState == LoadingWait.LoadingState.Loading)
+            if (LoadingWait.Instance.loadingState == LoadingWait.LOADING_STATE.LOADING)
             {
                 OnClickCloseButton();
                 DisplayUtil.ShowOKWindow("Shop/Error_ConnectFailed", () =>
@@ -224,7 +224,7 @@ namespace DalneLio.Magnetism
             }
             StopAllCoroutines();
 
-            if(LoadingWait.Instance.loadingState == LoadingWait.LoadingState.Loading)
+            if(LoadingWait.Instance.loadingState == LoadingWait.LOADING_STATE.LOADING)
             {
                 LoadingWait.Instance.CompleteLoading();
             }
@@ -434,7 +434,7 @@ namespace DalneLio.Magnetism
                 return;
             }
 
-            if (LoadingWait.Instance.loadingState != LoadingWait.LoadingState.Loading)
+            if (LoadingWait.Instance.loadingState != LoadingWait.LOADING_STATE.LOADING)
             {
                 LoadingWait.Instance.ShowLoading();
             }
@@ -481,7 +481,7 @@ namespace DalneLio.Magnetism
                 return;
             }
 
-            if (LoadingWait.Instance.loadingState != LoadingWait.LoadingState.Loading)
+            if (LoadingWait.Instance.loadingState != LoadingWait.LOADING_STATE.LOADING)
             {
                 LoadingWait.Instance.ShowLoading();
             }

@@ -256,7 +256,7 @@ namespace DalneLio.Magnetism {
 
 			switch(area.AreaType)
 			{
-			case SectionAreaType.Magnetism:
+			case SectionAreaType.MagnetismEffectivity:
 
 				var magnetismArea = (MagnetismAreaData)area;
 
@@ -506,7 +506,7 @@ namespace DalneLio.Magnetism {
 
 			switch(type)
 			{
-			case SectionAreaType.Magnetism:
+			case SectionAreaType.MagnetismEffectivity:
 
 				var magnetismArea = new MagnetismAreaData();
 				magnetismArea.AreaCommonData = commonData;

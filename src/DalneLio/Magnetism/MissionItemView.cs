@@ -6,7 +6,6 @@ using Spine;
 using Spine.Unity;
 using System;
 using System.Collections;
-using ShareSDK;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -145,7 +145,7 @@ namespace DalneLio.Magnetism.Battle
 
                     for (int i = 0; i < mapData.Areas.Length; i++)
                     {
-                        if (mapData.Areas[i].AreaType == SectionAreaType.TriggerArea0)
+                        if (mapData.Areas[i].AreaType == SectionAreaType.MagnetismEffectivity)
                         {
                             mapHasMagnetismArea = true;
                             break;
@@ -306,7 +306,7 @@ namespace DalneLio.Magnetism.Battle
 
             switch (area.AreaType)
             {
-                case SectionAreaType.TriggerArea0:
+                case SectionAreaType.MagnetismEffectivity:
                     prefabPath = "Common/Area0";
                     break;
                 default:

@@ -1,4 +1,3 @@
-using DalneLio.GenAll;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -2,9 +2,6 @@ namespace DalneLio.Magnetism.Battle
 {
     using UnityEngine;
     using DG.Tweening;
-    using DalneLio.Magnetism.UI;
-    using Effect;
-    using Platform.Product.Configure;
 
 
     /// <summary>

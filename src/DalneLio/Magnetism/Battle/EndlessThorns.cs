@@ -1,13 +1,9 @@
 namespace DalneLio.Magnetism.Battle
 {
     using UnityEngine;
-    using Fighting;
     using Spine;
     using Spine.Unity;
-    using UI;
     using System;
-    using Platform.Product.Configure;
-    using Effect;
 
     public class EndlessThorns :MonoBehaviour {
         private const string heroName = "EndlessHero(Clone)";

@@ -1,4 +1,3 @@
-using DalneLio.GenAll;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;

@@ -13,7 +13,7 @@ namespace DalneLio.Magnetism.Battle
             SectionAreaType type = area.AreaType;
             switch (type)
             {
-                case SectionAreaType.MagnetismArea:
+                case SectionAreaType.MagnetismEffectivity:
                     MagnetismAreaData magnetismAreaData = (MagnetismAreaData)area;
                     gameObject.AddComponent<MagnetismArea>().InitMagnetismArea(magnetismAreaData.Radius);
                     break;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using DalneLio.Magnetism.Battle;
-using KBEngine;
 
 namespace DalneLio.Magnetism.Shop
 {

@@ -1,0 +1,91 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+namespace BraraLio
+{
+    /// <summary>
+    /// Downloads asset bundles from URI into DJAssetCache and loads assets out of them. The
+    /// default manager is made on first use; on start it fetches the manifest bundle
+    /// (ManifestName) and hands the manifest, or null if it failed, to InitBlock.
+    /// </summary>
+    public class DJAssetManager : MonoBehaviour
+    {
+        public static string URI;
+
+        public static string ManifestName;
+
+        public static Action<AssetBundleManifest> InitBlock;
+
+        private static DJAssetManager defaultAssetManager;
+
+        private readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
+
+        public static DJAssetManager DefaultAssetManager
+        {
+            get
+            {
+                if (defaultAssetManager == null)
+                {
+                    defaultAssetManager = new GameObject("DJAssetManager").AddComponent<DJAssetManager>();
+                }
+                return defaultAssetManager;
+            }
+        }
+
+        private IEnumerator Start()
+        {
+            yield return LoadBundle(ManifestName);
+            DJAssetBundle bundle = DJAssetCache.GetBundleCache(ManifestName);
+            if (bundle != null)
+            {
+                DJAssetCache.ManifestChach = bundle.m_AssetBundle.LoadAsset("AssetBundleManifest", typeof(AssetBundleManifest)) as AssetBundleManifest;
+            }
+            if (InitBlock != null)
+            {
+                InitBlock(DJAssetCache.ManifestChach);
+            }
+        }
+
+        private void Update()
+        {
+            DJAssetCache.Update();
+        }
+
+        /// <summary>
+        /// Ends when the bundle is in the cache or has failed; the asset is then ready for GetAsset
+        /// (null if anything failed).
+        /// </summary>
+        public IEnumerator LoadAssetAsync(string assetBundleName, string assetName, Type type)
+        {
+            yield return LoadBundle(assetBundleName);
+            DJAssetBundle bundle = DJAssetCache.GetBundleCache(assetBundleName);
+            if (bundle != null)
+            {
+                assets[assetBundleName + "/" + assetName] = bundle.m_AssetBundle.LoadAsset(assetName, type);
+            }
+        }
+
+        public T GetAsset<T>(string assetBundleName, string assetName) where T : Object
+        {
+            Object asset;
+            assets.TryGetValue(assetBundleName + "/" + assetName, out asset);
+            return asset as T;
+        }
+
+        private IEnumerator LoadBundle(string assetBundleName)
+        {
+            if (!DJAssetCache.InCache(assetBundleName) && DJAssetCache.GetWWWCache(assetBundleName) == null
+                && DJAssetCache.GetErrorCache(assetBundleName) == null)
+            {
+                DJAssetCache.SetWWWCache(assetBundleName, new WWW(URI + assetBundleName));
+            }
+            while (!DJAssetCache.InCache(assetBundleName) && DJAssetCache.GetErrorCache(assetBundleName) == null)
+            {
+                yield return null;
+            }
+        }
+    }
+}
