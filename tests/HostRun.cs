@@ -1,0 +1,50 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    // Starts the game as a player would: the host program, fed commands on standard input, with its own save folder.
+    public sealed class HostRun : IDisposable
+    {
+        public readonly string SaveFolder = Path.Combine(Path.GetTempPath(), "magnetism-" + Guid.NewGuid().ToString("N"));
+
+        public string Errors { get; private set; }
+
+        public string Play(params string[] commands)
+        {
+            var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "host.dll"))
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                WorkingDirectory = AppContext.BaseDirectory,
+            };
+            start.Environment["PERSISTENT_DATA_PATH"] = SaveFolder;
+            using (Process host = Process.Start(start))
+            {
+                var errors = host.StandardError.ReadToEndAsync();
+                foreach (string command in commands)
+                {
+                    host.StandardInput.WriteLine(command);
+                }
+                host.StandardInput.Close();
+                string output = host.StandardOutput.ReadToEnd();
+                Assert.True(host.WaitForExit(120000), "the host did not stop");
+                Errors = errors.Result;
+                return output;
+            }
+        }
+
+        public void Dispose()
+        {
+            if (Directory.Exists(SaveFolder))
+            {
+                Directory.Delete(SaveFolder, true);
+            }
+        }
+    }
+}
