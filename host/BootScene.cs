@@ -11,6 +11,8 @@ namespace Host
     {
         public static void Create()
         {
+            // The project's DOTween settings: tweens run in unscaled time unless a tween asks otherwise (SetUpdate(false)).
+            DG.Tweening.DOTween.defaultTimeScaleIndependent = true;
             var all = new System.Collections.Generic.List<GameObject>();
             GameObject Make(string name, Transform parent = null)
             {
