@@ -9,7 +9,9 @@ namespace BraraLio
     /// <summary>
     /// Downloads asset bundles from URI into DJAssetCache and loads assets out of them. The
     /// default manager is made on first use; on start it fetches the manifest bundle
-    /// (ManifestName) and hands the manifest, or null if it failed, to InitBlock.
+    /// (ManifestName) and hands the manifest, or null if it failed, to InitBlock. A bundle is
+    /// loaded after the bundles the manifest lists as its dependencies; each dependency holds one
+    /// reference for it, which DJAssetCache.UnloadAssetBundle gives back.
     /// </summary>
     public class DJAssetManager : MonoBehaviour
     {
@@ -37,7 +39,7 @@ namespace BraraLio
 
         private IEnumerator Start()
         {
-            yield return LoadBundle(ManifestName);
+            yield return LoadBundle(ManifestName, false);
             DJAssetBundle bundle = DJAssetCache.GetBundleCache(ManifestName);
             if (bundle != null)
             {
@@ -55,12 +57,22 @@ namespace BraraLio
         }
 
         /// <summary>
-        /// Ends when the bundle is in the cache or has failed; the asset is then ready for GetAsset
-        /// (null if anything failed).
+        /// Ends when the bundle and its dependencies are in the cache or have failed; the asset is
+        /// then ready for GetAsset (null if anything failed).
         /// </summary>
         public IEnumerator LoadAssetAsync(string assetBundleName, string assetName, Type type)
         {
-            yield return LoadBundle(assetBundleName);
+            if (DJAssetCache.ManifestChach != null && !DJAssetCache.InCache(assetBundleName)
+                && DJAssetCache.GetWWWCache(assetBundleName) == null && DJAssetCache.GetErrorCache(assetBundleName) == null)
+            {
+                string[] deps = DJAssetCache.ManifestChach.GetAllDependencies(assetBundleName);
+                DJAssetCache.SetDependCache(assetBundleName, deps);
+                foreach (string dep in deps)
+                {
+                    yield return LoadBundle(dep, true);
+                }
+            }
+            yield return LoadBundle(assetBundleName, false);
             DJAssetBundle bundle = DJAssetCache.GetBundleCache(assetBundleName);
             if (bundle != null)
             {
@@ -75,16 +87,30 @@ namespace BraraLio
             return asset as T;
         }
 
-        private IEnumerator LoadBundle(string assetBundleName)
+        /// <summary>
+        /// Starts the download unless the bundle is cached, on its way or has failed, and waits for
+        /// it. A dependency that was already there or on its way gets one more reference.
+        /// </summary>
+        private IEnumerator LoadBundle(string assetBundleName, bool asDependency)
         {
-            if (!DJAssetCache.InCache(assetBundleName) && DJAssetCache.GetWWWCache(assetBundleName) == null
-                && DJAssetCache.GetErrorCache(assetBundleName) == null)
+            bool start = !DJAssetCache.InCache(assetBundleName) && DJAssetCache.GetWWWCache(assetBundleName) == null
+                && DJAssetCache.GetErrorCache(assetBundleName) == null;
+            if (start)
             {
                 DJAssetCache.SetWWWCache(assetBundleName, new WWW(URI + assetBundleName));
             }
             while (!DJAssetCache.InCache(assetBundleName) && DJAssetCache.GetErrorCache(assetBundleName) == null)
             {
                 yield return null;
+            }
+            DJAssetBundle bundle = DJAssetCache.GetBundleCache(assetBundleName);
+            if (bundle == null)
+            {
+                Debug.LogError("DJAssetManager: can't load bundle " + URI + assetBundleName + ": " + DJAssetCache.GetErrorCache(assetBundleName));
+            }
+            else if (asDependency && !start)
+            {
+                bundle.Retain();
             }
         }
     }

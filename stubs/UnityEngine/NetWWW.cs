@@ -18,6 +18,20 @@ namespace UnityEngine
         private string failure;
         private byte[] data;
         private AssetBundle bundle;
+        private static int pending;
+
+        // While a request is in flight a frame lasts at least its real 1/40 s, as in Unity, so game time does not outrun the network.
+        static WWW()
+        {
+            EngineLoop.PreUpdate += () =>
+            {
+                DateTime end = DateTime.UtcNow.AddSeconds(Time.FrameLength);
+                while (pending > 0 && DateTime.UtcNow < end)
+                {
+                    Thread.Sleep(1);
+                }
+            };
+        }
 
         public WWW(string url) : this(url, null, null)
         {
@@ -30,6 +44,7 @@ namespace UnityEngine
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             this.url = url;
+            Interlocked.Increment(ref pending);
             Task.Run(() => Fetch(url, postData, headers));
         }
 
@@ -94,6 +109,7 @@ namespace UnityEngine
             }
             finally
             {
+                Interlocked.Decrement(ref pending);
                 done = true;
             }
         }

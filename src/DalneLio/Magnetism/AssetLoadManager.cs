@@ -71,7 +71,7 @@ namespace DalneLio.Magnetism
 
         void LoadAll()
         {
-            DJAssetManager.URI = "http://203.0.113.10/UnityFiles/iOS/";
+            DJAssetManager.URI = Tags.assetOnlineURI;
             DJAssetManager.ManifestName = "iOS";
 
             DJAssetManager.InitBlock = (bundleObj) =>

@@ -25,7 +25,8 @@ namespace DalneLio.Magnetism
 
 		public const string loseWindowPrefix = "window/LoseMapMarkCanvas";
 
-		public const string assetOnlineURI = "http://203.0.113.10/UnityFiles/iOS/";
+		// MAGNETISM_ASSET_URL points runs and tests at a bundle server on this machine.
+		public static readonly string assetOnlineURI = System.Environment.GetEnvironmentVariable("MAGNETISM_ASSET_URL") ?? "http://203.0.113.10/UnityFiles/iOS/";
 
 		public const string assetManifestName = "iOS";
 
