@@ -159,7 +159,7 @@ namespace DalneLio.Magnetism
             if (loadedNum == 6 && showTime)
             {
                 showTime = false;
-                timeFlag = Time.time;
+                timeFlag = Time.time - timeFlag;
             }
 
             if (timeFlag != 0)
