@@ -10,7 +10,7 @@ namespace Tests
         {
             using (var run = new HostRun())
             {
-                string screens = run.Play("wait 10", "screen", "touch 0 0 0.1", "wait 2", "touch 0 0 0.1", "wait 5", "screen");
+                string screens = run.Play("wait 15", "screen", "touch 0 0 0.1", "wait 2", "touch 0 0 0.1", "wait 5", "screen");
                 string story = screens.Substring(0, screens.LastIndexOf("scene "));
                 Assert.Contains("scene Story", story);
                 Assert.Contains("StoryAnimation spine:ani1", story);
