@@ -95,7 +95,7 @@ namespace Host
         public static void Click(string path)
         {
             GameObject go = GameObject.Find(path);
-            if (go != null && go.GetComponent<Button>() != null)
+            if (go != null && go.GetComponentInParent<Button>() != null)
             {
                 if (!EventSystem.Tap(go))
                 {

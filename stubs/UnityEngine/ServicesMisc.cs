@@ -1,4 +1,4 @@
-// Stand-in for Unity Analytics, Social Platforms and SceneManagement: src only imports these namespaces.
+// Stand-in for Unity Analytics, the Social API and SceneManagement: src mostly imports these namespaces.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -26,6 +26,25 @@ namespace UnityEngine.SocialPlatforms
     {
         bool authenticated { get; }
         string userName { get; }
+    }
+}
+
+namespace UnityEngine
+{
+    // Unity's Social API: no game service is signed in here, so every report answers failure.
+    public static class Social
+    {
+        public static void ReportScore(long score, string board, System.Action<bool> callback)
+        {
+            Debug.Log("Social.ReportScore " + board + " " + score + ": no signed-in user");
+            callback?.Invoke(false);
+        }
+
+        public static void ReportProgress(string achievementID, double progress, System.Action<bool> callback)
+        {
+            Debug.Log("Social.ReportProgress " + achievementID + " " + progress + ": no signed-in user");
+            callback?.Invoke(false);
+        }
     }
 }
 

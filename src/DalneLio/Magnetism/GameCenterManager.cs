@@ -3,8 +3,7 @@ using UnityEngine;
 namespace DalneLio.Magnetism
 {
     /// <summary>
-    /// Achievements and leaderboards. No game service is reachable here, so reports are only
-    /// logged.
+    /// Achievements and leaderboards, reported through Unity's Social API.
     /// </summary>
     public class GameCenterManager
     {
@@ -21,12 +20,12 @@ namespace DalneLio.Magnetism
 
         public void ReportScore(string leaderboardId, int score)
         {
-            Debug.Log("ReportScore " + leaderboardId + " " + score);
+            Social.ReportScore(score, leaderboardId, success => Debug.Log("ReportScore " + leaderboardId + " " + score + " " + success));
         }
 
         public void ReportProgress(string achievementId, int value)
         {
-            Debug.Log("ReportProgress " + achievementId + " " + value);
+            Social.ReportProgress(achievementId, value, success => Debug.Log("ReportProgress " + achievementId + " " + value + " " + success));
         }
     }
 }
