@@ -86,7 +86,7 @@ namespace DalneLio.Magnetism
             // 0.
             int rotation = 是否镜像翻转 ? 180 : 0;
             Quaternion q = this.transform.localRotation;
-            q.eulerAngles = new Vector3(this.transform.localRotation.x, rotation, this.transform.localRotation.z);
+            q.eulerAngles = new Vector3(this.transform.localEulerAngles.x, rotation, this.transform.localEulerAngles.z);
             this.transform.localRotation = q;
             IsMirro = 是否镜像翻转;
         }

@@ -155,6 +155,17 @@ namespace DalneLio.Magnetism {
 				default:
 					break;
 				}
+				// The piece's object is named after its icon. A hero keeps its sprite on a child
+				// named Hero; every other piece carries it on itself.
+				var child = new GameObject(System.IO.Path.GetFileNameWithoutExtension(icon));
+				child.transform.SetParent(transform, false);
+				var sprite = child;
+				if (item.ComponentType == ElementComponentType.Hero) {
+					sprite = new GameObject("Hero");
+					sprite.transform.SetParent(child.transform, false);
+				}
+				sprite.AddComponent<SpriteRenderer>();
+				((EditorCommonDataBehavior)child.AddComponent(type)).InitComponentData(item);
 			}
 		}
 		private void OnDrawGizmos( ) {
