@@ -105,5 +105,18 @@ namespace Host
                 go.SetActive(true);
             }
         }
+
+        // The level editor's test scene, opened by the argument "editor": the camera, the section root and
+        // EditorSceneBehavior, which plays the section saved under PlayerPrefs "CURRENT_SECTION_KEY".
+        public static void CreateEditorScene()
+        {
+            var camera = new GameObject("Main Camera");
+            camera.tag = "MainCamera";
+            camera.transform.position = new Vector3(0f, 0f, -10f);
+            camera.AddComponent<Camera>().orthographicSize = 3.2f;
+            new GameObject("EasyTouch").AddComponent<EasyTouch>();
+            new GameObject("EventSystem").AddComponent<EventSystem>();
+            new GameObject("EditorScene").AddComponent<EditorSceneBehavior>().RootTransform = new GameObject("NativeRoot").transform;
+        }
     }
 }

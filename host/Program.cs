@@ -17,7 +17,14 @@ namespace Host
 
         public static int Main(string[] args)
         {
-            BootScene.Create();
+            if (args.Length > 0 && args[0] == "editor")
+            {
+                BootScene.CreateEditorScene();
+            }
+            else
+            {
+                BootScene.Create();
+            }
             string line = Console.ReadLine();
             if (line == null)
             {

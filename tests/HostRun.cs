@@ -14,9 +14,12 @@ namespace Tests
 
         public string Errors { get; private set; }
 
+        // Arguments to the host, such as "editor" for the level editor's test scene.
+        public string Arguments = "";
+
         public string Play(params string[] commands)
         {
-            var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "host.dll"))
+            var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "host.dll") + " " + Arguments)
             {
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
