@@ -25,8 +25,8 @@ namespace DalneLio.Magnetism
 
 		public const string loseWindowPrefix = "window/LoseMapMarkCanvas";
 
-		// MAGNETISM_ASSET_URL points runs and tests at a bundle server on this machine.
-		public static readonly string assetOnlineURI = System.Environment.GetEnvironmentVariable("MAGNETISM_ASSET_URL") ?? "http://203.0.113.10/UnityFiles/iOS/";
+		// The bundle server: MAGNETISM_ASSET_URL, else the stand-in server on this machine (README).
+		public static string assetOnlineURI => System.Environment.GetEnvironmentVariable("MAGNETISM_ASSET_URL") ?? "http://127.0.0.1:8090/UnityFiles/iOS/";
 
 		public const string assetManifestName = "iOS";
 
