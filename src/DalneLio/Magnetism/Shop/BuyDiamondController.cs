@@ -4,10 +4,10 @@ using UnityEngine;
 namespace DalneLio.Magnetism.Shop
 {
     /// <summary>
-    /// Hands out what a finished purchase bought. No store is reachable here, so carrier billing
-    /// (CallCmccFunc) always answers unpaid.
+    /// Takes purchases to carrier billing and hands out what a paid one bought. Its buttons in the
+    /// diamond and skill-point shops pass a product code: "00n" is the charge item with ID n.
     /// </summary>
-    public class BuyDiamondController
+    public class BuyDiamondController : MonoBehaviour
     {
         private static BuyDiamondController instance;
 
@@ -17,44 +17,50 @@ namespace DalneLio.Magnetism.Shop
             {
                 if (instance == null)
                 {
-                    instance = new BuyDiamondController();
+                    GameObject go = new GameObject("BuyDiamondController");
+                    DontDestroyOnLoad(go);
+                    instance = go.AddComponent<BuyDiamondController>();
                 }
                 return instance;
             }
         }
 
         /// <summary>
-        /// The product is a charge item's ItemName or ID; anything else that reads as a number is
-        /// that many diamonds (GameTotalManager.AddDiamond).
+        /// The product is a charge item's product code, ID or ItemName.
         /// </summary>
         public void CompletePurchase(string product)
         {
+            int id;
+            bool isId = int.TryParse(product, out id);
             ChargeConfigData[] items = ShopModel.Instance.ChargeItems ?? new ChargeConfigData[0];
-            int index = Array.FindIndex(items, item => item.ItemName == product || item.ID.ToString() == product);
-            int diamonds;
-            if (index >= 0)
-            {
-                PlayerModel.Instance.MoneyNum += items[index].PayBack;
-                if (items[index].FillHealth)
-                {
-                    PlayerModel.Instance.CurrentHealth = GameConfigModel.Instance.HealthMax;
-                }
-            }
-            else if (int.TryParse(product, out diamonds))
-            {
-                PlayerModel.Instance.MoneyNum += diamonds;
-            }
-            else
+            int index = Array.FindIndex(items, item => item.ItemName == product || (isId && item.ID == id));
+            if (index < 0)
             {
                 Debug.LogError("Unknown purchase: " + product);
                 return;
+            }
+            PlayerModel.Instance.MoneyNum += items[index].PayBack;
+            if (items[index].FillHealth)
+            {
+                PlayerModel.Instance.CurrentHealth = GameConfigModel.Instance.HealthMax;
             }
             PlayerModel.Instance.SavePlayerModel();
         }
 
         public void CallCmccFunc(string code)
         {
-            Debug.Log("Carrier billing is not available: " + code);
+            CarrierBilling.Pay(code, (product, paid) =>
+            {
+                if (paid)
+                {
+                    CompletePurchase(product);
+                }
+                else
+                {
+                    Debug.Log("Carrier billing: " + product + " was not paid");
+                    DisplayUtil.ShowOKWindow("Shop/Error_ConnectFailed");
+                }
+            });
         }
     }
 }
