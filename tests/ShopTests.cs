@@ -99,6 +99,13 @@ namespace Tests
                 Assert.Equal(GameConfigModel.Instance.HealthMax, player.CurrentHealth);
                 Assert.Equal(52, player.MoneyNum);
                 Assert.Contains("MoneyText \"52\"", InProcessGame.Run("screen"));
+
+                // the skill-point shop, as the battle's invincible button opens it, sells the starter pack
+                player.CurrentHealth = 1;
+                DisplayUtil.ShowSkillPointShopWindow();
+                InProcessGame.Run("wait 1", "click WindowCanvas/BuySkillPointCanvas(Clone)/Shop/Pack7");
+                Assert.Equal(112, player.MoneyNum);
+                Assert.Equal(GameConfigModel.Instance.HealthMax, player.CurrentHealth);
             }
             finally
             {
