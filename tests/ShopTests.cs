@@ -75,7 +75,7 @@ namespace Tests
             using (var run = new HostRun())
             {
                 string screen = run.Play(FirstStart("click " + Menu + "TopAnchor/HealthButton", "wait 1",
-                    "click WindowCanvas/FillEnergyWindow(Clone)/FreeButton", "wait 1", "screen"));
+                    "click WindowCanvas/FillEnergyWindow(Clone)/Panel/FreeButton", "wait 1", "screen"));
                 string last = screen.Substring(screen.LastIndexOf("scene "));
                 Assert.Contains("FillEnergyWindow(Clone)", last);
                 Assert.Contains("Connection failed.", last);
@@ -95,7 +95,7 @@ namespace Tests
                 InProcessGame.Run("click " + Menu + "TopAnchor/MoneyButton", "wait 1", "click WindowCanvas/BuyDiamondCanvas(Clone)/Shop/Pack1");
                 Assert.Equal(52, player.MoneyNum);
                 InProcessGame.Run("click WindowCanvas/BuyDiamondCanvas(Clone)/Shop", "wait 1",
-                    "click " + Menu + "TopAnchor/HealthButton", "wait 1", "click WindowCanvas/FillEnergyWindow(Clone)/FreeButton");
+                    "click " + Menu + "TopAnchor/HealthButton", "wait 1", "click WindowCanvas/FillEnergyWindow(Clone)/Panel/FreeButton");
                 Assert.Equal(GameConfigModel.Instance.HealthMax, player.CurrentHealth);
                 Assert.Equal(52, player.MoneyNum);
                 Assert.Contains("MoneyText \"52\"", InProcessGame.Run("screen"));
