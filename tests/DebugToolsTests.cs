@@ -28,13 +28,13 @@ namespace Tests
                     GameObject game = GameObject.Find("GameTotalManager");
                     game.SendMessage("AddOneEnergy", "");
                     game.SendMessage("AddOneGun", "");
-                    game.SendMessage("AddDiamond", "25");
+                    game.SendMessage("AddDiamond", "002");
                     GameObject.Find("DebugManager").SendMessage("OpenAllSections");
 
                     PlayerModel saved = StorageDataUtil.LoadConfig<PlayerModel>();
                     Assert.Equal(4, saved.CurrentHealth);
                     Assert.Equal(guns + 1, saved.InvincibleNum);
-                    Assert.Equal(money + 25, saved.MoneyNum);
+                    Assert.Equal(money + DalneLio.Magnetism.Shop.ShopModel.Instance.ChargeItems[2].PayBack, saved.MoneyNum);
                     Assert.Equal(7, saved.NewSectionMap);
                     Assert.Equal(814, saved.NewDaySection);
                     Assert.Equal(814, saved.NewNightSection);
