@@ -140,6 +140,7 @@ namespace DalneLio.Magnetism
 		void OnClickGetReward ()
 		{
 			PlayerModel.Instance.MoneyNum += missionDiamond;
+			PlayerModel.Instance.SavePlayerModel ();
 
 			PlayGetRewardDiamondAnimAndSound ();
 			

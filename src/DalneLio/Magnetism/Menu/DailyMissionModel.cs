@@ -128,6 +128,9 @@ namespace DalneLio.Magnetism.Menu
         /// </summary>
         void AddFullWeightMission()
         {
+            //最终保底任务：观看广告(0)、分享游戏(5)
+            MissionShowedToday.Add(0, 0);
+            MissionShowedToday.Add(5, 0);
         }
         /// <summary>
         /// 添加概率完成任务
