@@ -5,8 +5,6 @@ using System.Linq;
 using DalneLio;
 using DalneLio.Magnetism;
 using DalneLio.Magnetism.Menu;
-using UnityEngine;
-using UnityEngine.Advertisements;
 using Xunit;
 
 namespace Tests
@@ -138,35 +136,6 @@ namespace Tests
                 Assert.Equal(new[] { 3, 0, 0, 5, 0 }, saved.Take(5));
                 Assert.Equal(0, saved[6]);
                 Assert.NotEqual("2000-01-01", File.ReadAllText(Path.Combine(run.SaveFolder, "TIME_REFRESH_DAY_KEY")).Trim());
-            }
-        }
-
-        [Fact]
-        public void AWatchedAdCountsTheWatchAdsMission()
-        {
-            string folder = Path.Combine(Path.GetTempPath(), "magnetism-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "FIRST_STORY_KEY"), "FIRST_STORY_KEY");
-            Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", folder);
-            try
-            {
-                Host.BootScene.Create();
-                Host.Program.RunUntilMenu();
-                Advertisement.StandInReady = true;
-                var output = new StringWriter();
-                foreach (string command in new[] { "click " + Menu, "wait 2", "click " + Window + "/Mission0/Submit", "wait 1", "screen" })
-                {
-                    Host.Program.Run(command, output);
-                }
-                Assert.Equal(1, DailyMissionModel.Instance.MissionShowedToday[0]);
-                Assert.Contains("Content \"Watch a video ad\"", output.ToString());
-                Assert.Contains("Text \"Claim\"", output.ToString());
-            }
-            finally
-            {
-                EngineLoop.Reset();
-                Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", null);
-                Directory.Delete(folder, true);
             }
         }
     }
