@@ -1,4 +1,5 @@
-// Stand-in for the AdColony ad plugin (ADCAdManager): no ad network here, so no video ad is ever available.
+// Stand-in for the AdColony ad plugin (ADCAdManager): no ad network here, so no video ad is available unless the
+// setting ADCOLONY_RESULT (Finished or Failed: how the player leaves the ad) says so.
 using System;
 using System.Collections.Generic;
 
@@ -11,7 +12,10 @@ public enum ADCVideoZoneType
 
 public static class ADCAdManager
 {
+    private const string Zone = "stand-in-zone";
     private static readonly List<Action<bool, string>> availabilityListeners = new List<Action<bool, string>>();
+
+    private static string Setting => Environment.GetEnvironmentVariable("ADCOLONY_RESULT");
 
     public static void AddOnAdAvailabilityChangeMethod(Action<bool, string> method) => availabilityListeners.Add(method);
 
@@ -19,12 +23,19 @@ public static class ADCAdManager
 
     public static void InitGetAds()
     {
-        UnityEngine.Debug.Log("ADCAdManager: AdColony is not available, no ads");
+        bool available = !string.IsNullOrEmpty(Setting);
+        UnityEngine.Debug.Log("ADCAdManager: " + (available ? "a video ad is available" : "AdColony is not available, no ads"));
+        foreach (Action<bool, string> listener in availabilityListeners.ToArray())
+        {
+            listener(available, Zone);
+        }
     }
 
     public static void ShowV4VCAd(Action finish, Action fail, Action common)
     {
-        fail?.Invoke();
+        bool watched = string.Equals(Setting, "Finished", StringComparison.OrdinalIgnoreCase);
+        UnityEngine.Debug.Log("ADCAdManager.ShowV4VCAd: " + (watched ? "Finished" : "Failed"));
+        (watched ? finish : fail)?.Invoke();
         common?.Invoke();
     }
 }

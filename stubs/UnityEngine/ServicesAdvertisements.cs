@@ -1,4 +1,5 @@
-// Stand-in for Unity Ads (UnityEngine.Advertisements): no ad service here, so no ad is ready unless a test says so.
+// Stand-in for Unity Ads (UnityEngine.Advertisements): no ad service here, so no ad is ready unless the setting
+// UNITY_ADS_RESULT (Finished, Skipped or Failed: how the player leaves the ad) or a test says so.
 using System;
 
 namespace UnityEngine.Advertisements
@@ -23,11 +24,15 @@ namespace UnityEngine.Advertisements
 
         static Advertisement()
         {
-            EngineLoop.OnReset += () =>
-            {
-                StandInReady = false;
-                StandInResult = ShowResult.Finished;
-            };
+            FromSetting();
+            EngineLoop.OnReset += FromSetting;
+        }
+
+        private static void FromSetting()
+        {
+            string setting = Environment.GetEnvironmentVariable("UNITY_ADS_RESULT");
+            StandInReady = Enum.TryParse(setting, true, out ShowResult result);
+            StandInResult = StandInReady ? result : ShowResult.Finished;
         }
 
         public static bool IsReady()

@@ -1,6 +1,11 @@
-// Stand-in for Unity Analytics, Social Platforms and SceneManagement: src only imports these namespaces.
+// Stand-in for Unity Analytics, the Social API (Game Center) and SceneManagement. There is no game service here: the
+// local player signs in at once, and scores (the best one per leaderboard) and achievement progress are kept in
+// persistentDataPath/social.json.
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 
 namespace UnityEngine.Analytics
 {
@@ -26,6 +31,60 @@ namespace UnityEngine.SocialPlatforms
     {
         bool authenticated { get; }
         string userName { get; }
+        void Authenticate(Action<bool> callback);
+    }
+
+    internal class LocalUser : ILocalUser
+    {
+        public bool authenticated { get; private set; }
+        public string userName => authenticated ? "Player" : "";
+
+        public void Authenticate(Action<bool> callback)
+        {
+            authenticated = true;
+            callback?.Invoke(true);
+        }
+    }
+}
+
+namespace UnityEngine
+{
+    public static class Social
+    {
+        private static SocialPlatforms.LocalUser user = new SocialPlatforms.LocalUser();
+
+        static Social()
+        {
+            EngineLoop.OnReset += () => user = new SocialPlatforms.LocalUser();
+        }
+
+        public static SocialPlatforms.ILocalUser localUser => user;
+
+        public static void ReportScore(long score, string board, Action<bool> callback)
+        {
+            callback?.Invoke(Record("scores", board, score));
+        }
+
+        public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
+        {
+            callback?.Invoke(Record("achievements", achievementID, progress));
+        }
+
+        // Keeps the higher of the reported and the stored value.
+        private static bool Record(string kind, string id, double value)
+        {
+            if (!user.authenticated || string.IsNullOrEmpty(id))
+            {
+                return false;
+            }
+            string path = Path.Combine(Application.persistentDataPath, "social.json");
+            JsonObject root = File.Exists(path) ? (JsonObject)JsonNode.Parse(File.ReadAllText(path)) : new JsonObject();
+            JsonObject table = root[kind] as JsonObject ?? (JsonObject)(root[kind] = new JsonObject());
+            table[id] = Math.Max(value, table[id]?.GetValue<double>() ?? double.MinValue);
+            File.WriteAllText(path, root.ToJsonString());
+            Debug.Log("Social: " + kind + " " + id + " = " + table[id]);
+            return true;
+        }
     }
 }
 

@@ -54,7 +54,8 @@ namespace DalneLio.Magnetism
 			}
 		}
 
-		private const string ServerURL = "http://203.0.113.10:10010/q";
+		// The address can be pointed elsewhere (a local stand-in server) by the MAGNETISM_ANALYTICS_URL setting.
+		private static string ServerURL { get { return Environment.GetEnvironmentVariable("MAGNETISM_ANALYTICS_URL") ?? "http://203.0.113.10:10010/q"; } }
 		private bool initialized;
 		private System.DateTime inTime;
         private Field field;

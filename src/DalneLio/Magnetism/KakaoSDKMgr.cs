@@ -31,22 +31,22 @@ namespace DalneLio.Magnetism
         /// Sent as redirect_uri in both the authorize URL and the token request; the web view
         /// callback recognises the redirect by this prefix followed by "/?code=".
         /// </summary>
-        public const string callbackUrl = "http://203.0.113.10/oauth";
+        public static string callbackUrl { get { return Server("MAGNETISM_KAKAO_REDIRECT_URL", "http://203.0.113.10/oauth"); } }
         //用于该应用通讯的URL
-        public const string authorize_url = "https://kauth.kakao.com/oauth/authorize?";
+        public static string authorize_url { get { return Server("MAGNETISM_KAKAO_AUTH_URL", "https://kauth.kakao.com") + "/oauth/authorize?"; } }
         /// <summary>
         /// Any web view message containing this text aborts the login and closes the panel.
         /// </summary>
         public const string authorizeErrorString = "error";
-        public const string token_url = "https://kauth.kakao.com/oauth/token?";
-        public const string logout_url = "https://kapi.kakao.com/v1/user/logout";
-        public const string unLink_url = "https://kapi.kakao.com/v1/user/unlink";
-        public const string userInfo_url = "https://kapi.kakao.com/v1/user/me?";
-        public const string isStoyUser_url = "https://kapi.kakao.com/v1/api/story/isstoryuser";
-        public const string shareNote_url = "https://kapi.kakao.com/v1/api/story/post/note";
-        public const string shareLink_url = "https://kapi.kakao.com/v1/api/story/post/link";
-        public const string uploadImg_url = "https://kapi.kakao.com/v1/api/story/upload/multi";
-        public const string sharePhoto_url = "https://kapi.kakao.com/v1/api/story/post/photo";
+        public static string token_url { get { return Server("MAGNETISM_KAKAO_AUTH_URL", "https://kauth.kakao.com") + "/oauth/token?"; } }
+        public static string logout_url { get { return Server("MAGNETISM_KAKAO_API_URL", "https://kapi.kakao.com") + "/v1/user/logout"; } }
+        public static string unLink_url { get { return Server("MAGNETISM_KAKAO_API_URL", "https://kapi.kakao.com") + "/v1/user/unlink"; } }
+        public static string userInfo_url { get { return Server("MAGNETISM_KAKAO_API_URL", "https://kapi.kakao.com") + "/v1/user/me?"; } }
+        public static string isStoyUser_url { get { return Server("MAGNETISM_KAKAO_API_URL", "https://kapi.kakao.com") + "/v1/api/story/isstoryuser"; } }
+        public static string shareNote_url { get { return Server("MAGNETISM_KAKAO_API_URL", "https://kapi.kakao.com") + "/v1/api/story/post/note"; } }
+        public static string shareLink_url { get { return Server("MAGNETISM_KAKAO_API_URL", "https://kapi.kakao.com") + "/v1/api/story/post/link"; } }
+        public static string uploadImg_url { get { return Server("MAGNETISM_KAKAO_API_URL", "https://kapi.kakao.com") + "/v1/api/story/upload/multi"; } }
+        public static string sharePhoto_url { get { return Server("MAGNETISM_KAKAO_API_URL", "https://kapi.kakao.com") + "/v1/api/story/post/photo"; } }
         public const string ourShareContentImg_url = "https://dn-l1-story.kakaocdn.net/dn/blWhy3/hyiXZ15Xz3/qVxg3DtVFdMWlVtq7dNLUk/img_l.jpg?width=1024&height=500";
         /// <summary>
         /// Filled from Tags.appURL in Start; used as both url and requested_url of the shared link.
@@ -59,6 +59,12 @@ namespace DalneLio.Magnetism
         private const float shareOutTime = 30f;
 
         public static KakaoSDKMgr Instance;
+
+        // The Kakao addresses can be pointed elsewhere (a local stand-in server) by the MAGNETISM_KAKAO_*_URL settings.
+        private static string Server(string setting, string address)
+        {
+            return Environment.GetEnvironmentVariable(setting) ?? address;
+        }
         #endregion
 
         public enum SHARE_TYPE
