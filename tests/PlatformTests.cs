@@ -1,0 +1,188 @@
+using System;
+using System.IO;
+using System.Linq;
+using DalneLio.Magnetism;
+using DalneLio.Magnetism.Menu;
+using I2.Loc;
+using Parse;
+using UnityEngine;
+using UnityEngine.Advertisements;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    public class PlatformTests
+    {
+        // The day's missions: watch ads (id 0), share (id 5) and one more, none done yet.
+        private const string Missions = "3\n0\n0\n5\n0\n7\n0\n";
+
+        private static T Child<T>(GameObject parent, string name) where T : Component
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent.transform, false);
+            return go.AddComponent<T>();
+        }
+
+        // A mission row as the mission window holds it.
+        private static MissionItemView MissionRow(int missionId)
+        {
+            var row = new GameObject("MissionItem");
+            row.transform.SetParent(GameObject.Find("WindowCanvas").transform, false);
+            MissionItemView view = row.AddComponent<MissionItemView>();
+            view.content = Child<Text>(row, "Content");
+            view.diamond = Child<Text>(row, "Diamond");
+            view.submit = Child<Button>(row, "Submit");
+            view.submitImg = view.submit.gameObject.AddComponent<Image>();
+            view.submitText = Child<Text>(view.submit.gameObject, "Text");
+            view.submitText.gameObject.AddComponent<Localize>();
+            view.progressText = Child<Text>(row, "Progress");
+            view.closeBgButton = Child<Button>(row, "CloseBG");
+            view.InitMissionItemContent(missionId);
+            return view;
+        }
+
+        private static int Progress(int missionId) => DailyMissionModel.Instance.MissionShowedToday[missionId];
+
+        [Fact]
+        public void AWatchedAdCountsForTheWatchAdsMissionAndASkippedOneDoesNot()
+        {
+            using (var game = new InProcessGame(Missions))
+            {
+                MissionItemView row = MissionRow(0);
+                Advertisement.StandInReady = true;
+                Advertisement.StandInResult = ShowResult.Skipped;
+                Assert.True(EventSystem.Tap(row.submit.gameObject));
+                game.Run(0.1f);
+                Assert.Equal(0, Progress(0));
+                Assert.True(row.closeBgButton.interactable);
+
+                Advertisement.StandInResult = ShowResult.Finished;
+                Assert.True(EventSystem.Tap(row.submit.gameObject));
+                Assert.Equal(1, Progress(0));
+                Assert.Contains("0\n1\n", File.ReadAllText(Path.Combine(game.SaveFolder, "MissionArrKey")).Replace("\r", ""));
+            }
+        }
+
+        [Fact]
+        public void AWatchedAdInTheVideoNoticeGrantsASkillPoint()
+        {
+            using (var game = new InProcessGame())
+            {
+                Advertisement.StandInReady = true;
+                var window = new GameObject("NoticeVideoAdsWindow");
+                window.transform.SetParent(GameObject.Find("WindowCanvas").transform, false);
+                NoticeVideoAdsView view = window.AddComponent<NoticeVideoAdsView>();
+                view.thanksBtn = Child<Button>(window, "Thanks");
+                view.watchBtn = Child<Button>(window, "Watch");
+                view.bgImg = Child<Image>(window, "BG");
+                view.gunCG = Child<CanvasGroup>(window, "Gun");
+                view.diamondCG = Child<CanvasGroup>(window, "Diamond");
+                view.explainGo = new GameObject("Explain");
+                view.explainGo.transform.SetParent(window.transform, false);
+                game.Run(0.1f);
+                int before = PlayerModel.Instance.InvincibleNum;
+
+                Assert.True(view.watchBtn.interactable);
+                Assert.True(EventSystem.Tap(view.watchBtn.gameObject));
+                Assert.Equal(before + 1, PlayerModel.Instance.InvincibleNum);
+                Assert.True(view.gunCG.gameObject.activeSelf);
+            }
+        }
+
+        [Fact]
+        public void WithNoAdServiceTheWatchButtonIsOff()
+        {
+            using (var game = new InProcessGame(Missions))
+            {
+                Assert.False(AdsTotalMgr.Instance.IsThereAnyAdsReady());
+                MissionItemView row = MissionRow(0);
+                Assert.True(EventSystem.Tap(row.submit.gameObject));
+                Assert.Equal(0, Progress(0));
+            }
+        }
+
+        [Fact]
+        public void ANativeShareWritesTheShareImageAndCountsForTheShareMission()
+        {
+            using (var game = new InProcessGame(Missions))
+            {
+                MissionItemView row = MissionRow(5);
+                row.gameObject.AddComponent<ShareSDKManager>().Condition = ShareSDKManager.SHARE_CONDITION.WORLD_MAP;
+                Assert.True(EventSystem.Tap(row.submit.gameObject));
+                Assert.True(File.Exists(Path.Combine(game.SaveFolder, ShareSDKManager.ScreenshotName)));
+                string shared = File.ReadAllText(Path.Combine(game.SaveFolder, "native_share.txt"));
+                Assert.Contains(ShareSDKManager.ScreenshotName, shared);
+                Assert.Contains(Tags.appURL, shared);
+                Assert.Equal(1, Progress(5));
+            }
+        }
+
+        [Fact]
+        public void AKakaoShareLogsInThroughTheWebViewThenPostsALinkAndAPhoto()
+        {
+            using (var server = new StandInServer())
+            {
+                server.PointGameHere();
+                using (var game = new InProcessGame(beforeBoot: () => Tags.Platform = ShareSDKManager.SHARE_PLATFORM.KAKAO))
+                {
+                    KakaoSDKMgr kakao = KakaoSDKMgr.Instance;
+                    Assert.NotNull(kakao);
+                    Assert.Equal(Vector3.zero, kakao.transform.localScale);
+                    bool? shared = null;
+                    kakao.KakaoShare(KakaoSDKMgr.SHARE_TYPE.LINK, "title", "a \"quoted\" line", ok => shared = ok);
+                    Assert.True(EventSystem.Tap(kakao.shareBtn.gameObject));
+                    Assert.StartsWith(server.Url + "/oauth/authorize?client_id=", kakao.webview.Url);
+                    Assert.True(kakao.webview.Visibility);
+
+                    kakao.webview.CallFromJS(server.Url + "/oauth/?code=abc");
+                    Assert.True(game.RunUntil(() => shared != null));
+                    Assert.True(shared);
+                    Assert.False(kakao.webview.Visibility);
+                    Assert.Equal(Vector3.zero, kakao.transform.localScale);
+                    var link = server.Requests.Single(r => r.path == "/v1/api/story/post/link");
+                    Assert.Equal("bearer token-abc", link.authorization);
+                    Assert.Contains("link_info=", link.body);
+                    Assert.Contains(Uri.EscapeDataString("a \\\"quoted\\\" line"), link.body);
+
+                    shared = null;
+                    kakao.KakaoShare(KakaoSDKMgr.SHARE_TYPE.SCREENSHOT, "title", "photo", ok => shared = ok);
+                    game.Run(0.1f);
+                    Assert.True(EventSystem.Tap(kakao.shareBtn.gameObject));
+                    Assert.True(game.RunUntil(() => shared != null));
+                    Assert.True(shared);
+                    var photo = server.Requests.Single(r => r.path == "/v1/api/story/post/photo");
+                    Assert.Contains(Uri.EscapeDataString("[\"/story/img/1.png\"]"), photo.body);
+                    Assert.Single(server.Requests, r => r.path == "/oauth/token");
+                }
+            }
+        }
+
+        [Fact]
+        public void AnalyticsPostsReachTheStandInServer()
+        {
+            using (var server = new StandInServer())
+            {
+                server.PointGameHere();
+                EngineLoop.Reset();
+                DJTJMgr analytics = new GameObject("DJTJMgr").AddComponent<DJTJMgr>();
+                analytics.InGame("device-1");
+                analytics.Purchase(2.5f);
+                analytics.Consume();
+                analytics.OutGame();
+                for (int i = 0; i < 2000 && server.Requests.Length < 4; i++)
+                {
+                    EngineLoop.Step();
+                    System.Threading.Thread.Sleep(1);
+                }
+                string[] posts = server.Requests.Where(r => r.method == "POST" && r.path == "/q").Select(r => r.body).ToArray();
+                Assert.Contains("act=in&imei=device-1", posts);
+                Assert.Contains("act=pay&imei=device-1&money=250", posts);
+                Assert.Contains("act=buy&imei=device-1", posts);
+                Assert.Contains(posts, p => p.StartsWith("act=out&imei=device-1&second="));
+                EngineLoop.Reset();
+            }
+        }
+    }
+}
