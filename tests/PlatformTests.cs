@@ -159,6 +159,50 @@ namespace Tests
             }
         }
 
+        // Parse tasks continue on the thread pool, off the frame loop: wait for them without running frames.
+        private static bool Settle(Func<bool> done)
+        {
+            for (int i = 0; i < 500 && !done(); i++)
+            {
+                System.Threading.Thread.Sleep(10);
+            }
+            System.Threading.Thread.Sleep(50);
+            return done();
+        }
+
+        private static int[] Ints(object list) => ((System.Collections.IEnumerable)list).Cast<object>().Select(Convert.ToInt32).ToArray();
+
+        [Fact]
+        public void CloudSaveRegistersThenMergesTheProgressWithTheCloudCopyBothWays()
+        {
+            using (var game = new InProcessGame())
+            {
+                Transform windows = GameObject.Find("WindowCanvas").transform;
+                PlayerModel.Instance.DayStarRecordDic[100] = 3;
+                CloudDataManager.Instance.UpdateCloudData();
+                Assert.True(Settle(() => windows.childCount == 2));
+                game.Run(1.5f);
+                Assert.True(EventSystem.Tap(GameObject.Find("WindowCanvas/OKWindow(Clone)/Panel/WindowBG/OKButton")));
+                game.Run(1f);
+
+                ParseObject cloud = ParseObject.GetQuery("PlayerDataObject").WhereEqualTo("PlayerUserNameKey", ParseUser.CurrentUser.Username).FindAsync().Result.Single();
+                Assert.Equal(new[] { 100 }, Ints(cloud["DayStarRecordDicKeys"]));
+                cloud["MoneyNum"] = PlayerModel.Instance.MoneyNum + 100;
+                cloud["DayStarRecordDicKeys"] = new[] { 100, 101 };
+                cloud["DayStarRecordDicValues"] = new[] { 2, 1 };
+                cloud.SaveAsync().Wait();
+                int money = PlayerModel.Instance.MoneyNum + 100;
+
+                CloudDataManager.Instance.UpdateCloudData();
+                Assert.True(Settle(() => windows.childCount == 2));
+                Assert.Equal(money, PlayerModel.Instance.MoneyNum);
+                Assert.Equal(3, PlayerModel.Instance.DayStarRecordDic[100]);
+                Assert.Equal(1, PlayerModel.Instance.DayStarRecordDic[101]);
+                cloud = ParseObject.GetQuery("PlayerDataObject").FindAsync().Result.Single();
+                Assert.Equal(new[] { 3, 1 }, Ints(cloud["DayStarRecordDicValues"]));
+            }
+        }
+
         [Fact]
         public void AnalyticsPostsReachTheStandInServer()
         {

@@ -8,6 +8,8 @@ namespace DalneLio.Magnetism
 
     using System.Collections.Generic;
 
+    using System.Linq;
+
     using UnityEngine;
 
     /// <summary>
@@ -127,7 +129,8 @@ namespace DalneLio.Magnetism
             {
                 try
                 {
-                    return tempObject as List<int>;
+                    // Parse hands lists back as List<object> of numbers.
+                    return ((IEnumerable)tempObject).Cast<object>().Select(o => Convert.ToInt32(o)).ToList();
                 }
                 catch
                 {
@@ -185,19 +188,11 @@ namespace DalneLio.Magnetism
                 return;
             }
 
-            int i = 0;
-            for (; i < localDic.Count && i < cloudDic.Count; i++)
+            // The keys are section ids.
+            foreach (KeyValuePair<int, int> cloud in cloudDic)
             {
-                localDic[i] = localDic[i] > cloudDic[i] ? localDic[i] : cloudDic[i];
-            }
-
-            // 如果云端数据长度更高,则
-            if (i < cloudDic.Count)
-            {
-                for (; i < cloudDic.Count; i++)
-                {
-                    localDic.Add(i, cloudDic[i]);
-                }
+                int local;
+                localDic[cloud.Key] = localDic.TryGetValue(cloud.Key, out local) && local > cloud.Value ? local : cloud.Value;
             }
         }
 
@@ -265,10 +260,10 @@ namespace DalneLio.Magnetism
             List<int> keyList = new List<int>();
             List<int> valueList = new List<int>();
 
-            for (int i = 0; i < dic.Count; i++)
+            foreach (KeyValuePair<int, int> pair in dic)
             {
-                keyList.Add(i);
-                valueList.Add(dic[i]);
+                keyList.Add(pair.Key);
+                valueList.Add(pair.Value);
             }
 
             parseObject[key1] = keyList;
@@ -299,7 +294,7 @@ namespace DalneLio.Magnetism
                     }
                     else
                     {
-                        ShowBlock();
+                        HiddenBlock();
                         DisplayUtil.ShowOKWindow("Notify_UpdateSuc", null, null);
                     }
                 }
