@@ -83,6 +83,9 @@ namespace Host
                     Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
                     EngineLoop.Step();
                     break;
+                case "resume":
+                    Resume(words.Length > 1 ? words[1] : null);
+                    break;
                 case "quit":
                     return false;
                 default:
@@ -110,6 +113,20 @@ namespace Host
             {
                 throw new ArgumentException("no active button at " + path);
             }
+            EngineLoop.Step();
+        }
+
+        // The app goes to the background and comes back, from a home-screen shortcut when one is named.
+        private static void Resume(string shortcut)
+        {
+            EngineLoop.SendToAll("OnApplicationPause", true);
+            EngineLoop.SendToAll("OnApplicationFocus", false);
+            if (shortcut != null)
+            {
+                QuickActionsPlugin.SetShortcut(new QuickAction { type = shortcut, isAwakeFromBackground = true });
+            }
+            EngineLoop.SendToAll("OnApplicationPause", false);
+            EngineLoop.SendToAll("OnApplicationFocus", true);
             EngineLoop.Step();
         }
 

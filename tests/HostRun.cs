@@ -12,6 +12,9 @@ namespace Tests
     {
         public readonly string SaveFolder = Path.Combine(Path.GetTempPath(), "magnetism-" + Guid.NewGuid().ToString("N"));
 
+        // Environment settings for the host process (stand-in switches, server addresses).
+        public readonly System.Collections.Generic.Dictionary<string, string> Settings = new System.Collections.Generic.Dictionary<string, string>();
+
         public string Errors { get; private set; }
 
         public string Play(params string[] commands)
@@ -24,6 +27,10 @@ namespace Tests
                 WorkingDirectory = AppContext.BaseDirectory,
             };
             start.Environment["PERSISTENT_DATA_PATH"] = SaveFolder;
+            foreach (var setting in Settings)
+            {
+                start.Environment[setting.Key] = setting.Value;
+            }
             using (Process host = Process.Start(start))
             {
                 var errors = host.StandardError.ReadToEndAsync();

@@ -1,4 +1,5 @@
-// Stand-in for the iOS quick actions (home-screen shortcut) plugin: no shortcuts unless a host or test sets one.
+// Stand-in for the iOS quick actions (home-screen shortcut) plugin: no shortcuts unless a host or test sets one; the
+// setting QUICK_ACTION names the shortcut (NORMAL, NIGHT, SHOP, ENDLESS) the app is launched with.
 using System.Collections.Generic;
 using System.Text.Encodings.Web;
 using System.Text.Json;
@@ -31,7 +32,14 @@ public static class QuickActionsPlugin
 
     static QuickActionsPlugin()
     {
-        EngineLoop.OnReset += () => shortcut = null;
+        shortcut = FromSetting();
+        EngineLoop.OnReset += () => shortcut = FromSetting();
+    }
+
+    private static QuickAction FromSetting()
+    {
+        string type = System.Environment.GetEnvironmentVariable("QUICK_ACTION");
+        return string.IsNullOrEmpty(type) ? null : new QuickAction { type = type };
     }
 
     // Stand-in hook: the shortcut the app was launched or resumed with.
