@@ -83,6 +83,12 @@ namespace Host
                     Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
                     EngineLoop.Step();
                     break;
+                case "press":
+                    Press(line.Substring(line.IndexOf("press") + 5).Trim());
+                    break;
+                case "release":
+                    Release(words.Length > 1 ? line.Substring(line.IndexOf("release") + 7).Trim() : null);
+                    break;
                 case "resume":
                     Resume(words.Length > 1 ? words[1] : null);
                     break;
@@ -113,6 +119,25 @@ namespace Host
             {
                 throw new ArgumentException("no active button at " + path);
             }
+            EngineLoop.Step();
+        }
+
+        // A finger presses the Button at PATH and stays down (as hard as the device's force-touch stand-in says).
+        private static void Press(string path)
+        {
+            if (!EventSystem.Press(GameObject.Find(path)))
+            {
+                throw new ArgumentException("no active button at " + path);
+            }
+            Input.SetFinger(0, new Vector2(Screen.width / 2f, Screen.height / 2f));
+            EngineLoop.Step();
+        }
+
+        // The pressed finger lifts, after sliding onto the object at PATH when one is named.
+        private static void Release(string path)
+        {
+            EventSystem.Release(path == null ? null : GameObject.Find(path) ?? throw new ArgumentException("no active object at " + path));
+            Input.ReleaseFinger(0);
             EngineLoop.Step();
         }
 

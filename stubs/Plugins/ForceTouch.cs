@@ -1,5 +1,10 @@
-// Stand-in for the 3D Touch plugins (ForceTouchPlugin, InputManager and NativeTouch): no pressure sensor here, so force is 0.
+// Stand-in for the 3D Touch plugins (ForceTouchPlugin, InputManager and NativeTouch): no pressure sensor here, so
+// force touch is unsupported and force is 0, unless the setting FORCE_TOUCH_PRESSURE gives the force a held finger
+// presses with (1 is an average touch).
+using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using UnityEngine;
 
 public struct NativeTouchExtraData
@@ -9,9 +14,16 @@ public struct NativeTouchExtraData
 
 public static class ForceTouchPlugin
 {
-    public static bool SupportsForceTouch() => false;
+    private static float? Pressure =>
+        float.TryParse(Environment.GetEnvironmentVariable("FORCE_TOUCH_PRESSURE"), NumberStyles.Float, CultureInfo.InvariantCulture, out float p) ? p : (float?)null;
 
-    public static NativeTouchExtraData GetTouchExtraData(int touchId) => new NativeTouchExtraData();
+    public static bool SupportsForceTouch() => Pressure != null;
+
+    public static NativeTouchExtraData GetTouchExtraData(int touchId)
+    {
+        bool held = Input.touches.Any(t => t.fingerId == touchId && t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled);
+        return new NativeTouchExtraData { force = held ? Pressure ?? 0f : 0f };
+    }
 }
 
 public struct NativeTouch
@@ -49,7 +61,7 @@ public class InputManager : MonoBehaviour
         {
             if (t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled)
             {
-                touches.Add(new NativeTouch { fingerId = t.fingerId, position = t.position });
+                touches.Add(new NativeTouch { fingerId = t.fingerId, position = t.position, force = ForceTouchPlugin.GetTouchExtraData(t.fingerId).force });
             }
         }
     }

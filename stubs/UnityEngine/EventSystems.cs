@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.EventSystems (EventSystem, pointer events and handlers; no raycasting).
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace UnityEngine.EventSystems
@@ -130,6 +131,84 @@ namespace UnityEngine.EventSystems
                 pointerOver = null;
             }
             return true;
+        }
+
+        private static PointerEventData held;
+        private static List<GameObject> heldPath;
+
+        private static List<GameObject> PathOf(GameObject target)
+        {
+            var path = new List<GameObject>();
+            for (Transform t = target.transform; t != null; t = t.parent)
+            {
+                path.Add(t.gameObject);
+            }
+            return path;
+        }
+
+        // Host hook: a finger presses the UI object target (enter, down) and stays down until Release.
+        public static bool Press(GameObject target)
+        {
+            EventSystem system = current;
+            if (system == null || target == null || !target.activeInHierarchy || !BlocksRaycasts(target.transform))
+            {
+                return false;
+            }
+            held = new PointerEventData(system) { pointerId = 0, pointerEnter = target };
+            heldPath = PathOf(target);
+            pointerOver = target;
+            foreach (GameObject go in heldPath)
+            {
+                Execute<IPointerEnterHandler>(go, h => h.OnPointerEnter(held));
+            }
+            held.pointerPress = ExecuteHierarchy<IPointerDownHandler>(heldPath, h => h.OnPointerDown(held)) ?? FindHandler<IPointerClickHandler>(heldPath);
+            return true;
+        }
+
+        // Host hook: the pressed finger slides onto over (when given) and lifts: up on the pressed object, and a click
+        // when it lifts over that object or one of its children.
+        public static void Release(GameObject over)
+        {
+            PointerEventData data = held;
+            List<GameObject> path = heldPath;
+            held = null;
+            if (data == null)
+            {
+                return;
+            }
+            try
+            {
+                if (over != null && over != data.pointerEnter)
+                {
+                    List<GameObject> next = PathOf(over);
+                    foreach (GameObject go in path.Where(g => !next.Contains(g)))
+                    {
+                        Execute<IPointerExitHandler>(go, h => h.OnPointerExit(data));
+                    }
+                    foreach (GameObject go in next.Where(g => !path.Contains(g)))
+                    {
+                        Execute<IPointerEnterHandler>(go, h => h.OnPointerEnter(data));
+                    }
+                    data.pointerEnter = pointerOver = over;
+                    path = next;
+                }
+                if (data.pointerPress != null)
+                {
+                    Execute<IPointerUpHandler>(data.pointerPress, h => h.OnPointerUp(data));
+                    if (FindHandler<IPointerClickHandler>(path) == data.pointerPress)
+                    {
+                        Execute<IPointerClickHandler>(data.pointerPress, h => h.OnPointerClick(data));
+                    }
+                }
+                foreach (GameObject go in path)
+                {
+                    Execute<IPointerExitHandler>(go, h => h.OnPointerExit(data));
+                }
+            }
+            finally
+            {
+                pointerOver = null;
+            }
         }
 
         private static bool BlocksRaycasts(Transform t)
