@@ -27,6 +27,17 @@ namespace Tests
         }
 
         [Fact]
+        public void TheQuickActionStatusOverlayShowsTheShortcut()
+        {
+            UnityEngine.EngineLoop.Reset();
+            QuickActionsPlugin.SetShortcut(new QuickAction { type = "SHOP" });
+            new UnityEngine.GameObject("QAStatusUI").AddComponent<QAStatusUI>();
+            UnityEngine.EngineLoop.Step();
+            Assert.Contains(UnityEngine.GUI.DrawnLabels, l => l.Contains("{\"type\":\"SHOP\",\"isAwakeFromBackground\":false}"));
+            UnityEngine.EngineLoop.Reset();
+        }
+
+        [Fact]
         public void TheBackKeyAsksToQuitAndOkQuits()
         {
             using (var run = new HostRun())

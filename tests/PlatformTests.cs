@@ -133,6 +133,14 @@ namespace Tests
                     bool? shared = null;
                     kakao.KakaoShare(KakaoSDKMgr.SHARE_TYPE.LINK, "title", "a \"quoted\" line", ok => shared = ok);
                     Assert.True(EventSystem.Tap(kakao.shareBtn.gameObject));
+                    kakao.webview.CallFromJS(server.Url + "/oauth/?code=");
+                    Assert.True(game.RunUntil(() => kakao.transform.localScale == Vector3.zero));
+                    Assert.False(kakao.webview.Visibility);
+                    Assert.Equal("작업이 실패", ToastView.Instance.MessageTxt.text);
+                    Assert.Null(shared);
+
+                    kakao.KakaoShare(KakaoSDKMgr.SHARE_TYPE.LINK, "title", "a \"quoted\" line", ok => shared = ok);
+                    Assert.True(EventSystem.Tap(kakao.shareBtn.gameObject));
                     Assert.StartsWith(server.Url + "/oauth/authorize?client_id=", kakao.webview.Url);
                     Assert.True(kakao.webview.Visibility);
 
@@ -154,7 +162,7 @@ namespace Tests
                     Assert.True(shared);
                     var photo = server.Requests.Single(r => r.path == "/v1/api/story/post/photo");
                     Assert.Contains(Uri.EscapeDataString("[\"/story/img/1.png\"]"), photo.body);
-                    Assert.Single(server.Requests, r => r.path == "/oauth/token");
+                    Assert.Equal(2, server.Requests.Count(r => r.path == "/oauth/token"));
                 }
             }
         }

@@ -111,6 +111,10 @@ namespace Tests
         public void Dispose()
         {
             listener.Close();
+            foreach (string setting in new[] { "MAGNETISM_ANALYTICS_URL", "MAGNETISM_KAKAO_AUTH_URL", "MAGNETISM_KAKAO_API_URL", "MAGNETISM_KAKAO_REDIRECT_URL" })
+            {
+                Environment.SetEnvironmentVariable(setting, null);
+            }
         }
     }
 }

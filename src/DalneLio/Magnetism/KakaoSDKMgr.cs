@@ -344,6 +344,12 @@ namespace DalneLio.Magnetism
             //获取header
             StartCoroutine(HttpCommunicator.getInstance().sendPostRequest(token_url, tokenRequestDic, (tokenResult) =>
             {
+                if (tokenResult == null)
+                {
+                    OnClickCloseButton();
+                    ToastView.Instance.ShowToast("작업이 실패");
+                    return;
+                }
                 JsonData tokenInfoJson = JsonMapper.ToObject(tokenResult);
                 string strToken = tokenInfoJson["token_type"].ToString();
                 string strAccessToken = tokenInfoJson["access_token"].ToString();
@@ -405,6 +411,12 @@ namespace DalneLio.Magnetism
             //check if we has some authorize to share story
             StartCoroutine(HttpCommunicator.getInstance().sendGetRequest(isStoyUser_url, (result) =>
             {
+                if (result == null)
+                {
+                    OnClickCloseButton();
+                    ToastView.Instance.ShowToast("작업이 실패");
+                    return;
+                }
                 JsonData responseJSON = JsonMapper.ToObject(result);
                 string isValid = responseJSON[HttpCommunicator.RECEIVED_KEYWORD_ISSTORYUSER].ToString();
                 if (isValid.Contains("false") || isValid.Contains(false.ToString()))
