@@ -66,6 +66,26 @@ namespace Tests
         }
 
         [Fact]
+        public void WithoutUnityAdsAnAdColonyVideoCountsForTheWatchAdsMission()
+        {
+            Environment.SetEnvironmentVariable("ADCOLONY_RESULT", "Finished");
+            try
+            {
+                using (var game = new InProcessGame(Missions))
+                {
+                    Assert.False(Advertisement.IsReady());
+                    MissionItemView row = MissionRow(0);
+                    Assert.True(EventSystem.Tap(row.submit.gameObject));
+                    Assert.Equal(1, Progress(0));
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("ADCOLONY_RESULT", null);
+            }
+        }
+
+        [Fact]
         public void AWatchedAdInTheVideoNoticeGrantsASkillPoint()
         {
             using (var game = new InProcessGame())
