@@ -54,7 +54,8 @@ namespace DalneLio.Magnetism
 			}
 		}
 
-		private const string ServerURL = "http://203.0.113.10:10010/q";
+		// The analytics server: MAGNETISM_ANALYTICS_URL, else a stand-in server on this machine.
+		private static string ServerURL { get { return Environment.GetEnvironmentVariable("MAGNETISM_ANALYTICS_URL") ?? "http://127.0.0.1:10010/q"; } }
 		private bool initialized;
 		private System.DateTime inTime;
         private Field field;
