@@ -36,6 +36,17 @@ namespace Tests
 
         public void Run(float seconds) => EngineLoop.Run(seconds);
 
+        // Host commands, as a player types them; returns what they print.
+        public string Do(params string[] commands)
+        {
+            var output = new StringWriter();
+            foreach (string command in commands)
+            {
+                Program.Run(command, output);
+            }
+            return output.ToString();
+        }
+
         // Runs frames until done, for at most a few seconds of real time (network replies arrive in real time).
         public bool RunUntil(Func<bool> done)
         {

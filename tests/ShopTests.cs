@@ -85,25 +85,25 @@ namespace Tests
         [Fact]
         public void PaidPurchasesGrantWhatTheChargeConfigSays()
         {
-            InProcessGame.Start();
+            using var game = new InProcessGame();
             PlayerModel player = PlayerModel.Instance;
             player.MoneyNum = 30;
             player.CurrentHealth = 1;
             CarrierBilling.Paid = true;
             try
             {
-                InProcessGame.Run("click " + Menu + "TopAnchor/MoneyButton", "wait 1", "click WindowCanvas/BuyDiamondCanvas(Clone)/Shop/Pack1");
+                game.Do("click " + Menu + "TopAnchor/MoneyButton", "wait 1", "click WindowCanvas/BuyDiamondCanvas(Clone)/Shop/Pack1");
                 Assert.Equal(52, player.MoneyNum);
-                InProcessGame.Run("click WindowCanvas/BuyDiamondCanvas(Clone)/Shop", "wait 1",
+                game.Do("click WindowCanvas/BuyDiamondCanvas(Clone)/Shop", "wait 1",
                     "click " + Menu + "TopAnchor/HealthButton", "wait 1", "click WindowCanvas/FillEnergyWindow(Clone)/Panel/FreeButton");
                 Assert.Equal(GameConfigModel.Instance.HealthMax, player.CurrentHealth);
                 Assert.Equal(52, player.MoneyNum);
-                Assert.Contains("MoneyText \"52\"", InProcessGame.Run("screen"));
+                Assert.Contains("MoneyText \"52\"", game.Do("screen"));
 
                 // the skill-point shop, as the battle's invincible button opens it, sells the starter pack
                 player.CurrentHealth = 1;
                 DisplayUtil.ShowSkillPointShopWindow();
-                InProcessGame.Run("wait 1", "click WindowCanvas/BuySkillPointCanvas(Clone)/Shop/Pack7");
+                game.Do("wait 1", "click WindowCanvas/BuySkillPointCanvas(Clone)/Shop/Pack7");
                 Assert.Equal(112, player.MoneyNum);
                 Assert.Equal(GameConfigModel.Instance.HealthMax, player.CurrentHealth);
             }
@@ -116,7 +116,7 @@ namespace Tests
         [Fact]
         public void ShopRulesPricesStarUnlockAndEquip()
         {
-            InProcessGame.Start();
+            using var game = new InProcessGame();
             ShopModel shop = ShopModel.Instance;
             PlayerModel player = PlayerModel.Instance;
             player.DecorationList.Clear();
@@ -138,14 +138,14 @@ namespace Tests
             player.MoneyNum = 39;
             shop.OnSelectedItem(203);
             shop.OnBuyOrEquipItem();
-            string screen = InProcessGame.Run("wait 1", "screen");
+            string screen = game.Do("wait 1", "screen");
             Assert.Contains("Not enough diamonds. Go to the diamond shop?", screen);
-            InProcessGame.Run("click WindowCanvas/OKCancelWindow(Clone)/Panel/WindowBG/BG/CancelButton", "wait 1");
+            game.Do("click WindowCanvas/OKCancelWindow(Clone)/Panel/WindowBG/BG/CancelButton", "wait 1");
             Assert.Equal(39, player.MoneyNum);
             player.MoneyNum = 40;
             shop.OnBuyOrEquipItem();
-            Assert.Contains("Buy Headwear 3 for 40 diamonds?", InProcessGame.Run("wait 1", "screen"));
-            InProcessGame.Run("click " + OkCancel, "wait 1");
+            Assert.Contains("Buy Headwear 3 for 40 diamonds?", game.Do("wait 1", "screen"));
+            game.Do("click " + OkCancel, "wait 1");
             Assert.Equal(0, player.MoneyNum);
             Assert.Contains(203, player.DecorationList);
 
@@ -161,7 +161,7 @@ namespace Tests
         [Fact]
         public void TheHeroInBattleWearsTheEquippedSkinAndClothing()
         {
-            InProcessGame.Start();
+            using var game = new InProcessGame();
             PlayerModel.Instance.CurrentSkinId = 102;
             PlayerModel.Instance.CurrentClothingId = 205;
             var hero = new GameObject("Hero");
@@ -173,7 +173,7 @@ namespace Tests
             adapter.SkinSprite = new GameObject("Skin").AddComponent<SpriteRenderer>();
             adapter.EyeRender = new GameObject("Eye").AddComponent<SpriteRenderer>();
             adapter.StartCoroutine(adapter.InitHeroVisual(10));
-            InProcessGame.Run("wait 0.2");
+            game.Do("wait 0.2");
 
             Assert.Equal("CircleSkin2", adapter.SkinSprite.sprite.name);
             Transform decoration = hero.transform.Find("Decoration5(Clone)");
@@ -181,37 +181,6 @@ namespace Tests
             Assert.Equal(14, decoration.GetComponent<Renderer>().sortingOrder);
             Assert.Equal(13, adapter.SkinSprite.sortingOrder);
             UnityEngine.Object.Destroy(hero);
-        }
-    }
-
-    // The game booted inside the test process, once, so that a test can reach the game's objects and the billing
-    // stand-in directly.
-    public static class InProcessGame
-    {
-        private static readonly Lazy<bool> booted = new Lazy<bool>(() =>
-        {
-            string save = Path.Combine(Path.GetTempPath(), "magnetism-inprocess-" + Guid.NewGuid().ToString("N"));
-            Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", save);
-            AppDomain.CurrentDomain.ProcessExit += (sender, e) => Directory.Delete(save, true);
-            Host.BootScene.Create();
-            Run(ShopTests.Story);
-            Assert.True(Host.Program.MenuIsUp());
-            return true;
-        });
-
-        public static void Start()
-        {
-            Assert.True(booted.Value);
-        }
-
-        public static string Run(params string[] commands)
-        {
-            var output = new StringWriter();
-            foreach (string command in commands)
-            {
-                Host.Program.Run(command, output);
-            }
-            return output.ToString();
         }
     }
 }
