@@ -252,7 +252,7 @@ namespace UnityEngine
                     }
                 }
             }
-            var c = (Component)Activator.CreateInstance(type);
+            var c = (Component)Activator.CreateInstance(type, true);
             c.go = this;
             comps.Add(c);
             if (!isAsset)
