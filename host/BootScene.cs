@@ -29,10 +29,7 @@ namespace Host
                 return go;
             }
 
-            GameObject camera = Make("Main Camera");
-            camera.tag = "MainCamera";
-            camera.transform.position = new Vector3(0f, 0f, -10f);
-            camera.AddComponent<Camera>().orthographicSize = 3.2f;
+            CreateCamera(Make("Main Camera"));
 
             GameObject defaultCanvas = Make("DefaultCanvas");
             defaultCanvas.AddComponent<Canvas>();
@@ -112,13 +109,17 @@ namespace Host
         // EditorSceneBehavior, which plays the section saved under PlayerPrefs "CURRENT_SECTION_KEY".
         public static void CreateEditorScene()
         {
-            var camera = new GameObject("Main Camera");
-            camera.tag = "MainCamera";
-            camera.transform.position = new Vector3(0f, 0f, -10f);
-            camera.AddComponent<Camera>().orthographicSize = 3.2f;
+            CreateCamera(new GameObject("Main Camera"));
             new GameObject("EasyTouch").AddComponent<EasyTouch>();
             new GameObject("EventSystem").AddComponent<EventSystem>();
             new GameObject("EditorScene").AddComponent<EditorSceneBehavior>().RootTransform = new GameObject("NativeRoot").transform;
+        }
+
+        private static void CreateCamera(GameObject camera)
+        {
+            camera.tag = "MainCamera";
+            camera.transform.position = new Vector3(0f, 0f, -10f);
+            camera.AddComponent<Camera>().orthographicSize = 3.2f;
         }
     }
 }

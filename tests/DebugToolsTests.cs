@@ -12,42 +12,30 @@ namespace Tests
         [Fact]
         public void TheHooksReachedBySendMessageChangeAndSaveThePlayerData()
         {
-            using (var run = new HostRun())
+            using (new InProcessGame())
             {
-                System.Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", run.SaveFolder);
-                Directory.CreateDirectory(run.SaveFolder);
-                EngineLoop.Reset();
-                try
-                {
-                    Host.BootScene.Create();
-                    EngineLoop.Run(6f);
-                    PlayerModel player = PlayerModel.Instance;
-                    player.CurrentHealth = 3;
-                    int money = player.MoneyNum, guns = player.InvincibleNum;
+                PlayerModel player = PlayerModel.Instance;
+                player.CurrentHealth = 3;
+                int money = player.MoneyNum, guns = player.InvincibleNum;
 
-                    GameObject game = GameObject.Find("GameTotalManager");
-                    game.SendMessage("AddOneEnergy", "");
-                    game.SendMessage("AddOneGun", "");
-                    game.SendMessage("AddDiamond", "002");
-                    GameObject.Find("DebugManager").SendMessage("OpenAllSections");
+                GameObject game = GameObject.Find("GameTotalManager");
+                game.SendMessage("AddOneEnergy", "");
+                game.SendMessage("AddOneGun", "");
+                game.SendMessage("AddDiamond", "002");
+                GameObject.Find("DebugManager").SendMessage("OpenAllSections");
 
-                    PlayerModel saved = StorageDataUtil.LoadConfig<PlayerModel>();
-                    Assert.Equal(4, saved.CurrentHealth);
-                    Assert.Equal(guns + 1, saved.InvincibleNum);
-                    Assert.Equal(money + DalneLio.Magnetism.Shop.ShopModel.Instance.ChargeItems[2].PayBack, saved.MoneyNum);
-                    Assert.Equal(7, saved.NewSectionMap);
-                    Assert.Equal(814, saved.NewDaySection);
-                    Assert.Equal(814, saved.NewNightSection);
-                    Assert.Equal(3, saved.DayStarRecordDic[814]);
-                    Assert.Equal(8 * 15 * 3, saved.StarNum);
-                }
-                finally
-                {
-                    EngineLoop.Reset();
-                    System.Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", null);
-                }
+                PlayerModel saved = StorageDataUtil.LoadConfig<PlayerModel>();
+                Assert.Equal(4, saved.CurrentHealth);
+                Assert.Equal(guns + 1, saved.InvincibleNum);
+                Assert.Equal(money + DalneLio.Magnetism.Shop.ShopModel.Instance.ChargeItems[2].PayBack, saved.MoneyNum);
+                Assert.Equal(7, saved.NewSectionMap);
+                Assert.Equal(814, saved.NewDaySection);
+                Assert.Equal(814, saved.NewNightSection);
+                Assert.Equal(3, saved.DayStarRecordDic[814]);
+                Assert.Equal(8 * 15 * 3, saved.StarNum);
             }
         }
+
         [Fact]
         public void TheForceTestPanelsTuneTheRedHeroesAndTheRenderQueueIsSet()
         {
