@@ -1,7 +1,11 @@
 namespace DalneLio.Magnetism.Battle
 {
     /// <summary>
-    /// The built-in physics settings (no PhysicConfigData file ships).
+    /// The built-in physics settings (no PhysicConfigData file ships). A hero is one unit across,
+    /// so masses are per unit (ElementComponent multiplies them by scale, area or length). A magnet
+    /// gives one impulse of its rate per frame (40 a second), so a blue rate r lifts a hero of mass
+    /// m when 40 r > 9.81 m: 0.4 pulls a hero up at about 6 m/s2 and slides it along a floor against
+    /// the 0.4 friction; red heroes use the 0.4 that BattleController sets for them.
     /// </summary>
     public static class AndroidProperty
     {
