@@ -59,8 +59,8 @@ namespace DalneLio.Magnetism
 
         private void OnTap(Gesture gesture)
         {
-            if (gesture.pickedObject != gameObject || !BattleModel.IsSectionUplock(SectionID)
-                || GameSceneManager.Instance.CurrentScene != GameScene.Menu || !GameSceneManager.Instance.CanRestart)
+            // CanRestart is false while a scene change runs, so a second tap does not start another.
+            if (gesture.pickedObject != gameObject || !BattleModel.IsSectionUplock(SectionID) || !GameSceneManager.Instance.CanRestart)
             {
                 return;
             }
