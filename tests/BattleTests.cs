@@ -8,7 +8,7 @@ namespace Tests
     // trap between the hero and the end, 102 pushes a red hero, 103 is 100 mirrored (its clock runs, unlike 100-102's).
     public class BattleTests
     {
-        private static readonly string[] ToTheMap = { "wait 12", "touch 0 0 0.1", "wait 2", "touch 0 0 0.1", "wait 4" };
+        private static readonly string[] ToTheMap = { "wait 15", "touch 0 0 0.1", "wait 3", "touch 0 0 0.1", "wait 5" };
         private const string Win = "WindowCanvas/WinWindow(Clone)/Panel/";
 
         private static string[] Play(params string[] commands) => ToTheMap.Concat(commands).ToArray();

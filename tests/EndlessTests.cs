@@ -27,7 +27,7 @@ namespace Tests
         {
             using (var run = new HostRun())
             {
-                string waiting = run.Play("wait 12", "touch 0 0 0.1", "wait 2", "touch 0 0 0.1", "wait 4", EndlessButton, "wait 3", "screen",
+                string waiting = run.Play("wait 15", "touch 0 0 0.1", "wait 3", "touch 0 0 0.1", "wait 5", EndlessButton, "wait 3", "screen",
                     "touch -3 -1.3 2", "wait 4", "screen");
                 string ready = waiting.Substring(0, waiting.LastIndexOf("scene "));
                 Assert.Contains("scene EndlessBattle", ready);
@@ -63,7 +63,7 @@ namespace Tests
         {
             using (var run = new HostRun())
             {
-                string screens = run.Play("wait 12", "touch 0 0 0.1", "wait 2", "touch 0 0 0.1", "wait 4", EndlessButton, "wait 3",
+                string screens = run.Play("wait 15", "touch 0 0 0.1", "wait 3", "touch 0 0 0.1", "wait 5", EndlessButton, "wait 3",
                     "touch -3 -1.3 1", "click NativeRoot/Endless(Clone)/UI/PauseButton", "wait 2", "screen", "wait 2", "screen",
                     "click WindowCanvas/PauseWindow(Clone)/Panel/ContinueButton", "wait 3", "screen");
                 string[] parts = Regex.Split(screens, "(?=scene )");
