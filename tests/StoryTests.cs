@@ -1,0 +1,44 @@
+using System;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace Tests
+{
+    // The final story and the guides, played from the host. Sections 214 and 814 are 100's layout on their own maps:
+    // a finger held at the end stone pulls the blue hero in.
+    public class StoryTests
+    {
+        // A player who has seen the first story, with PlayerData.bytes as PlayerModel's ES2 type writes it.
+        private static void SavePlayer(HostRun run, int newMap, int newDay)
+        {
+            Directory.CreateDirectory(run.SaveFolder);
+            File.WriteAllText(Path.Combine(run.SaveFolder, "FIRST_STORY_KEY"), "FIRST_STORY_KEY\n");
+            File.WriteAllLines(Path.Combine(run.SaveFolder, "PlayerData.bytes"), new object[] { 30, 0, 5, 1, newMap, newDay, 100,
+                0, 0, 0, 0, 0, 100, 200, 300, "false", "false" }.Select(v => v.ToString()));
+        }
+
+        private static string[] Screens(string output) => output.Split(new[] { "scene " }, StringSplitOptions.RemoveEmptyEntries);
+
+        [Fact]
+        public void WinningTheNewest814PlaysTheFinalStoryOnceBeforeTheWinWindow()
+        {
+            using (var run = new HostRun())
+            {
+                SavePlayer(run, 7, 814);
+                string[] screens = Screens(run.Play("wait 10", "touch 4 -1.6 0.1", "wait 4", "touch 3.2 -1.95 3", "wait 6", "screen",
+                    "touch 0 0 0.1", "wait 3", "screen", "touch 0 0 0.1", "wait 4", "screen"));
+                Assert.Contains("StoryFinal(Clone) spine:ani1", screens[0]);
+                Assert.DoesNotContain("WinWindow", screens[0]);
+                Assert.Contains("StoryFinal(Clone) spine:ani2", screens[1]);
+                Assert.Contains("WinWindow(Clone)", screens[2]);
+                Assert.DoesNotContain("StoryFinal", screens[2]);
+                Assert.Contains("isPlayedFinalStory\t1", File.ReadAllText(Path.Combine(run.SaveFolder, "playerprefs.txt")));
+
+                string again = run.Play("wait 10", "touch 4 -1.6 0.1", "wait 4", "touch 3.2 -1.95 3", "wait 6", "screen");
+                Assert.Contains("WinWindow(Clone)", again);
+                Assert.DoesNotContain("StoryFinal", again);
+            }
+        }
+    }
+}
