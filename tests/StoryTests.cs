@@ -40,5 +40,27 @@ namespace Tests
                 Assert.DoesNotContain("StoryFinal", again);
             }
         }
+
+        // A new player's first day play of 100 (the mode never chosen, so PlayMode.FirstPlay) shows the guide's three steps,
+        // each ended with a "Click to continue" toast; the clock starts only when the guide is gone, and the win counts.
+        [Fact]
+        public void Section100sFirstPlayShowsItsGuideAndTheClockStartsWhenItEnds()
+        {
+            using (var run = new HostRun())
+            {
+                Directory.CreateDirectory(run.SaveFolder);
+                File.WriteAllText(Path.Combine(run.SaveFolder, "FIRST_STORY_KEY"), "FIRST_STORY_KEY\n");
+                string[] screens = Screens(run.Play("wait 10", "touch -4 1.6 0.1", "wait 4", "screen", "touch 0 0 0.1", "wait 3",
+                    "touch 0 0 0.1", "wait 3", "screen", "touch 0 0 0.1", "wait 4", "screen", "touch 3.2 -1.95 3", "wait 8", "screen"));
+                Assert.Contains("Guide100(Clone) spine:11", screens[0]);
+                Assert.Contains("Message \"Click to continue\"", screens[0]);
+                Assert.Contains("Guide100(Clone) spine:13", screens[1]);
+                Assert.Contains("TimeCountText\n", screens[1]);
+                Assert.DoesNotContain("Guide100", screens[2]);
+                Assert.Contains("TimeCountText \"00 : 0", screens[2]);
+                Assert.Contains("WinWindow(Clone)", screens[3]);
+                Assert.Equal("101", File.ReadAllLines(Path.Combine(run.SaveFolder, "PlayerData.bytes"))[5]);
+            }
+        }
     }
 }
