@@ -62,5 +62,38 @@ namespace Tests
                 Assert.Equal("101", File.ReadAllLines(Path.Combine(run.SaveFolder, "PlayerData.bytes"))[5]);
             }
         }
+
+        // The first map's guide drops the UFO and points a finger, whose line blinks and goes, while the newest section is
+        // 100. Winning the newest 214 greys out restart and go-on and points home; on map 1 a tap on the mode button
+        // (top left) opens the modes and a tap below it picks Night, once.
+        [Fact]
+        public void TheFirstMapGuidesToSection100AndWinning214GuidesToTheNightButton()
+        {
+            using (var run = new HostRun())
+            {
+                Directory.CreateDirectory(run.SaveFolder);
+                File.WriteAllText(Path.Combine(run.SaveFolder, "FIRST_STORY_KEY"), "FIRST_STORY_KEY\n");
+                string[] menu = Screens(run.Play("wait 10", "screen", "wait 3", "screen"));
+                Assert.Contains("Ufo spine:in", menu[0]);
+                Assert.Contains("GuideFinger(Clone)\n          Line", menu[0].Replace("\r", ""));
+                Assert.Contains("GuideFinger(Clone)", menu[1]);
+                Assert.DoesNotContain("Line", menu[1]);
+            }
+            using (var run = new HostRun())
+            {
+                SavePlayer(run, 1, 214);
+                string[] screens = Screens(run.Play("wait 10", "touch 4 -1.6 0.1", "wait 4", "touch 3.2 -1.95 3", "wait 6", "screen",
+                    "click WindowCanvas/WinWindow(Clone)/Panel/HomeButton", "wait 6", "screen", "touch -4.5 2.56 0.1", "wait 1",
+                    "touch -4.5 0.64 0.1", "wait 3", "screen"));
+                Assert.Contains("GoonButton [button, off]", screens[0]);
+                Assert.Contains("RestartButton [button, off]", screens[0]);
+                Assert.Contains("GuideClickUFO(Clone)", screens[0]);
+                Assert.Contains("GuideClickUFO(Clone)", screens[1]);
+                Assert.DoesNotContain("GuideFinger", screens[1]);
+                Assert.DoesNotContain("GuideClickUFO", screens[2]);
+                Assert.Contains("MapNightGround(Clone)", screens[2]);
+                Assert.Contains("isGuidedNightModel\t1", File.ReadAllText(Path.Combine(run.SaveFolder, "playerprefs.txt")));
+            }
+        }
     }
 }
