@@ -468,6 +468,7 @@ namespace UnityEngine
             ResumeWhere(Ready);
             Raise(PostUpdate);
             CallAll("LateUpdate");
+            Renderer.UpdateVisibility();
             CallAll("OnGUI");
             ResumeWhere(c => c.wait == Coroutine.Wait.EndOfFrame);
 

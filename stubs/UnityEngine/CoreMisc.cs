@@ -153,7 +153,6 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
         public static Touch[] touches => (Touch[])current.Clone();
         public static int touchCount => current.Length;
-        public static Touch GetTouch(int index) => current[index];
     }
 
     public struct Resolution
@@ -165,7 +164,6 @@ namespace UnityEngine
 
     public static class SleepTimeout
     {
-        public const int NeverSleep = -1;
         public const int SystemSetting = -2;
     }
 
@@ -297,7 +295,6 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5f;
 
         public static Camera main

@@ -8,8 +8,6 @@ namespace UnityEngine
 {
     public class Object
     {
-        private static int nextId;
-        private readonly int instanceId = ++nextId;
         private string m_Name = "";
         internal bool destroyed;
 
@@ -29,10 +27,9 @@ namespace UnityEngine
             }
         }
 
-        public int GetInstanceID() => instanceId;
         public override string ToString() => (this == null ? "null" : name) + " (" + GetType().FullName + ")";
         public override bool Equals(object other) => other is Object o ? this == o : other == null && this == null;
-        public override int GetHashCode() => instanceId;
+        public override int GetHashCode() => base.GetHashCode();
 
         private static bool IsNull(Object o) => o is null || o.destroyed;
 
@@ -224,7 +221,6 @@ namespace UnityEngine
             Life.RefreshTree(this);
         }
 
-        public bool CompareTag(string t) => tag == t;
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 

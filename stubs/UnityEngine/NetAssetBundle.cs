@@ -109,7 +109,6 @@ namespace UnityEngine
             this.dependencies = dependencies;
         }
 
-        public string[] GetAllAssetBundles() => dependencies.Keys.ToArray();
 
         public string[] GetAllDependencies(string assetBundleName)
         {

@@ -30,6 +30,7 @@ namespace UnityEngine
         [SerializeField] private Material[] m_Materials = new Material[0];
         [SerializeField] private int m_SortingLayerID;
         [SerializeField] private int m_SortingOrder;
+        private bool visible;
 
         public bool enabled
         {
@@ -91,6 +92,28 @@ namespace UnityEngine
         }
 
         // Plain estimate with no mesh: a unit box scaled by the transform.
+        // Culling: OnBecameVisible/OnBecameInvisible as a renderer's bounds enter or leave the main camera's view.
+        internal static void UpdateVisibility()
+        {
+            Camera cam = Camera.main;
+            if (cam == null)
+            {
+                return;
+            }
+            Vector3 c = cam.transform.position;
+            float h = cam.orthographicSize, w = h * cam.aspect;
+            foreach (Renderer r in Object.FindObjectsOfType<Renderer>())
+            {
+                Bounds b = r.bounds;
+                bool now = r.enabled && b.max.x >= c.x - w && b.min.x <= c.x + w && b.max.y >= c.y - h && b.min.y <= c.y + h;
+                if (now != r.visible)
+                {
+                    r.visible = now;
+                    r.gameObject.SendMessage(now ? "OnBecameVisible" : "OnBecameInvisible", null, SendMessageOptions.DontRequireReceiver);
+                }
+            }
+        }
+
         public virtual Bounds bounds
         {
             get { return new Bounds(transform.position, Abs(transform.lossyScale)); }

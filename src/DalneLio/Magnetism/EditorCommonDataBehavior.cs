@@ -126,7 +126,7 @@ namespace DalneLio.Magnetism
             是否镜像翻转 = cd.IsMirrorRotate;
             if (idata.ComponentType == ElementComponentType.Hero)
             {
-                // Section pieces keep their sprite on a child named Hero, so the sorting order is
+                // Hero pieces keep their sprite on a child named Hero, so the sorting order is
                 // written there. Every other piece needs a SpriteRenderer on itself.
                 SpriteRenderer sr = this.transform.FindChild("Hero").GetComponent<SpriteRenderer>();
                 sr.sortingOrder = cd.OrderInLayer;
