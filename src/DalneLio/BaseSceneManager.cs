@@ -8,8 +8,9 @@ namespace DalneLio
     /// Drives scene changes. A change raises SceneTransingEvent, runs FadeOutScene and
     /// LoadNextScene, makes the target current with IsLoadSceneFinish cleared, raises
     /// SceneChangedEvent (whose handlers load the scene and set IsLoadSceneFinish), runs
-    /// FadeInScene and raises SceneTransedEvent. It is not a MonoBehaviour, so the steps run
-    /// through CoroutineUtil.
+    /// FadeInScene and raises SceneTransedEvent. A restart keeps the loaded scene: it raises
+    /// RestartSceneLoadEvent instead of SceneChangedEvent and leaves IsLoadSceneFinish as it is.
+    /// It is not a MonoBehaviour, so the steps run through CoroutineUtil.
     /// </summary>
     public abstract class BaseSceneManager<T>
     {
@@ -29,6 +30,7 @@ namespace DalneLio
         public event Action<T> SceneTransingEvent;
         public event Action<T> SceneChangedEvent;
         public event Action<T> SceneTransedEvent;
+        public event Action RestartSceneLoadEvent;
 
         public T CurrentScene { get; private set; }
 
@@ -81,8 +83,18 @@ namespace DalneLio
 
             T previousScene = CurrentScene;
             CurrentScene = targetScene;
-            IsLoadSceneFinish = false;
-            Raise(SceneChangedEvent, targetScene);
+            if (isRestart)
+            {
+                if (RestartSceneLoadEvent != null)
+                {
+                    RestartSceneLoadEvent();
+                }
+            }
+            else
+            {
+                IsLoadSceneFinish = false;
+                Raise(SceneChangedEvent, targetScene);
+            }
 
             yield return FadeInScene(previousScene, showFadeIn);
             isTransing = false;

@@ -107,7 +107,7 @@ namespace DG.Tweening
             }
         }
 
-        public void Pause()
+        internal void DoPause()
         {
             isPlaying = false;
         }
@@ -117,7 +117,7 @@ namespace DG.Tweening
             return active && isPlaying;
         }
 
-        public void Restart(bool includeDelay = true)
+        internal void DoRestart()
         {
             if (!active)
             {
@@ -152,6 +152,27 @@ namespace DG.Tweening
             active = false;
             isPlaying = false;
             onKill?.Invoke();
+        }
+    }
+
+    // As in DOTween, these are extensions that let a null tween pass (the game pauses tweens it may not have made yet).
+    public static class TweenExtensions
+    {
+        public static T Pause<T>(this T t) where T : Tween
+        {
+            if (t != null)
+            {
+                t.DoPause();
+            }
+            return t;
+        }
+
+        public static void Restart(this Tween t, bool includeDelay = true)
+        {
+            if (t != null)
+            {
+                t.DoRestart();
+            }
         }
     }
 

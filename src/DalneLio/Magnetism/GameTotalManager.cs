@@ -75,6 +75,7 @@ namespace DalneLio.Magnetism
             // Subscribing in Awake happens before Start asks for the logo scene, so the very first
             // change already reaches OnSceneChanged.
             GameSceneManager.Instance.SceneChangedEvent += OnSceneChanged;
+            GameSceneManager.Instance.RestartSceneLoadEvent += RestartBattleSceneLoadHandler;
 
             //Player default setting
             TimeUtility.InitTimeUtility(5);
@@ -292,6 +293,7 @@ namespace DalneLio.Magnetism
             // Unsubscribing means the scene manager keeps no handler pointing at a destroyed
             // object.
             GameSceneManager.Instance.SceneChangedEvent -= OnSceneChanged;
+            GameSceneManager.Instance.RestartSceneLoadEvent -= RestartBattleSceneLoadHandler;
             Instance = null;
         }
 

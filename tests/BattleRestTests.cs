@@ -1,0 +1,75 @@
+using System;
+using System.IO;
+using System.Linq;
+using DalneLio.Magnetism;
+using DalneLio.Magnetism.Battle;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    // The rest of a section's play, from the map's section buttons: the HUD, restart in place, night mode and the
+    // element kinds beyond the plain ones (section maps 104-109).
+    public class BattleRestTests
+    {
+        private const string Hud = "click DefaultCanvas/SectionUICanvas(Clone)/";
+        private const string Pause = "click WindowCanvas/PauseWindow(Clone)/Panel/";
+
+        // A player who has reached section 114 taps a section of the first map.
+        private static InProcessGame Enter(InProcessGame game, float x, float y)
+        {
+            PlayerModel.Instance.NewDaySection = 114;
+            game.Do("touch " + x + " " + y + " 0.1", "wait 4");
+            Assert.Equal(GameScene.Battle, GameSceneManager.Instance.CurrentScene);
+            return game;
+        }
+
+        private static Transform Find(string name) =>
+            GameObject.Find("NativeRoot").GetComponentsInChildren<Transform>().First(t => t.name == name);
+
+        [Fact]
+        public void PauseStopsTimeTheFreezeSkillTurnsTrapsToIceForSixSecondsAndWithNoPointLeftOpensTheShop()
+        {
+            using (var game = new InProcessGame())
+            {
+                Enter(game, 4, 1.6f);
+                string screen = game.Do("screen");
+                Assert.Contains("InvincibleButton [button]", screen);
+                Assert.Contains("Text \"1\"", screen);
+                Assert.Contains("GunFx", screen);
+
+                game.Do(Hud + "PauseButton", "wait 1");
+                Assert.True(Time.timeScale < 0.001f);
+                Vector3 hero = Find("BlueCube(Clone)").position;
+                game.Do("touch 3.2 -1.95 2");
+                Assert.Equal(hero, Find("BlueCube(Clone)").position);
+                game.Do(Pause + "ContinueButton", "wait 1");
+                Assert.Equal(1f, Time.timeScale);
+                Assert.DoesNotContain("PauseWindow", game.Do("screen"));
+
+                string frozen = game.Do(Hud + "InvincibleButton", "wait 1", "screen");
+                Assert.Equal(4, frozen.Split('\n').Count(l => l.Trim() == "IceCover"));
+                Assert.Contains("FX_Ice(Clone)", frozen);
+                Assert.Contains("Text \"0\"", frozen);
+                Assert.Equal(0, StorageDataUtil.LoadConfig<PlayerModel>().InvincibleNum);
+                Assert.All(GameObject.Find("NativeRoot").GetComponentsInChildren<SectionTrap>(), t => Assert.False(t.GetComponent<BoxCollider2D>().isTrigger));
+
+                game.Do("wait 4");
+                Assert.True(Find("Ice").GetComponent<SpriteRenderer>().color.a < 0.5f, "the ice flashes before it thaws");
+                string thawed = game.Do("wait 2", "screen");
+                Assert.DoesNotContain("IceCover", thawed);
+
+                Assert.Contains("BuySkillPointCanvas(Clone)", game.Do(Hud + "InvincibleButton", "wait 1", "screen"));
+
+                // the clock has run some 14 s of play; past 20 s the first star goes
+                Assert.Contains("TimeCountText \"00 : 1", screen = game.Do("screen"));
+                Assert.Contains("Star2", screen);
+                screen = game.Do("wait 8", "screen");
+                Assert.Contains("TimeCountText \"00 : 2", screen);
+                Assert.DoesNotContain("Star2", screen);
+                Assert.Contains("LifeCountText \"4 / 5\"", screen);
+                Assert.Contains("FillEnergyWindow(Clone)", game.Do(Hud + "LifeButton", "wait 1", "screen"));
+            }
+        }
+    }
+}
