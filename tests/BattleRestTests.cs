@@ -71,5 +71,26 @@ namespace Tests
                 Assert.Contains("FillEnergyWindow(Clone)", game.Do(Hud + "LifeButton", "wait 1", "screen"));
             }
         }
+
+        [Fact]
+        public void RestartPutsEveryBodyBackWithoutRebuildingTheSectionAndTheRestartedSectionCanBeWon()
+        {
+            using (var game = new InProcessGame())
+            {
+                Enter(game, -4, 1.6f);
+                Vector3 start = Find("BlueCube(Clone)").position;
+                game.Do("touch 0.4 -1.95 1.2");
+                Assert.True(Find("BlueCube(Clone)").position.x < start.x - 0.5f);
+
+                string screen = game.Do(Hud + "ResetButton", "wait 4", "screen");
+                Assert.Equal(1, screen.Split('\n').Count(l => l.Trim() == "BlueCube(Clone)"));
+                Assert.Equal(1, screen.Split('\n').Count(l => l.Trim() == "SectionElement"));
+                Assert.Contains("LifeCountText \"3 / 5\"", screen);
+                Assert.True((Find("BlueCube(Clone)").position - start).magnitude < 0.05f);
+
+                screen = game.Do("touch 3.2 -1.95 3", "wait 8", "screen");
+                Assert.Contains("WinWindow(Clone)", screen);
+            }
+        }
     }
 }
