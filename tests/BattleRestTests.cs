@@ -92,5 +92,37 @@ namespace Tests
                 Assert.Contains("WinWindow(Clone)", screen);
             }
         }
+
+        [Fact]
+        public void ANightSectionDarkensAndBlinksWithPointLightsAndItsStarsAreKeptApartFromTheDays()
+        {
+            using (var game = new InProcessGame())
+            {
+                PlayerModel.Instance.NewDaySection = 214;
+                game.Do("click DefaultCanvas/MainUICanvas(Clone)/LeftTopAnchor/MenuList/NightButton", "wait 1", "touch -4 1.6 0.1", "wait 4");
+                Assert.Equal(PlayMode.Night, BattleManager.Instance.CurrentPlayMode);
+                string screen = game.Do("screen");
+                Assert.Contains("PointLights(Clone)", screen);
+                Assert.Contains("FX_endlight_blue(Clone)", screen);
+
+                // section 100 turns the light off and on every 3 s; the heroes' point lights do the opposite
+                Light light = LightManager.Instance.Lights[0], point = Find("PointLights(Clone)").GetComponent<PointLighter>().Lights[0];
+                var seen = new System.Collections.Generic.List<(float, float)>();
+                for (int i = 0; i < 12; i++)
+                {
+                    game.Do("wait 0.75");
+                    seen.Add((light.intensity, point.intensity));
+                }
+                Assert.Contains(seen, s => s.Item1 < 0.05f && s.Item2 > 0.95f);
+                Assert.Contains(seen, s => s.Item1 > 0.95f && s.Item2 < 0.05f);
+
+                game.Do("touch 3.2 -1.95 3", "wait 8");
+                Assert.Contains("WinWindow(Clone)", game.Do("screen"));
+                PlayerModel saved = StorageDataUtil.LoadConfig<PlayerModel>();
+                Assert.Equal(3, saved.NightStarRecordDic[100]);
+                Assert.False(saved.DayStarRecordDic.ContainsKey(100));
+                Assert.Equal(101, saved.NewNightSection);
+            }
+        }
     }
 }
