@@ -9,17 +9,19 @@ using Xunit;
 namespace Tests
 {
     // The rest of a section's play, from the map's section buttons: the HUD, restart in place, night mode and the
-    // element kinds beyond the plain ones (section maps 104-109).
+    // element kinds beyond the plain ones (section maps 104, 105, 108, 110, 111).
     public class BattleRestTests
     {
         private const string Hud = "click DefaultCanvas/SectionUICanvas(Clone)/";
         private const string Pause = "click WindowCanvas/PauseWindow(Clone)/Panel/";
 
-        // A player who has reached section 114 taps a section of the first map.
+        // A player who has reached section 114 taps a section of the first map in day mode (the play mode outlives a
+        // game booted earlier in this process).
         private static InProcessGame Enter(InProcessGame game, float x, float y)
         {
             PlayerModel.Instance.NewDaySection = 114;
-            game.Do("touch " + x + " " + y + " 0.1", "wait 4");
+            BattleManager.Instance.CurrentPlayMode = PlayMode.Day;
+            game.Do("wait 1", "touch " + x + " " + y + " 0.1", "wait 4");
             Assert.Equal(GameScene.Battle, GameSceneManager.Instance.CurrentScene);
             return game;
         }
@@ -122,6 +124,55 @@ namespace Tests
                 Assert.Equal(3, saved.NightStarRecordDic[100]);
                 Assert.False(saved.DayStarRecordDic.ContainsKey(100));
                 Assert.Equal(101, saved.NewNightSection);
+            }
+        }
+
+        [Fact]
+        public void MovingAxleAreaAndIronBarElementsFromTheirSectionMaps()
+        {
+            using (var game = new InProcessGame())
+            {
+                // 105: a platform goes from x -3 to 0 and back (PingPong, 1/s), one goes to -1 and stops (Once), one turns round a point
+                Enter(game, -4, 0);
+                SectionMovement[] movers = GameObject.Find("NativeRoot").GetComponentsInChildren<SectionMovement>();
+                Assert.Equal(3, movers.Length);
+                game.Do("wait 2.5");
+                float there = movers[0].transform.localPosition.x, once = movers[1].transform.localPosition.x;
+                Quaternion turned = movers[2].transform.parent.rotation;
+                game.Do("wait 2");
+                Assert.True(movers[0].transform.localPosition.x < there - 0.3f, "the PingPong platform comes back");
+                Assert.Equal(-1f, once, 2);
+                Assert.Equal(-1f, movers[1].transform.localPosition.x, 2);
+                Assert.Equal("RotateAxle", movers[2].transform.parent.name);
+                Assert.NotEqual(turned, movers[2].transform.parent.rotation);
+                game.Do(Hud + "PauseButton", "wait 1", Pause + "HomeButton", "wait 4");
+
+                // 110: the box on the plank's right end tips it round its axle, which stays where it is
+                Enter(game, -4, -1.6f);
+                Transform plank = Find("ElementRoot");
+                Vector3 axle = plank.position;
+                Assert.NotNull(plank.parent.GetComponent<HingeJoint2D>());
+                game.Do("wait 2");
+                Assert.True(Math.Abs(Math.Sin(plank.eulerAngles.z * Math.PI / 180)) > 0.15, "the plank tilts");
+                Assert.True((plank.position - axle).magnitude < 0.01f);
+                game.Do(Hud + "PauseButton", "wait 1", Pause + "HomeButton", "wait 4");
+
+                // 108: the area is sized to its radius; a finger outside it does nothing
+                Enter(game, 2, 0);
+                Transform hero = Find("BlueCube(Clone)"), area = Find("Area0(Clone)");
+                Assert.NotNull(area.GetComponent<MagnetismArea>());
+                Assert.Equal(1.6f, area.localScale.x, 2);
+                float x = hero.position.x;
+                game.Do("touch 1.2 -1.95 1");
+                Assert.Equal(x, hero.position.x, 2);
+                game.Do(Hud + "PauseButton", "wait 1", Pause + "HomeButton", "wait 4");
+
+                // 111: the iron bar follows a finger as a blue hero does
+                Enter(game, -2, -1.6f);
+                Transform bar = Find("ZeroIronBar(Clone)");
+                x = bar.position.x;
+                game.Do("touch -1.2 -2.2 1");
+                Assert.True(bar.position.x > x + 0.3f);
             }
         }
     }
