@@ -1,0 +1,179 @@
+using System;
+using System.IO;
+using System.Linq;
+using DalneLio.Magnetism;
+using DalneLio.Magnetism.Battle;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    // The rest of a section's play, from the map's section buttons: the HUD, restart in place, night mode and the
+    // element kinds beyond the plain ones (section maps 104, 105, 108, 110, 111).
+    public class BattleRestTests
+    {
+        private const string Hud = "click DefaultCanvas/SectionUICanvas(Clone)/";
+        private const string Pause = "click WindowCanvas/PauseWindow(Clone)/Panel/";
+
+        // A player who has reached section 114 taps a section of the first map in day mode (the play mode outlives a
+        // game booted earlier in this process).
+        private static InProcessGame Enter(InProcessGame game, float x, float y)
+        {
+            PlayerModel.Instance.NewDaySection = 114;
+            BattleManager.Instance.CurrentPlayMode = PlayMode.Day;
+            game.Do("wait 1", "touch " + x + " " + y + " 0.1", "wait 4");
+            Assert.Equal(GameScene.Battle, GameSceneManager.Instance.CurrentScene);
+            return game;
+        }
+
+        private static Transform Find(string name) =>
+            GameObject.Find("NativeRoot").GetComponentsInChildren<Transform>().First(t => t.name == name);
+
+        [Fact]
+        public void PauseStopsTimeTheFreezeSkillTurnsTrapsToIceForSixSecondsAndWithNoPointLeftOpensTheShop()
+        {
+            using (var game = new InProcessGame())
+            {
+                Enter(game, 4, 1.6f);
+                string screen = game.Do("screen");
+                Assert.Contains("InvincibleButton [button]", screen);
+                Assert.Contains("Text \"1\"", screen);
+                Assert.Contains("GunFx", screen);
+
+                game.Do(Hud + "PauseButton", "wait 1");
+                Assert.True(Time.timeScale < 0.001f);
+                Vector3 hero = Find("BlueCube(Clone)").position;
+                game.Do("touch 3.2 -1.95 2");
+                Assert.Equal(hero, Find("BlueCube(Clone)").position);
+                game.Do(Pause + "ContinueButton", "wait 1");
+                Assert.Equal(1f, Time.timeScale);
+                Assert.DoesNotContain("PauseWindow", game.Do("screen"));
+
+                string frozen = game.Do(Hud + "InvincibleButton", "wait 1", "screen");
+                Assert.Equal(4, frozen.Split('\n').Count(l => l.Trim() == "IceCover"));
+                Assert.Contains("FX_Ice(Clone)", frozen);
+                Assert.Contains("Text \"0\"", frozen);
+                Assert.Equal(0, StorageDataUtil.LoadConfig<PlayerModel>().InvincibleNum);
+                Assert.All(GameObject.Find("NativeRoot").GetComponentsInChildren<SectionTrap>(), t => Assert.False(t.GetComponent<BoxCollider2D>().isTrigger));
+
+                game.Do("wait 4");
+                Assert.True(Find("Ice").GetComponent<SpriteRenderer>().color.a < 0.5f, "the ice flashes before it thaws");
+                string thawed = game.Do("wait 2", "screen");
+                Assert.DoesNotContain("IceCover", thawed);
+
+                Assert.Contains("BuySkillPointCanvas(Clone)", game.Do(Hud + "InvincibleButton", "wait 1", "screen"));
+
+                // the clock has run some 14 s of play; past 20 s the first star goes
+                Assert.Contains("TimeCountText \"00 : 1", screen = game.Do("screen"));
+                Assert.Contains("Star2", screen);
+                screen = game.Do("wait 8", "screen");
+                Assert.Contains("TimeCountText \"00 : 2", screen);
+                Assert.DoesNotContain("Star2", screen);
+                Assert.Contains("LifeCountText \"4 / 5\"", screen);
+                Assert.Contains("FillEnergyWindow(Clone)", game.Do(Hud + "LifeButton", "wait 1", "screen"));
+            }
+        }
+
+        [Fact]
+        public void RestartPutsEveryBodyBackWithoutRebuildingTheSectionAndTheRestartedSectionCanBeWon()
+        {
+            using (var game = new InProcessGame())
+            {
+                Enter(game, -4, 1.6f);
+                Vector3 start = Find("BlueCube(Clone)").position;
+                game.Do("touch 0.4 -1.95 1.2");
+                Assert.True(Find("BlueCube(Clone)").position.x < start.x - 0.5f);
+
+                string screen = game.Do(Hud + "ResetButton", "wait 4", "screen");
+                Assert.Equal(1, screen.Split('\n').Count(l => l.Trim() == "BlueCube(Clone)"));
+                Assert.Equal(1, screen.Split('\n').Count(l => l.Trim() == "SectionElement"));
+                Assert.Contains("LifeCountText \"3 / 5\"", screen);
+                Assert.True((Find("BlueCube(Clone)").position - start).magnitude < 0.05f);
+
+                screen = game.Do("touch 3.2 -1.95 3", "wait 8", "screen");
+                Assert.Contains("WinWindow(Clone)", screen);
+            }
+        }
+
+        [Fact]
+        public void ANightSectionDarkensAndBlinksWithPointLightsAndItsStarsAreKeptApartFromTheDays()
+        {
+            using (var game = new InProcessGame())
+            {
+                PlayerModel.Instance.NewDaySection = 214;
+                game.Do("click DefaultCanvas/MainUICanvas(Clone)/LeftTopAnchor/MenuList/NightButton", "wait 1", "touch -4 1.6 0.1", "wait 4");
+                Assert.Equal(PlayMode.Night, BattleManager.Instance.CurrentPlayMode);
+                string screen = game.Do("screen");
+                Assert.Contains("PointLights(Clone)", screen);
+                Assert.Contains("FX_endlight_blue(Clone)", screen);
+
+                // section 100 turns the light off and on every 3 s; the heroes' point lights do the opposite
+                Light light = LightManager.Instance.Lights[0], point = Find("PointLights(Clone)").GetComponent<PointLighter>().Lights[0];
+                var seen = new System.Collections.Generic.List<(float, float)>();
+                for (int i = 0; i < 12; i++)
+                {
+                    game.Do("wait 0.75");
+                    seen.Add((light.intensity, point.intensity));
+                }
+                Assert.Contains(seen, s => s.Item1 < 0.05f && s.Item2 > 0.95f);
+                Assert.Contains(seen, s => s.Item1 > 0.95f && s.Item2 < 0.05f);
+
+                game.Do("touch 3.2 -1.95 3", "wait 8");
+                Assert.Contains("WinWindow(Clone)", game.Do("screen"));
+                PlayerModel saved = StorageDataUtil.LoadConfig<PlayerModel>();
+                Assert.Equal(3, saved.NightStarRecordDic[100]);
+                Assert.False(saved.DayStarRecordDic.ContainsKey(100));
+                Assert.Equal(101, saved.NewNightSection);
+            }
+        }
+
+        [Fact]
+        public void MovingAxleAreaAndIronBarElementsFromTheirSectionMaps()
+        {
+            using (var game = new InProcessGame())
+            {
+                // 105: a platform goes from x -3 to 0 and back (PingPong, 1/s), one goes to -1 and stops (Once), one turns round a point
+                Enter(game, -4, 0);
+                SectionMovement[] movers = GameObject.Find("NativeRoot").GetComponentsInChildren<SectionMovement>();
+                Assert.Equal(3, movers.Length);
+                game.Do("wait 2.5");
+                float there = movers[0].transform.localPosition.x, once = movers[1].transform.localPosition.x;
+                Quaternion turned = movers[2].transform.parent.rotation;
+                game.Do("wait 2");
+                Assert.True(movers[0].transform.localPosition.x < there - 0.3f, "the PingPong platform comes back");
+                Assert.Equal(-1f, once, 2);
+                Assert.Equal(-1f, movers[1].transform.localPosition.x, 2);
+                Assert.Equal("RotateAxle", movers[2].transform.parent.name);
+                Assert.NotEqual(turned, movers[2].transform.parent.rotation);
+                game.Do(Hud + "PauseButton", "wait 1", Pause + "HomeButton", "wait 4");
+
+                // 110: the box on the plank's right end tips it round its axle, which stays where it is
+                Enter(game, -4, -1.6f);
+                Transform plank = Find("ElementRoot");
+                Vector3 axle = plank.position;
+                Assert.NotNull(plank.parent.GetComponent<HingeJoint2D>());
+                game.Do("wait 2");
+                Assert.True(Math.Abs(Math.Sin(plank.eulerAngles.z * Math.PI / 180)) > 0.15, "the plank tilts");
+                Assert.True((plank.position - axle).magnitude < 0.01f);
+                game.Do(Hud + "PauseButton", "wait 1", Pause + "HomeButton", "wait 4");
+
+                // 108: the area is sized to its radius; a finger outside it does nothing
+                Enter(game, 2, 0);
+                Transform hero = Find("BlueCube(Clone)"), area = Find("Area0(Clone)");
+                Assert.NotNull(area.GetComponent<MagnetismArea>());
+                Assert.Equal(1.6f, area.localScale.x, 2);
+                float x = hero.position.x;
+                game.Do("touch 1.2 -1.95 1");
+                Assert.Equal(x, hero.position.x, 2);
+                game.Do(Hud + "PauseButton", "wait 1", Pause + "HomeButton", "wait 4");
+
+                // 111: the iron bar follows a finger as a blue hero does
+                Enter(game, -2, -1.6f);
+                Transform bar = Find("ZeroIronBar(Clone)");
+                x = bar.position.x;
+                game.Do("touch -1.2 -2.2 1");
+                Assert.True(bar.position.x > x + 0.3f);
+            }
+        }
+    }
+}
