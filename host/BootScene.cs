@@ -105,13 +105,22 @@ namespace Host
             }
         }
 
-        // The level editor's test scene, opened by the argument "editor": the camera, the section root and
-        // EditorSceneBehavior, which plays the section saved under PlayerPrefs "CURRENT_SECTION_KEY".
+        // The level editor's test scene, opened by the argument "editor": the camera, the touch mask that a section's
+        // end puts up, the section root and EditorSceneBehavior, which plays the section saved under PlayerPrefs
+        // "CURRENT_SECTION_KEY".
         public static void CreateEditorScene()
         {
             CreateCamera(new GameObject("Main Camera"));
             new GameObject("EasyTouch").AddComponent<EasyTouch>();
             new GameObject("EventSystem").AddComponent<EventSystem>();
+            var maskCanvas = new GameObject("MaskCanvas");
+            maskCanvas.AddComponent<Canvas>();
+            TouchMask touchMask = new GameObject("TouchMask").AddComponent<TouchMask>();
+            touchMask.transform.SetParent(maskCanvas.transform, false);
+            touchMask.TouchMaskGO = new GameObject("Mask");
+            touchMask.TouchMaskGO.transform.SetParent(touchMask.transform, false);
+            touchMask.TouchMaskGO.AddComponent<Image>();
+            touchMask.TouchMaskGO.SetActive(false);
             new GameObject("EditorScene").AddComponent<EditorSceneBehavior>().RootTransform = new GameObject("NativeRoot").transform;
         }
 

@@ -43,7 +43,7 @@ namespace Tests
                 return handle;
             }
 
-            var hero = (EditorHeroBehavior)Piece(typeof(EditorHeroBehavior), -2f, 0f, 10);
+            var hero = (EditorHeroBehavior)Piece(typeof(EditorHeroBehavior), 2f, 0.5f, 10);
             hero.是否镜像翻转 = true;
             hero.transform.localEulerAngles = new Vector3(0f, 0f, 30f);
             var end = (EditorEndPointBehavior)Piece(typeof(EditorEndPointBehavior), 2f, -1f, 5);
@@ -125,8 +125,15 @@ namespace Tests
                     Assert.Equal(30f, loaded.GetComponentInChildren<EditorHeroBehavior>().transform.localEulerAngles.z, 3);
 
                     run.Arguments = "editor";
-                    string screen = run.Play("wait 1", "screen");
-                    Assert.Contains("NativeRoot\n  SectionElement", screen.Replace("\r", ""));
+                    // The scene plays it: every piece shows, and the hero falls onto its end stone, which starts
+                    // the section's end (the touch mask goes up).
+                    string screen = run.Play("wait 3", "screen").Replace("\r", "");
+                    Assert.Contains("NativeRoot\n  SectionElement", screen);
+                    foreach (string piece in new[] { "RedCube", "EndStone0", "BarWood", "BoxWood", "Trap0", "ZeroIronBar", "Area0" })
+                    {
+                        Assert.Contains(piece + "(Clone)", screen);
+                    }
+                    Assert.Contains("TouchMask\n    Mask", screen);
                 }
                 finally
                 {
