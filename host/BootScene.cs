@@ -58,10 +58,7 @@ namespace Host
             wait.loadingWaitBG.gameObject.SetActive(false);
             wait.tipsText.gameObject.SetActive(false);
 
-            TouchMask touchMask = Make("TouchMask", maskCanvas.transform).AddComponent<TouchMask>();
-            touchMask.TouchMaskGO = Make("Mask", touchMask.transform);
-            touchMask.TouchMaskGO.AddComponent<Image>();
-            touchMask.TouchMaskGO.SetActive(false);
+            CreateTouchMask(maskCanvas.transform);
 
             ToastView toast = Make("Toast", maskCanvas.transform).AddComponent<ToastView>();
             toast.MessageTxt = Make("Message", toast.transform).AddComponent<Text>();
@@ -115,13 +112,19 @@ namespace Host
             new GameObject("EventSystem").AddComponent<EventSystem>();
             var maskCanvas = new GameObject("MaskCanvas");
             maskCanvas.AddComponent<Canvas>();
-            TouchMask touchMask = new GameObject("TouchMask").AddComponent<TouchMask>();
-            touchMask.transform.SetParent(maskCanvas.transform, false);
+            CreateTouchMask(maskCanvas.transform);
+            new GameObject("EditorScene").AddComponent<EditorSceneBehavior>().RootTransform = new GameObject("NativeRoot").transform;
+        }
+
+        private static void CreateTouchMask(Transform maskCanvas)
+        {
+            var go = new GameObject("TouchMask");
+            go.transform.SetParent(maskCanvas, false);
+            TouchMask touchMask = go.AddComponent<TouchMask>();
             touchMask.TouchMaskGO = new GameObject("Mask");
-            touchMask.TouchMaskGO.transform.SetParent(touchMask.transform, false);
+            touchMask.TouchMaskGO.transform.SetParent(go.transform, false);
             touchMask.TouchMaskGO.AddComponent<Image>();
             touchMask.TouchMaskGO.SetActive(false);
-            new GameObject("EditorScene").AddComponent<EditorSceneBehavior>().RootTransform = new GameObject("NativeRoot").transform;
         }
 
         private static void CreateCamera(GameObject camera)
