@@ -157,14 +157,16 @@ namespace Tests
                 Assert.True((plank.position - axle).magnitude < 0.01f);
                 game.Do(Hud + "PauseButton", "wait 1", Pause + "HomeButton", "wait 4");
 
-                // 108: the area is sized to its radius; a finger outside it does nothing
+                // 108: the area is sized to its radius; a finger outside it does nothing, one inside pulls the hero
                 Enter(game, 2, 0);
                 Transform hero = Find("BlueCube(Clone)"), area = Find("Area0(Clone)");
                 Assert.NotNull(area.GetComponent<MagnetismArea>());
                 Assert.Equal(1.6f, area.localScale.x, 2);
                 float x = hero.position.x;
-                game.Do("touch 1.2 -1.95 1");
+                game.Do("touch 1.4 -1.95 1");
                 Assert.Equal(x, hero.position.x, 2);
+                game.Do("touch 1.1 -1.95 1");
+                Assert.True(hero.position.x < x - 0.05f, "a finger inside the area pulls the hero");
                 game.Do(Hud + "PauseButton", "wait 1", Pause + "HomeButton", "wait 4");
 
                 // 111: the iron bar follows a finger as a blue hero does

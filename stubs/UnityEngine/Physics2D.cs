@@ -83,6 +83,9 @@ namespace UnityEngine
 
     public static class Physics2D
     {
+        public const int IgnoreRaycastLayer = 1 << 2;
+        public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
+
         public static Vector2 gravity = new Vector2(0f, -9.81f);
 
         internal static readonly List<Rigidbody2D> bodies = new List<Rigidbody2D>();
@@ -264,12 +267,12 @@ namespace UnityEngine
             }
         }
 
-        public static Collider2D OverlapPoint(Vector2 point)
+        public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers)
         {
             Collider2D best = null;
             foreach (Collider2D c in colliders)
             {
-                if (c.Simulated && c.Contains(point) && (best == null || c.transform.position.z <= best.transform.position.z))
+                if (c.Simulated && (layerMask & (1 << c.gameObject.layer)) != 0 && c.Contains(point) && (best == null || c.transform.position.z <= best.transform.position.z))
                 {
                     best = c;
                 }
