@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests
 {
     // The rest of a section's play, from the map's section buttons: the HUD, restart in place, night mode and the
-    // element kinds beyond the plain ones (section maps 104, 105, 108, 110, 111).
+    // element kinds beyond the plain ones (section maps 104, 105, 108, 110, 111, 205).
     public class BattleRestTests
     {
         private const string Hud = "click DefaultCanvas/SectionUICanvas(Clone)/";
@@ -175,6 +175,24 @@ namespace Tests
                 x = bar.position.x;
                 game.Do("touch -1.2 -2.2 1");
                 Assert.True(bar.position.x > x + 0.3f);
+            }
+        }
+
+        // 205 is 102's layout on map 1, a red-hero section with full force: the hero is pushed at once, not after a ramp
+        [Fact]
+        public void ARedHeroInAFullForceSectionIsPushedFromTheFirstFrame()
+        {
+            Action save = () => File.WriteAllLines(Path.Combine(Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH"), "PlayerData.bytes"),
+                new object[] { 30, 0, 5, 1, 1, 214, 100, 0, 0, 0, 0, 0, 100, 200, 300, "false", "false" }.Select(v => v.ToString()));
+            using (var game = new InProcessGame(beforeBoot: save))
+            {
+                game.Do("wait 1", "touch -4 0 0.1", "wait 4");
+                Assert.Equal(205, BattleManager.Instance.CurrentSection);
+                Transform hero = Find("RedCube(Clone)");
+                float x = hero.position.x;
+                game.Do("touch 0.8 -1.95 0.15");
+                Assert.True(hero.position.x > x + 0.05f, "a ramp would have moved it about 0.005");
+                Assert.Contains("WinWindow(Clone)", game.Do("touch 0.8 -1.95 3", "wait 6", "screen"));
             }
         }
     }
