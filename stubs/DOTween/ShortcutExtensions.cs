@@ -7,19 +7,28 @@ namespace DG.Tweening
 {
     public static class ShortcutExtensions
     {
-        public static Tweener DOMoveX(this Transform target, float endValue, float duration)
-        {
-            return On(target, DOTween.To(() => target.position.x, x => { var p = target.position; p.x = x; target.position = p; }, endValue, duration));
-        }
+        public static Tweener DOMoveX(this Transform target, float endValue, float duration) => MoveAxis(target, 0, false, endValue, duration);
 
-        public static Tweener DOMoveY(this Transform target, float endValue, float duration)
-        {
-            return On(target, DOTween.To(() => target.position.y, y => { var p = target.position; p.y = y; target.position = p; }, endValue, duration));
-        }
+        public static Tweener DOMoveY(this Transform target, float endValue, float duration) => MoveAxis(target, 1, false, endValue, duration);
 
-        public static Tweener DOMoveZ(this Transform target, float endValue, float duration)
+        public static Tweener DOMoveZ(this Transform target, float endValue, float duration) => MoveAxis(target, 2, false, endValue, duration);
+
+        // One axis of the position (local or world) towards endValue.
+        private static Tweener MoveAxis(Transform target, int axis, bool local, float endValue, float duration)
         {
-            return On(target, DOTween.To(() => target.position.z, z => { var p = target.position; p.z = z; target.position = p; }, endValue, duration));
+            return On(target, DOTween.To(() => (local ? target.localPosition : target.position)[axis], a =>
+            {
+                Vector3 p = local ? target.localPosition : target.position;
+                p[axis] = a;
+                if (local)
+                {
+                    target.localPosition = p;
+                }
+                else
+                {
+                    target.position = p;
+                }
+            }, endValue, duration));
         }
 
         public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration)
@@ -27,20 +36,11 @@ namespace DG.Tweening
             return On(target, DOTween.To(() => target.localPosition, v => target.localPosition = v, endValue, duration));
         }
 
-        public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration)
-        {
-            return On(target, DOTween.To(() => target.localPosition.x, x => { var p = target.localPosition; p.x = x; target.localPosition = p; }, endValue, duration));
-        }
+        public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration) => MoveAxis(target, 0, true, endValue, duration);
 
-        public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration)
-        {
-            return On(target, DOTween.To(() => target.localPosition.y, y => { var p = target.localPosition; p.y = y; target.localPosition = p; }, endValue, duration));
-        }
+        public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration) => MoveAxis(target, 1, true, endValue, duration);
 
-        public static Tweener DOLocalMoveZ(this Transform target, float endValue, float duration)
-        {
-            return On(target, DOTween.To(() => target.localPosition.z, z => { var p = target.localPosition; p.z = z; target.localPosition = p; }, endValue, duration));
-        }
+        public static Tweener DOLocalMoveZ(this Transform target, float endValue, float duration) => MoveAxis(target, 2, true, endValue, duration);
 
         public static Tweener DOScale(this Transform target, float endValue, float duration)
         {
