@@ -43,6 +43,7 @@ namespace Tests
 
         // A new player's first day play of 100 (the mode never chosen, so PlayMode.FirstPlay) shows the guide's three steps,
         // each ended with a "Click to continue" toast; the clock starts only when the guide is gone, and the win counts.
+        // A later first play of 306 shows that section's guide too.
         [Fact]
         public void Section100sFirstPlayShowsItsGuideAndTheClockStartsWhenItEnds()
         {
@@ -60,6 +61,14 @@ namespace Tests
                 Assert.Contains("TimeCountText \"00 : 0", screens[2]);
                 Assert.Contains("WinWindow(Clone)", screens[3]);
                 Assert.Equal("101", File.ReadAllLines(Path.Combine(run.SaveFolder, "PlayerData.bytes"))[5]);
+
+                // 306 (PowerLimit, 100's layout on map 2): its hint goes beside the HUD's count and leaves with the guide.
+                SavePlayer(run, 2, 306);
+                screens = Screens(run.Play("wait 10", "touch -2 0 0.1", "wait 3", "screen", "touch 0 0 0.1", "wait 2", "screen"));
+                Assert.Contains("Guide306(Clone)", screens[0]);
+                Assert.Contains("TimeCountText \"10\"\n      Hint", screens[0].Replace("\r", ""));
+                Assert.DoesNotContain("Guide306", screens[1]);
+                Assert.DoesNotContain("Hint", screens[1]);
             }
         }
 
