@@ -103,7 +103,6 @@ namespace DalneLio.Magnetism
 						okCancel.transform.FindChild("BG").GetComponent<Image>().color=new Color(0,0,0,0);
 
 
-						DisplayUtil.CloseWindow ( okCancel );
 						DisplayUtil.CloseWindow ( Energy, ()=>{DisplayUtil.ShowDiamondShopWindow();locked = false;} );
 												
 						},()=>{locked = false;});
