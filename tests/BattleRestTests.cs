@@ -182,8 +182,7 @@ namespace Tests
         [Fact]
         public void ARedHeroInAFullForceSectionIsPushedFromTheFirstFrame()
         {
-            Action save = () => File.WriteAllLines(Path.Combine(Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH"), "PlayerData.bytes"),
-                new object[] { 30, 0, 5, 1, 1, 214, 100, 0, 0, 0, 0, 0, 100, 200, 300, "false", "false" }.Select(v => v.ToString()));
+            Action save = () => HostRun.SavePlayer(Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH"), 30, 5, 1, 214, 100);
             using (var game = new InProcessGame(beforeBoot: save))
             {
                 game.Do("wait 1", "touch -4 0 0.1", "wait 4");

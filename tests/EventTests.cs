@@ -14,9 +14,8 @@ namespace Tests
         [Fact]
         public void AnEventSectionOpensOnceThePreviousHasARecordAndWinningTheLastGivesDecoration206()
         {
-            // PlayerData.bytes as PlayerModel's ES2 type writes it, with a 3-star record for 10003 alone
-            Action save = () => File.WriteAllLines(Path.Combine(Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH"), "PlayerData.bytes"),
-                new[] { "30", "3", "5", "1", "0", "100", "100", "0", "1", "10003", "3", "0", "0", "0", "100", "200", "300", "false", "false" });
+            // a 3-star record for 10003 alone
+            Action save = () => HostRun.SavePlayer(Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH"), 30, 5, 0, 100, 100, 10003);
             using (var game = new InProcessGame(beforeBoot: save))
             {
                 game.Do("click HollowmasDropDownButton", "wait 1", "click " + Items + "Item3", "wait 3");

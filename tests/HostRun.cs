@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -47,6 +48,17 @@ namespace Tests
                 Errors = errors.Result;
                 return output;
             }
+        }
+
+        // PlayerData.bytes in a save folder, as PlayerModel's ES2 type writes it; every listed day section has 3 stars.
+        public static void SavePlayer(string folder, int money, int health, int newMap, int newDay, int newNight, params int[] dayStars)
+        {
+            var lines = new[] { money, dayStars.Length * 3, health, 1, newMap, newDay, newNight, 0, dayStars.Length }
+                .Select(n => n.ToString()).ToList();
+            lines.AddRange(dayStars.SelectMany(id => new[] { id.ToString(), "3" }));
+            lines.AddRange(new[] { "0", "0", "0", "100", "200", "300", "false", "false" });
+            Directory.CreateDirectory(folder);
+            File.WriteAllLines(Path.Combine(folder, "PlayerData.bytes"), lines);
         }
 
         public void Dispose()

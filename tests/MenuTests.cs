@@ -15,18 +15,6 @@ namespace Tests
             return run.Play(new[] { "wait 10" }.Concat(commands).ToArray());
         }
 
-        // PlayerData.bytes as PlayerModel's ES2 type writes it; every listed day section has 3 stars.
-        private static void SavePlayer(HostRun run, int money, int health, int newMap, int newDay, int newNight, int[] dayStars = null)
-        {
-            dayStars = dayStars ?? new int[0];
-            var lines = new[] { money, dayStars.Length * 3, health, 1, newMap, newDay, newNight, 0, dayStars.Length }
-                .Select(n => n.ToString()).ToList();
-            lines.AddRange(dayStars.SelectMany(id => new[] { id.ToString(), "3" }));
-            lines.AddRange(new[] { "0", "0", "0", "100", "200", "300", "false", "false" });
-            Directory.CreateDirectory(run.SaveFolder);
-            File.WriteAllLines(Path.Combine(run.SaveFolder, "PlayerData.bytes"), lines);
-        }
-
         private static string[] Screens(string output) =>
             output.Split(new[] { "scene " }, StringSplitOptions.RemoveEmptyEntries);
 
@@ -61,7 +49,7 @@ namespace Tests
                 Assert.Contains("\"Night mode is locked. Clear more day sections first.\"", locked);
                 Assert.Contains("MapDayGround(Clone)", locked);
 
-                SavePlayer(run, 30, 5, 2, 314, 100);
+                HostRun.SavePlayer(run.SaveFolder, 30, 5, 2, 314, 100);
                 string[] screens = Screens(Menu(run, "click LeftTopAnchor/ModeButton", "click LeftTopAnchor/MenuList/NightButton", "wait 2", "screen",
                     "click LeftTopAnchor/ModeButton", "click LeftTopAnchor/MenuList/DayButton", "wait 2", "screen",
                     "click LeftTopAnchor/MenuList/EndlessButton", "wait 3", "screen"));
@@ -80,7 +68,7 @@ namespace Tests
             using (var run = new HostRun())
             {
                 int[] all = Enumerable.Range(1, 8).SelectMany(map => Enumerable.Range(0, 15).Select(i => map * 100 + i)).ToArray();
-                SavePlayer(run, 30, 5, 7, 814, 100, all);
+                HostRun.SavePlayer(run.SaveFolder, 30, 5, 7, 814, 100, all);
                 string menu = Menu(run, "screen");
                 Assert.Contains("Section815", menu);
                 Assert.Equal("815", File.ReadAllLines(Path.Combine(run.SaveFolder, "PlayerData.bytes"))[5]);
@@ -118,7 +106,7 @@ namespace Tests
         {
             using (var run = new HostRun())
             {
-                SavePlayer(run, 30, 2, 0, 100, 100);
+                HostRun.SavePlayer(run.SaveFolder, 30, 2, 0, 100, 100);
                 File.WriteAllText(Path.Combine(run.SaveFolder, "UsePowerTimeTag"), DateTime.Now.ToString() + "\n");
                 string[] screens = Screens(Menu(run, "screen", "click TopAnchor/HealthButton", "wait 1.5", "click FillEnergyWindow(Clone)/Panel/CostButton", "wait 1.5",
                     "screen", "click OKCancelWindow(Clone)/Panel/WindowBG/BG/OKButton", "wait 0.6", "screen", "wait 3", "screen"));
@@ -130,7 +118,7 @@ namespace Tests
                 Assert.DoesNotContain("Window(Clone)", screens[3]);
                 Assert.Equal(new[] { "20", "0", "5" }, File.ReadAllLines(Path.Combine(run.SaveFolder, "PlayerData.bytes")).Take(3));
 
-                SavePlayer(run, 5, 2, 0, 100, 100);
+                HostRun.SavePlayer(run.SaveFolder, 5, 2, 0, 100, 100);
                 File.WriteAllText(Path.Combine(run.SaveFolder, "LastRecoverPowerTimeTag"), DateTime.Now.AddMinutes(-25).ToString() + "\n");
                 screens = Screens(Menu(run, "screen", "click TopAnchor/HealthButton", "wait 1.5", "click FillEnergyWindow(Clone)/Panel/CostButton", "wait 1.5",
                     "click OKCancelWindow(Clone)/Panel/WindowBG/BG/CancelButton", "wait 1", "screen"));

@@ -12,10 +12,8 @@ namespace Tests
         // A player who has seen the first story, with PlayerData.bytes as PlayerModel's ES2 type writes it.
         private static void SavePlayer(HostRun run, int newMap, int newDay)
         {
-            Directory.CreateDirectory(run.SaveFolder);
+            HostRun.SavePlayer(run.SaveFolder, 30, 5, newMap, newDay, 100);
             File.WriteAllText(Path.Combine(run.SaveFolder, "FIRST_STORY_KEY"), "FIRST_STORY_KEY\n");
-            File.WriteAllLines(Path.Combine(run.SaveFolder, "PlayerData.bytes"), new object[] { 30, 0, 5, 1, newMap, newDay, 100,
-                0, 0, 0, 0, 0, 100, 200, 300, "false", "false" }.Select(v => v.ToString()));
         }
 
         private static string[] Screens(string output) => output.Split(new[] { "scene " }, StringSplitOptions.RemoveEmptyEntries);
