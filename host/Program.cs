@@ -99,6 +99,9 @@ namespace Host
                 case "resume":
                     Resume(words.Length > 1 ? words[1] : null);
                     break;
+                case "send":
+                    Send(words[1], words[2], string.Join(" ", words, 3, words.Length - 3));
+                    break;
                 case "quit":
                     return false;
                 default:
@@ -126,6 +129,24 @@ namespace Host
             {
                 throw new ArgumentException("no active button at " + path);
             }
+            EngineLoop.Step();
+        }
+
+        // A message from native code (UnitySendMessage). Native code sends the diamond hook only for a paid purchase,
+        // so AddDiamond goes through the billing stand-in first, which answers unpaid.
+        private static void Send(string name, string method, string arg)
+        {
+            GameObject go = GameObject.Find(name) ?? throw new ArgumentException("no active object " + name);
+            if (method == "AddDiamond")
+            {
+                bool paid = false;
+                CarrierBilling.Pay(arg, (product, result) => paid = result);
+                if (!paid)
+                {
+                    throw new InvalidOperationException("purchase " + arg + " is not paid");
+                }
+            }
+            go.SendMessage(method, arg);
             EngineLoop.Step();
         }
 

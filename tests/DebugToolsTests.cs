@@ -10,19 +10,27 @@ namespace Tests
     public class DebugToolsTests
     {
         [Fact]
-        public void TheHooksReachedBySendMessageChangeAndSaveThePlayerData()
+        public void TheNativeMessagesSentFromTheHostChangeAndSaveThePlayerData()
         {
-            using (new InProcessGame())
+            using (var game = new InProcessGame())
             {
                 PlayerModel player = PlayerModel.Instance;
                 player.CurrentHealth = 3;
                 int money = player.MoneyNum, guns = player.InvincibleNum;
 
-                GameObject game = GameObject.Find("GameTotalManager");
-                game.SendMessage("AddOneEnergy", "");
-                game.SendMessage("AddOneGun", "");
-                game.SendMessage("AddDiamond", "002");
-                GameObject.Find("DebugManager").SendMessage("OpenAllSections");
+                game.Do("send GameTotalManager AddOneEnergy", "send GameTotalManager AddOneGun");
+                Assert.Throws<System.InvalidOperationException>(() => game.Do("send GameTotalManager AddDiamond 002"));
+                Assert.Equal(money, StorageDataUtil.LoadConfig<PlayerModel>().MoneyNum);
+                CarrierBilling.Paid = true;
+                try
+                {
+                    game.Do("send GameTotalManager AddDiamond 002");
+                }
+                finally
+                {
+                    CarrierBilling.Paid = false;
+                }
+                Assert.DoesNotContain("Lock", game.Do("send DebugManager OpenAllSections", "screen"));
 
                 PlayerModel saved = StorageDataUtil.LoadConfig<PlayerModel>();
                 Assert.Equal(4, saved.CurrentHealth);

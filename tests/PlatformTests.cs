@@ -237,9 +237,9 @@ namespace Tests
             using (var server = new StandInServer())
             {
                 server.PointGameHere();
-                EngineLoop.Reset();
-                DJTJMgr analytics = new GameObject("DJTJMgr").AddComponent<DJTJMgr>();
-                analytics.InGame("device-1");
+                using var game = new InProcessGame();
+                game.Do("send NotificationController InGame device-1");
+                DJTJMgr analytics = DJTJMgr.Instance;
                 analytics.Purchase(2.5f);
                 analytics.Consume();
                 analytics.OutGame();
@@ -253,7 +253,6 @@ namespace Tests
                 Assert.Contains("act=pay&imei=device-1&money=250", posts);
                 Assert.Contains("act=buy&imei=device-1", posts);
                 Assert.Contains(posts, p => p.StartsWith("act=out&imei=device-1&second="));
-                EngineLoop.Reset();
             }
         }
     }
