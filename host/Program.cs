@@ -24,6 +24,10 @@ namespace Host
             else
             {
                 BootScene.Create();
+                if (args.Length > 0 && args[0] == "debug")
+                {
+                    BootScene.CreateDebugPanels();
+                }
             }
             string line = Console.ReadLine();
             if (line == null)
@@ -99,6 +103,9 @@ namespace Host
                 case "resume":
                     Resume(words.Length > 1 ? words[1] : null);
                     break;
+                case "set":
+                    Set(string.Join(" ", words, 1, words.Length - 2), words[words.Length - 1]);
+                    break;
                 case "send":
                     Send(words[1], words[2], string.Join(" ", words, 3, words.Length - 3));
                     break;
@@ -128,6 +135,25 @@ namespace Host
             else
             {
                 throw new ArgumentException("no active button at " + path);
+            }
+            EngineLoop.Step();
+        }
+
+        // Types VALUE into the InputField at PATH, or moves the Slider there to VALUE.
+        private static void Set(string path, string value)
+        {
+            GameObject go = GameObject.Find(path);
+            if (go != null && go.GetComponent<InputField>() != null)
+            {
+                go.GetComponent<InputField>().text = value;
+            }
+            else if (go != null && go.GetComponent<Slider>() != null)
+            {
+                go.GetComponent<Slider>().value = float.Parse(value, CultureInfo.InvariantCulture);
+            }
+            else
+            {
+                throw new ArgumentException("no active input field or slider at " + path);
             }
             EngineLoop.Step();
         }
@@ -218,6 +244,11 @@ namespace Host
             if (label != null && !string.IsNullOrEmpty(label.text))
             {
                 parts.Add("\"" + label.text.Replace("\n", "\\n") + "\"");
+            }
+            InputField field = t.GetComponent<InputField>();
+            if (field != null && !string.IsNullOrEmpty(field.text))
+            {
+                parts.Add("\"" + field.text + "\"");
             }
             Image image = t.GetComponent<Image>();
             if (image != null && image.sprite != null)

@@ -26,15 +26,21 @@ namespace Tests
             }
         }
 
+        // The debug start adds the status overlay after the boot scene, so the game's QuickActionManager still takes the
+        // launch shortcut.
         [Fact]
-        public void TheQuickActionStatusOverlayShowsTheShortcut()
+        public void TheDebugStartDrawsTheQuickActionStatusOverlay()
         {
-            UnityEngine.EngineLoop.Reset();
-            QuickActionsPlugin.SetShortcut(new QuickAction { type = "SHOP" });
-            new UnityEngine.GameObject("QAStatusUI").AddComponent<QAStatusUI>();
-            UnityEngine.EngineLoop.Step();
-            Assert.Contains(UnityEngine.GUI.DrawnLabels, l => l.Contains("{\"type\":\"SHOP\",\"isAwakeFromBackground\":false}"));
-            UnityEngine.EngineLoop.Reset();
+            using (var run = new HostRun { Arguments = "debug" })
+            {
+                Directory.CreateDirectory(run.SaveFolder);
+                File.WriteAllText(Path.Combine(run.SaveFolder, "FIRST_STORY_KEY"), "FIRST_STORY_KEY\n");
+                run.Settings["QUICK_ACTION"] = "NIGHT";
+                string screen = run.Play("wait 8", "screen");
+                Assert.Contains("<b>Shortcut Used: </b>", screen);
+                Assert.Contains("<b>QuickAction Support: </b>\n  No Support", screen);
+                Assert.Contains(NightLocked, screen);
+            }
         }
 
         [Fact]

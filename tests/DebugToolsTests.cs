@@ -1,4 +1,4 @@
-using System.IO;
+using System;
 using DalneLio.Magnetism;
 using DalneLio.Magnetism.Battle;
 using UnityEngine;
@@ -44,50 +44,41 @@ namespace Tests
             }
         }
 
+        // The debug start's force-test panel in section 205, a red-hero section: init finds the red hero and shows its
+        // forces and times, the fields and their buttons tune it, the toggle hides and shows the end stones, the slider
+        // sets the full-force rate.
         [Fact]
-        public void TheForceTestPanelsTuneTheRedHeroesAndTheRenderQueueIsSet()
+        public void TheDebugStartsForceTestPanelTunesTheRedHeroesAndTheRenderQueueIsSet()
         {
-            EngineLoop.Reset();
-            try
+            const string Panel = "ForceTestPanel/";
+            Action save = () => HostRun.SavePlayer(Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH"), 30, 5, 1, 214, 100);
+            using (var game = new InProcessGame(beforeBoot: save, debug: true))
             {
-                GameObject Make(string name, Transform parent) { var go = new GameObject(name); go.transform.SetParent(parent, false); return go; }
-                var panel = new GameObject("ForceTest");
-                panel.SetActive(false);
-                ForceTestScript force = panel.AddComponent<ForceTestScript>();
-                force.nativeRoot = new GameObject("NativeRoot").transform;
-                NegativeIron hero = Make("RedHero", force.nativeRoot).AddComponent<NegativeIron>();
-                force.tRoot = new Transform[3];
-                for (int i = 0; i < 3; i++)
+                try
                 {
-                    force.tRoot[i] = Make("Row" + i, panel.transform).transform;
-                    for (int j = 0; j < 6; j++)
-                    {
-                        GameObject cell = Make("Cell" + j, force.tRoot[i]);
-                        if (j % 3 == 0) { cell.AddComponent<InputField>(); } else { cell.AddComponent<Button>(); }
-                    }
+                    Assert.Contains("Text \"初始失败\"", game.Do("click " + Panel + "InitButton", "screen"));
+                    game.Do("wait 1", "touch -4 0 0.1", "wait 4");
+                    Assert.Equal(205, BattleManager.Instance.CurrentSection);
+                    NegativeIron hero = UnityEngine.Object.FindObjectOfType<NegativeIron>();
+                    string screen = game.Do("click " + Panel + "InitButton", "screen");
+                    Assert.Contains("Text \"初始成功:1红英雄\"", screen);
+                    Assert.Contains("Force \"" + hero.ForceT0 + "\"", screen);
+                    Assert.Contains("Time \"" + hero.TimeT1 + "\"", screen);
+
+                    game.Do("click " + Panel + "T0/ForceUp", "set " + Panel + "T1/Time 3", "click " + Panel + "T1/TimeDown");
+                    Assert.Equal(0.6f, hero.ForceT0, 3);
+                    Assert.Equal(2f, hero.TimeT1, 3);
+
+                    Assert.DoesNotContain("EndStone0(Clone)", game.Do("click " + Panel + "ToogleButton", "screen"));
+                    Assert.Contains("EndStone0(Clone)", game.Do("click " + Panel + "ToogleButton", "screen"));
+
+                    Assert.Contains("RateText \"0.5\"", game.Do("set " + Panel + "Slider 0.5", "screen"));
+                    Assert.Equal(0.5f, NegativeIron.FullForceFixRate);
                 }
-                force.initButton = Make("Init", panel.transform).AddComponent<Button>();
-                Make("Text", force.initButton.transform).AddComponent<Text>();
-                force.ToogleButton = Make("Toogle", panel.transform).AddComponent<Button>();
-                ForceTestScript2 rate = Make("Rate", panel.transform).AddComponent<ForceTestScript2>();
-                rate.rateText = Make("RateText", rate.transform).AddComponent<Text>();
-                rate.slider = Make("Slider", rate.transform).AddComponent<Slider>();
-                panel.SetActive(true);
-                EngineLoop.Step();
-
-                force.initButton.onClick.Invoke();
-                Assert.Equal(hero.ForceT0.ToString(), force.tRoot[0].GetChild(0).GetComponent<InputField>().text);
-                force.tRoot[0].GetChild(1).GetComponent<Button>().onClick.Invoke();
-                force.tRoot[1].GetChild(4).GetComponent<Button>().onClick.Invoke();
-                Assert.Equal(0.6f, hero.ForceT0, 3);
-                Assert.Equal(hero.TimeT1.ToString(), force.tRoot[1].GetChild(3).GetComponent<InputField>().text);
-                float time = hero.TimeT1;
-                force.tRoot[1].GetChild(5).GetComponent<Button>().onClick.Invoke();
-                Assert.Equal(time - 1f, hero.TimeT1, 3);
-
-                rate.slider.value = 0.5f;
-                Assert.Equal(0.5f, NegativeIron.FullForceFixRate);
-                Assert.Equal("0.5", rate.rateText.text);
+                finally
+                {
+                    NegativeIron.FullForceFixRate = 0.85f;
+                }
 
                 var sprite = new GameObject("Sprite");
                 sprite.SetActive(false);
@@ -95,11 +86,6 @@ namespace Tests
                 sprite.AddComponent<SetMaterialRenderQueue>().RenderQueueValue = 3100;
                 sprite.SetActive(true);
                 Assert.Equal(3100, sprite.GetComponent<SpriteRenderer>().sharedMaterial.renderQueue);
-            }
-            finally
-            {
-                NegativeIron.FullForceFixRate = 0.85f;
-                EngineLoop.Reset();
             }
         }
     }

@@ -12,8 +12,9 @@ namespace Tests
     {
         public readonly string SaveFolder = Path.Combine(Path.GetTempPath(), "magnetism-" + Guid.NewGuid().ToString("N"));
 
-        // missions: the day's missions as Easy Save writes them (count, then id and progress lines).
-        public InProcessGame(string missions = null, Action beforeBoot = null)
+        // missions: the day's missions as Easy Save writes them (count, then id and progress lines); debug: the debug
+        // panels of the host's "debug" start.
+        public InProcessGame(string missions = null, Action beforeBoot = null, bool debug = false)
         {
             Directory.CreateDirectory(SaveFolder);
             File.WriteAllText(Path.Combine(SaveFolder, "FIRST_STORY_KEY"), "FIRST_STORY_KEY\n");
@@ -26,6 +27,10 @@ namespace Tests
             EngineLoop.Reset();
             beforeBoot?.Invoke();
             BootScene.Create();
+            if (debug)
+            {
+                BootScene.CreateDebugPanels();
+            }
             // The scene manager outlives an earlier boot in this process: first leave its last scene.
             for (int i = 0; i < 400 && DalneLio.Magnetism.GameSceneManager.Instance.CurrentScene == DalneLio.Magnetism.GameScene.Menu; i++)
             {
