@@ -157,7 +157,8 @@ namespace Tests
                 Assert.True((plank.position - axle).magnitude < 0.01f);
                 game.Do(Hud + "PauseButton", "wait 1", Pause + "HomeButton", "wait 4");
 
-                // 108: the area is sized to its radius; a finger outside it does nothing, one inside pulls the hero
+                // 108: the area is sized to its radius; a finger outside it does nothing, one inside pulls the hero, and one
+                // held at its middle, over the end stone, wins
                 Enter(game, 2, 0);
                 Transform hero = Find("BlueCube(Clone)"), area = Find("Area0(Clone)");
                 Assert.NotNull(area.GetComponent<MagnetismArea>());
@@ -167,7 +168,8 @@ namespace Tests
                 Assert.Equal(x, hero.position.x, 2);
                 game.Do("touch 1.1 -1.95 1");
                 Assert.True(hero.position.x < x - 0.05f, "a finger inside the area pulls the hero");
-                game.Do(Hud + "PauseButton", "wait 1", Pause + "HomeButton", "wait 4");
+                Assert.Contains("WinWindow(Clone)", game.Do("touch 0.4 -1.95 3", "wait 6", "screen"));
+                game.Do("click WindowCanvas/WinWindow(Clone)/Panel/HomeButton", "wait 4");
 
                 // 111: the iron bar follows a finger as a blue hero does
                 Enter(game, -2, -1.6f);
