@@ -196,5 +196,19 @@ namespace Tests
                 Assert.Contains("WinWindow(Clone)", game.Do("touch 0.8 -1.95 3", "wait 6", "screen"));
             }
         }
+
+        // With 814 reached and 360 stars the map opens the hidden section 815 beside it, which plays and is won as 814
+        [Fact]
+        public void The360StarHiddenSection815OpensBeside814AndCanBeWon()
+        {
+            int[] all = Enumerable.Range(0, 120).Select(i => 100 * (i / 15 + 1) + i % 15).ToArray();
+            Action save = () => HostRun.SavePlayer(Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH"), 30, 5, 7, 814, 100, all);
+            using (var game = new InProcessGame(beforeBoot: save))
+            {
+                game.Do("wait 1", "touch 5 -2.6 0.1", "wait 4");
+                Assert.Equal(815, BattleManager.Instance.CurrentSection);
+                Assert.Contains("WinWindow(Clone)", game.Do("touch 3.2 -1.95 3", "wait 6", "screen"));
+            }
+        }
     }
 }
