@@ -197,6 +197,20 @@ namespace Tests
             }
         }
 
+        // 214 is the last section of map 1: going on from it leads back to the world map, which plays the unlock on map 2
+        [Fact]
+        public void GoingOnFromAMapsLastSectionShowsTheNextMapsUnlockOnTheWorldMap()
+        {
+            Action save = () => HostRun.SavePlayer(Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH"), 30, 5, 2, 300, 100, 214);
+            using (var game = new InProcessGame(beforeBoot: save))
+            {
+                game.Do("wait 1", "click BottomAnchor/SectionList/1", "wait 3", "touch 4 -1.6 0.1", "wait 4", "touch 3.2 -1.95 3", "wait 6",
+                    "click WindowCanvas/WinWindow(Clone)/Panel/GoonButton", "wait 6");
+                Assert.Equal(GameScene.Menu, GameSceneManager.Instance.CurrentScene);
+                Assert.Contains("UnlockSkeletonAnimation(Clone)", game.Do("screen"));
+            }
+        }
+
         // With 814 reached and 360 stars the map opens the hidden section 815 beside it, which plays and is won as 814
         [Fact]
         public void The360StarHiddenSection815OpensBeside814AndCanBeWon()
