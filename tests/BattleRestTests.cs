@@ -26,6 +26,13 @@ namespace Tests
             return game;
         }
 
+        // A saved player, booted in day mode.
+        private static InProcessGame Saved(int newMap, int newDay, params int[] dayStars) => new InProcessGame(beforeBoot: () =>
+        {
+            HostRun.SavePlayer(Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH"), 30, 5, newMap, newDay, 100, dayStars);
+            BattleManager.Instance.CurrentPlayMode = PlayMode.Day;
+        });
+
         private static Transform Find(string name) =>
             GameObject.Find("NativeRoot").GetComponentsInChildren<Transform>().First(t => t.name == name);
 
@@ -201,8 +208,7 @@ namespace Tests
         [Fact]
         public void GoingOnFromAMapsLastSectionShowsTheNextMapsUnlockOnTheWorldMap()
         {
-            Action save = () => HostRun.SavePlayer(Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH"), 30, 5, 2, 300, 100, 214);
-            using (var game = new InProcessGame(beforeBoot: save))
+            using (var game = Saved(2, 300, 214))
             {
                 game.Do("wait 1", "click BottomAnchor/SectionList/1", "wait 3", "touch 4 -1.6 0.1", "wait 4", "touch 3.2 -1.95 3", "wait 6",
                     "click WindowCanvas/WinWindow(Clone)/Panel/GoonButton", "wait 6");
@@ -215,9 +221,7 @@ namespace Tests
         [Fact]
         public void The360StarHiddenSection815OpensBeside814AndCanBeWon()
         {
-            int[] all = Enumerable.Range(0, 120).Select(i => 100 * (i / 15 + 1) + i % 15).ToArray();
-            Action save = () => HostRun.SavePlayer(Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH"), 30, 5, 7, 814, 100, all);
-            using (var game = new InProcessGame(beforeBoot: save))
+            using (var game = Saved(7, 814, Enumerable.Range(0, 120).Select(i => 100 * (i / 15 + 1) + i % 15).ToArray()))
             {
                 game.Do("wait 1", "touch 5 -2.6 0.1", "wait 4");
                 Assert.Equal(815, BattleManager.Instance.CurrentSection);
