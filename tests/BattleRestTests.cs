@@ -26,6 +26,13 @@ namespace Tests
             return game;
         }
 
+        // A saved player, booted in day mode.
+        private static InProcessGame Saved(int newMap, int newDay, params int[] dayStars) => new InProcessGame(beforeBoot: () =>
+        {
+            HostRun.SavePlayer(Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH"), 30, 5, newMap, newDay, 100, dayStars);
+            BattleManager.Instance.CurrentPlayMode = PlayMode.Day;
+        });
+
         private static Transform Find(string name) =>
             GameObject.Find("NativeRoot").GetComponentsInChildren<Transform>().First(t => t.name == name);
 
@@ -157,7 +164,8 @@ namespace Tests
                 Assert.True((plank.position - axle).magnitude < 0.01f);
                 game.Do(Hud + "PauseButton", "wait 1", Pause + "HomeButton", "wait 4");
 
-                // 108: the area is sized to its radius; a finger outside it does nothing, one inside pulls the hero
+                // 108: the area is sized to its radius; a finger outside it does nothing, one inside pulls the hero, and one
+                // held at its middle, over the end stone, wins
                 Enter(game, 2, 0);
                 Transform hero = Find("BlueCube(Clone)"), area = Find("Area0(Clone)");
                 Assert.NotNull(area.GetComponent<MagnetismArea>());
@@ -167,7 +175,8 @@ namespace Tests
                 Assert.Equal(x, hero.position.x, 2);
                 game.Do("touch 1.1 -1.95 1");
                 Assert.True(hero.position.x < x - 0.05f, "a finger inside the area pulls the hero");
-                game.Do(Hud + "PauseButton", "wait 1", Pause + "HomeButton", "wait 4");
+                Assert.Contains("WinWindow(Clone)", game.Do("touch 0.4 -1.95 3", "wait 6", "screen"));
+                game.Do("click WindowCanvas/WinWindow(Clone)/Panel/HomeButton", "wait 4");
 
                 // 111: the iron bar follows a finger as a blue hero does
                 Enter(game, -2, -1.6f);
@@ -192,6 +201,31 @@ namespace Tests
                 game.Do("touch 0.8 -1.95 0.15");
                 Assert.True(hero.position.x > x + 0.05f, "a ramp would have moved it about 0.005");
                 Assert.Contains("WinWindow(Clone)", game.Do("touch 0.8 -1.95 3", "wait 6", "screen"));
+            }
+        }
+
+        // 214 is the last section of map 1: going on from it leads back to the world map, which plays the unlock on map 2
+        [Fact]
+        public void GoingOnFromAMapsLastSectionShowsTheNextMapsUnlockOnTheWorldMap()
+        {
+            using (var game = Saved(2, 300, 214))
+            {
+                game.Do("wait 1", "click BottomAnchor/SectionList/1", "wait 3", "touch 4 -1.6 0.1", "wait 4", "touch 3.2 -1.95 3", "wait 6",
+                    "click WindowCanvas/WinWindow(Clone)/Panel/GoonButton", "wait 6");
+                Assert.Equal(GameScene.Menu, GameSceneManager.Instance.CurrentScene);
+                Assert.Contains("UnlockSkeletonAnimation(Clone)", game.Do("screen"));
+            }
+        }
+
+        // With 814 reached and 360 stars the map opens the hidden section 815 beside it, which plays and is won as 814
+        [Fact]
+        public void The360StarHiddenSection815OpensBeside814AndCanBeWon()
+        {
+            using (var game = Saved(7, 814, Enumerable.Range(0, 120).Select(i => 100 * (i / 15 + 1) + i % 15).ToArray()))
+            {
+                game.Do("wait 1", "touch 5 -2.6 0.1", "wait 4");
+                Assert.Equal(815, BattleManager.Instance.CurrentSection);
+                Assert.Contains("WinWindow(Clone)", game.Do("touch 3.2 -1.95 3", "wait 6", "screen"));
             }
         }
     }
