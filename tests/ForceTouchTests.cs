@@ -1,7 +1,7 @@
 using System;
 using DalneLio.Magnetism;
 using UnityEngine;
-using UnityEngine.EventSystems;
+using DalneLio.Magnetism.Battle;
 using UnityEngine.UI;
 using Xunit;
 
@@ -32,33 +32,23 @@ namespace Tests
         }
 
         [Fact]
-        public void AForcePressOnASectionButtonOpensItsPreviewAndATapRunsItsAction()
+        public void AForcePressOnASectionOfTheMapShowsItsPreviewAndALightPressEntersIt()
         {
+            const string Section = "NativeRoot/SectionMapRoot(Clone)/UIMaps/UIMap_Day_0(Clone)/Section100";
             Environment.SetEnvironmentVariable("FORCE_TOUCH_PRESSURE", "3");
             try
             {
                 using (var game = new InProcessGame())
                 {
-                    var go = new GameObject("Section101");
-                    go.transform.SetParent(GameObject.Find("DefaultCanvas").transform, false);
-                    go.AddComponent<Button>();
-                    int taps = 0;
-                    go.AddComponent<ForceTouchSectionButton>().InitForceButton(101, () => taps++);
-                    game.Run(0.1f);
-
-                    Assert.True(EventSystem.Tap(go));
-                    Assert.Equal(1, taps);
-
-                    Assert.True(EventSystem.Press(go));
-                    Input.SetFinger(0, Vector2.zero);
-                    game.Run(0.5f);
-                    EventSystem.Release(null);
-                    Input.ReleaseFinger(0);
-                    game.Run(0.5f);
+                    game.Do("wait 1", "press " + Section, "wait 0.5", "release", "wait 0.5");
                     GameObject preview = GameObject.Find("WindowCanvas/SectionPreviewWindow(Clone)/Window/Preview");
-                    Assert.NotNull(preview);
-                    Assert.Equal("Section_101", preview.GetComponent<Image>().sprite.name);
-                    Assert.Equal(1, taps);
+                    Assert.Equal("Section_100", preview.GetComponent<Image>().sprite.name);
+                    Assert.Equal(GameScene.Menu, GameSceneManager.Instance.CurrentScene);
+
+                    Environment.SetEnvironmentVariable("FORCE_TOUCH_PRESSURE", "1");
+                    game.Do("press " + Section, "release", "wait 4");
+                    Assert.Equal(GameScene.Battle, GameSceneManager.Instance.CurrentScene);
+                    Assert.Equal(100, BattleManager.Instance.CurrentSection);
                 }
             }
             finally

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 using DalneLio.Magnetism.Battle;
 
 namespace DalneLio.Magnetism
@@ -6,7 +7,8 @@ namespace DalneLio.Magnetism
     /// <summary>
     /// A section's button on a map; LockGO is shown while the section is out of reach in a mode,
     /// and StarGOs light up to the stars recorded for it in that mode. A tap (EasyTouch picks the
-    /// button's collider) on an open section enters its battle.
+    /// button's collider) on an open section enters its battle; so does a light press on the button,
+    /// whose ForceTouchSectionButton shows the section's preview on a force press.
     /// </summary>
     public class SectionButton : MonoBehaviour
     {
@@ -15,6 +17,12 @@ namespace DalneLio.Magnetism
         public GameObject LockGO;
 
         public GameObject[] StarGOs;
+
+        void Awake()
+        {
+            gameObject.AddComponent<Button>();
+            gameObject.AddComponent<ForceTouchSectionButton>().InitForceButton(SectionID, Enter);
+        }
 
         void Start()
         {
@@ -59,8 +67,16 @@ namespace DalneLio.Magnetism
 
         private void OnTap(Gesture gesture)
         {
+            if (gesture.pickedObject == gameObject)
+            {
+                Enter();
+            }
+        }
+
+        private void Enter()
+        {
             // CanRestart is false while a scene change runs, so a second tap does not start another.
-            if (gesture.pickedObject != gameObject || !BattleModel.IsSectionUplock(SectionID) || !GameSceneManager.Instance.CanRestart)
+            if (!BattleModel.IsSectionUplock(SectionID) || !GameSceneManager.Instance.CanRestart)
             {
                 return;
             }
