@@ -86,28 +86,29 @@ namespace Tests
         }
 
         [Fact]
-        public void AWatchedAdInTheVideoNoticeGrantsASkillPoint()
+        public void EveryTenthLossOpensTheVideoNoticeOverTheLoseWindowAndAWatchedAdGrantsASkillPoint()
         {
-            using (var game = new InProcessGame())
+            const string Lose = "WindowCanvas/LoseWindow(Clone)/Panel", Notice = "WindowCanvas/NoticeVideoAdsWindow(Clone)";
+            Action save = () => HostRun.SavePlayer(Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH"), 0, 5, 0, 101, 100);
+            using (var game = new InProcessGame(beforeBoot: save))
             {
+                PlayerModel.Instance.UnlimitedEnergy = true;
                 Advertisement.StandInReady = true;
-                var window = new GameObject("NoticeVideoAdsWindow");
-                window.transform.SetParent(GameObject.Find("WindowCanvas").transform, false);
-                NoticeVideoAdsView view = window.AddComponent<NoticeVideoAdsView>();
-                view.thanksBtn = Child<Button>(window, "Thanks");
-                view.watchBtn = Child<Button>(window, "Watch");
-                view.bgImg = Child<Image>(window, "BG");
-                view.gunCG = Child<CanvasGroup>(window, "Gun");
-                view.diamondCG = Child<CanvasGroup>(window, "Diamond");
-                view.explainGo = new GameObject("Explain");
-                view.explainGo.transform.SetParent(window.transform, false);
-                game.Run(0.1f);
+                game.Do("wait 1", "touch -2 1.6 0.1", "wait 4", "touch 0.8 -1.95 2", "wait 3");
+                for (int loss = 1; loss < Tags.SectionPlayVideoAdsGapNum; loss++)
+                {
+                    Assert.Null(GameObject.Find(Notice));
+                    game.Do("click " + Lose + "/RestartButton", "wait 4", "touch 0.8 -1.95 2", "wait 3");
+                }
+                Assert.Null(GameObject.Find(Lose));
                 int before = PlayerModel.Instance.InvincibleNum;
 
-                Assert.True(view.watchBtn.interactable);
-                Assert.True(EventSystem.Tap(view.watchBtn.gameObject));
+                game.Do("click " + Notice + "/Panel/WatchButton");
                 Assert.Equal(before + 1, PlayerModel.Instance.InvincibleNum);
-                Assert.True(view.gunCG.gameObject.activeSelf);
+                Assert.NotNull(GameObject.Find(Notice + "/Panel/Gun"));
+                game.Do("wait 3");
+                Assert.Null(GameObject.Find(Notice));
+                Assert.NotNull(GameObject.Find(Lose));
             }
         }
 

@@ -11,6 +11,11 @@ namespace DalneLio.Magnetism
 		private Action<Action, Action, Action, Action> playAds;
 		private bool isAdColonyReady = false;
 
+		/// <summary>
+		/// Sections lost since the game started; BattleController offers a video ad at every SectionPlayVideoAdsGapNum-th.
+		/// </summary>
+		public int SectionLoseNum;
+
 		private void Awake()
 		{
 			Instance = this;

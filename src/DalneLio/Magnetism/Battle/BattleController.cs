@@ -731,6 +731,12 @@ namespace DalneLio.Magnetism.Battle
             SignalManager.LoseGameSignal.Dispatch();
             LoseWindowObj = DisplayUtil.OpenWindow(Resources.Load<GameObject>("Window/Lose/LoseWindow"));
 			
+			if (++AdsTotalMgr.Instance.SectionLoseNum % Tags.SectionPlayVideoAdsGapNum == 0)
+			{
+				// every SectionPlayVideoAdsGapNum-th loss offers a skill point for a video ad, over the lose window
+				LoseWindowObj.GetComponent<BattleWindowView>().EnableWindow(false);
+				DisplayUtil.OpenWindow(Resources.Load<GameObject>("Window/NoticeVideoAdsWindow"));
+			}
         }
 
         private void OnEndCountFinish()
