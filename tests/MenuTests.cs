@@ -80,12 +80,15 @@ namespace Tests
         {
             using (var run = new HostRun())
             {
+                Directory.CreateDirectory(run.SaveFolder);
+                File.WriteAllText(Path.Combine(run.SaveFolder, "social.json"), "{\"achievements\":{\"HiMrQ\":100},\"scores\":{\"ClearTime\":42}}");
                 string[] screens = Screens(Menu(run, "click LeftBottomAnchor/SettingButton", "click LeftBottomAnchor/SettingList/SoundButton", "wait 1",
                     "click LeftBottomAnchor/SettingList/LanguageButton", "wait 1.5", "click LanguageWindow(Clone)/Panel/ChineseButton", "wait 1",
                     "click LeftBottomAnchor/SettingList/LanguageButton", "wait 1.5", "screen",
                     "click LanguageWindow(Clone)/Panel/CloseButton", "wait 1", "click LeftBottomAnchor/SettingList/DeveloperButton", "wait 1.5",
-                    "click DeveloperWindow(Clone)/BG", "wait 1", "click LeftBottomAnchor/SettingList/GameCenterButton", "wait 1.5", "screen",
-                    "click GooglePlayWindow(Clone)/Panel/CloseButton", "wait 1", "screen"));
+                    "click DeveloperWindow(Clone)/BG", "wait 1", "click LeftBottomAnchor/SettingList/GameCenterButton", "wait 1.5",
+                    "click GooglePlayWindow(Clone)/Panel/AchievementsButton", "screen", "click SocialUI", "click GooglePlayWindow(Clone)/Panel/LeaderboardsButton", "screen",
+                    "click SocialUI", "click GooglePlayWindow(Clone)/Panel/CloseButton", "wait 1", "screen"));
                 Assert.Contains("SoundButton sprite:btn_sound_off", screens[0]);
                 Assert.DoesNotContain("Music playing", screens[0]);
                 Assert.Contains("TitleText \"语言\"", screens[0]);
@@ -93,7 +96,10 @@ namespace Tests
                 Assert.Equal("zh-CN", Save(run, "LANGUAGE_KEY"));
                 Assert.DoesNotContain("DeveloperWindow", screens[1]);
                 Assert.Contains("GooglePlayWindow(Clone)", screens[1]);
-                Assert.DoesNotContain("GooglePlayWindow", screens[2]);
+                Assert.Contains("SocialUI [button]\n  Text \"achievements\\nHiMrQ 100\"", screens[1].Replace("\r", ""));
+                Assert.Contains("Text \"scores\\nClearTime 42\"", screens[2]);
+                Assert.DoesNotContain("achievements", screens[2]);
+                Assert.DoesNotContain("GooglePlayWindow", screens[3]);
 
                 string second = Menu(run, "screen");
                 Assert.Contains("SoundButton sprite:btn_sound_off", second);

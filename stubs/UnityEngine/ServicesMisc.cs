@@ -1,6 +1,6 @@
 // Stand-in for Unity Analytics, the Social API (Game Center) and SceneManagement. There is no game service here: the
-// local player signs in at once, and scores (the best one per leaderboard) and achievement progress are kept in
-// persistentDataPath/social.json.
+// local player signs in at once, scores (the best one per leaderboard) and achievement progress are kept in
+// persistentDataPath/social.json, and the achievements and leaderboard UI is a canvas with a Text listing them.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -68,6 +68,22 @@ namespace UnityEngine
         public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
         {
             callback?.Invoke(Record("achievements", achievementID, progress));
+        }
+
+        public static void ShowAchievementsUI() => ShowUI("achievements");
+
+        public static void ShowLeaderboardUI() => ShowUI("scores");
+
+        // Game Center's own window: the kind, then an "id value" line for each entry; a tap on it closes it.
+        private static void ShowUI(string kind)
+        {
+            string path = Path.Combine(Application.persistentDataPath, "social.json");
+            JsonObject table = File.Exists(path) ? JsonNode.Parse(File.ReadAllText(path))[kind] as JsonObject : null;
+            var ui = new GameObject("SocialUI", typeof(Canvas));
+            var text = new GameObject("Text", typeof(UI.Text));
+            text.transform.SetParent(ui.transform, false);
+            text.GetComponent<UI.Text>().text = kind + string.Concat((table ?? new JsonObject()).Select(p => "\n" + p.Key + " " + p.Value));
+            ui.AddComponent<UI.Button>().onClick.AddListener(() => Object.Destroy(ui));
         }
 
         // Keeps the higher of the reported and the stored value.

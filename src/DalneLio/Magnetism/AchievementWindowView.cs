@@ -32,12 +32,14 @@ namespace DalneLio.Magnetism
 		public void OnClickAchievements()
 		{
 			if (locked) return;
+			Social.ShowAchievementsUI();
 		}
 		
 		
 		public void OnClickLeaderboards()
 		{
 			if (locked) return;
+			Social.ShowLeaderboardUI();
 		}
 		
 		
