@@ -83,7 +83,7 @@ namespace Tests
         }
 
         [Fact]
-        public void PaidPurchasesGrantWhatTheChargeConfigSays()
+        public void PaidPurchasesGrantDiamondsAnEnergyRefillAndASkillPoint()
         {
             using var game = new InProcessGame();
             PlayerModel player = PlayerModel.Instance;
@@ -100,12 +100,15 @@ namespace Tests
                 Assert.Equal(52, player.MoneyNum);
                 Assert.Contains("MoneyText \"52\"", game.Do("screen"));
 
-                // the skill-point shop, as the battle's invincible button opens it, sells the starter pack
-                player.CurrentHealth = 1;
-                DisplayUtil.ShowSkillPointShopWindow();
-                game.Do("wait 1", "click WindowCanvas/BuySkillPointCanvas(Clone)/Shop/Pack7");
-                Assert.Equal(112, player.MoneyNum);
-                Assert.Equal(GameConfigModel.Instance.HealthMax, player.CurrentHealth);
+                // with no skill point left, section 104's invincible button opens the skill-point shop, which sells one
+                player.InvincibleNum = 0;
+                player.NewDaySection = 104;
+                BattleManager.Instance.CurrentPlayMode = PlayMode.Day;
+                game.Do("click WindowCanvas/FillEnergyWindow(Clone)/Panel/CloseButton", "wait 1", "touch 4 1.6 0.1", "wait 4",
+                    "click DefaultCanvas/SectionUICanvas(Clone)/InvincibleButton", "wait 1", "click WindowCanvas/BuySkillPointCanvas(Clone)/Shop/Pack7");
+                Assert.Equal(1, StorageDataUtil.LoadConfig<PlayerModel>().InvincibleNum);
+                Assert.Equal(52, player.MoneyNum);
+                Assert.Contains("InvincibleButton [button]\n      Text \"1\"", game.Do("screen").Replace("\r", ""));
             }
             finally
             {

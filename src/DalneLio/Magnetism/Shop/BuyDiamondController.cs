@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using DalneLio.Magnetism.Battle;
 
 namespace DalneLio.Magnetism.Shop
 {
@@ -9,6 +10,11 @@ namespace DalneLio.Magnetism.Shop
     /// </summary>
     public class BuyDiamondController : MonoBehaviour
     {
+        /// <summary>
+        /// The skill-point shop's product, the last of Tags.productPrices: GameTotalManager.AddOneGun hands it out.
+        /// </summary>
+        private const string SkillPointCode = "007";
+
         private static BuyDiamondController instance;
 
         public static BuyDiamondController Instance
@@ -51,7 +57,12 @@ namespace DalneLio.Magnetism.Shop
         {
             CarrierBilling.Pay(code, (product, paid) =>
             {
-                if (paid)
+                if (paid && product == SkillPointCode)
+                {
+                    GameTotalManager.Instance.AddOneGun(product);
+                    HeroSkillCtr.Instance.sectionUI.SetInvincibleButtonState();
+                }
+                else if (paid)
                 {
                     CompletePurchase(product);
                 }
