@@ -76,7 +76,7 @@ namespace Tests
         }
 
         [Fact]
-        public void SettingsTurnTheSoundOffForGoodSwitchTheLanguageAndOpenTheWindows()
+        public void SettingsTurnTheSoundOffForGoodSwitchTheLanguageForGoodAndOpenTheWindows()
         {
             using (var run = new HostRun())
             {
@@ -101,9 +101,10 @@ namespace Tests
                 Assert.DoesNotContain("achievements", screens[2]);
                 Assert.DoesNotContain("GooglePlayWindow", screens[3]);
 
-                string second = Menu(run, "screen");
+                string second = Menu(run, "key Escape", "wait 1", "screen");
                 Assert.Contains("SoundButton sprite:btn_sound_off", second);
                 Assert.DoesNotContain("Music playing", second);
+                Assert.Contains("Text \"退出游戏吗？\"", second);
             }
         }
 
