@@ -102,14 +102,13 @@ namespace Host
             }
         }
 
-        // The debug panels of the argument "debug", beside the boot scene: the force-test panel, which tunes the red
-        // heroes under NativeRoot, and the quick actions' status overlay.
+        // The debug panel of the argument "debug", beside the boot scene: the force-test panel, which tunes the red
+        // heroes under NativeRoot.
         public static void CreateDebugPanels()
         {
             GameObject panel = Object.Instantiate(Resources.Load<GameObject>("Debug/ForceTestPanel"));
             panel.name = "ForceTestPanel";
             panel.GetComponent<ForceTestScript>().nativeRoot = GameObject.Find("NativeRoot").transform;
-            new GameObject("QAStatusUI").AddComponent<QAStatusUI>();
         }
 
         // The level editor's test scene, opened by the argument "editor": the camera, the touch mask that a section's

@@ -23,8 +23,14 @@ namespace Host
             }
             else
             {
+                bool debug = args.Length > 0 && args[0] == "debug";
+                if (debug)
+                {
+                    // Before the boot scene, so that the status overlay, not the game, takes the shortcut.
+                    new GameObject("QAStatusUI").AddComponent<QAStatusUI>();
+                }
                 BootScene.Create();
-                if (args.Length > 0 && args[0] == "debug")
+                if (debug)
                 {
                     BootScene.CreateDebugPanels();
                 }

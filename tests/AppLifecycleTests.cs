@@ -26,8 +26,8 @@ namespace Tests
             }
         }
 
-        // The debug start adds the status overlay after the boot scene, so the game's QuickActionManager still takes the
-        // launch shortcut.
+        // The debug start adds the status overlay before the boot scene, so the overlay, not the game, takes the
+        // shortcut at launch and on resume.
         [Fact]
         public void TheDebugStartDrawsTheQuickActionStatusOverlay()
         {
@@ -35,11 +35,12 @@ namespace Tests
             {
                 Directory.CreateDirectory(run.SaveFolder);
                 File.WriteAllText(Path.Combine(run.SaveFolder, "FIRST_STORY_KEY"), "FIRST_STORY_KEY\n");
-                run.Settings["QUICK_ACTION"] = "NIGHT";
-                string screen = run.Play("wait 8", "screen");
-                Assert.Contains("<b>Shortcut Used: </b>", screen);
-                Assert.Contains("<b>QuickAction Support: </b>\n  No Support", screen);
-                Assert.Contains(NightLocked, screen);
+                run.Settings["QUICK_ACTION"] = "SHOP";
+                string plain = run.Play("wait 8", "screen", "resume NIGHT", "wait 1", "screen");
+                int resumed = plain.LastIndexOf("scene ");
+                Assert.Contains("<b>Shortcut Used: </b>\n{\"type\":\"SHOP\",\"isAwakeFromBackground\":false}", plain.Substring(0, resumed));
+                Assert.Contains("<b>Shortcut Used: </b>\n{\"type\":\"NIGHT\",\"isAwakeFromBackground\":true}", plain.Substring(resumed));
+                Assert.DoesNotContain(NightLocked, plain);
             }
         }
 
