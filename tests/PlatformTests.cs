@@ -188,17 +188,6 @@ namespace Tests
             }
         }
 
-        // Parse tasks continue on the thread pool, off the frame loop: wait for them without running frames.
-        private static bool Settle(Func<bool> done)
-        {
-            for (int i = 0; i < 500 && !done(); i++)
-            {
-                System.Threading.Thread.Sleep(10);
-            }
-            System.Threading.Thread.Sleep(50);
-            return done();
-        }
-
         private static int[] Ints(object list) => ((System.Collections.IEnumerable)list).Cast<object>().Select(Convert.ToInt32).ToArray();
 
         [Fact]
@@ -209,7 +198,11 @@ namespace Tests
                 Transform windows = GameObject.Find("WindowCanvas").transform;
                 PlayerModel.Instance.DayStarRecordDic[100] = 3;
                 CloudDataManager.Instance.UpdateCloudData();
-                Assert.True(Settle(() => windows.childCount == 2));
+                // Parse answers off the main thread; the game takes each answer up in a frame.
+                System.Threading.Thread.Sleep(200);
+                Assert.Equal(1, windows.childCount);
+                Assert.True(game.RunUntil(() => windows.childCount == 2));
+                Assert.NotNull(GameObject.Find("EventSystem"));
                 game.Run(1.5f);
                 Assert.True(EventSystem.Tap(GameObject.Find("WindowCanvas/OKWindow(Clone)/Panel/WindowBG/OKButton")));
                 game.Run(1f);
@@ -223,7 +216,7 @@ namespace Tests
                 int money = PlayerModel.Instance.MoneyNum + 100;
 
                 CloudDataManager.Instance.UpdateCloudData();
-                Assert.True(Settle(() => windows.childCount == 2));
+                Assert.True(game.RunUntil(() => windows.childCount == 2));
                 Assert.Equal(money, PlayerModel.Instance.MoneyNum);
                 Assert.Equal(3, PlayerModel.Instance.DayStarRecordDic[100]);
                 Assert.Equal(1, PlayerModel.Instance.DayStarRecordDic[101]);

@@ -1,9 +1,12 @@
-// Stand-in for Unity's player loop: EngineLoop (stand-in only), Time, messages, lifecycle, MonoBehaviour, coroutines, Invoke.
+// Stand-in for Unity's player loop: EngineLoop (stand-in only), Time, messages, lifecycle, MonoBehaviour, coroutines, Invoke,
+// and the main thread's SynchronizationContext.
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -368,6 +371,16 @@ namespace UnityEngine
         private static double fixedAccumulator;
         private const double Eps = 1e-6;
 
+        // As Unity's UnitySynchronizationContext: work posted to the main thread (task continuations) runs in its next frame.
+        private sealed class MainThreadContext : SynchronizationContext
+        {
+            internal readonly ConcurrentQueue<(SendOrPostCallback work, object state)> posted = new ConcurrentQueue<(SendOrPostCallback, object)>();
+
+            public override void Post(SendOrPostCallback d, object state) => posted.Enqueue((d, state));
+        }
+
+        private static readonly MainThreadContext mainThread = new MainThreadContext();
+
         public static event Action PreUpdate;
         public static event Action PostUpdate;
         public static event Action OnReset;
@@ -409,6 +422,7 @@ namespace UnityEngine
 
         public static void Step()
         {
+            SynchronizationContext.SetSynchronizationContext(mainThread);
             objects.RemoveAll(g => g.destroyed);
             components.RemoveAll(c => c.destroyed);
             Time.frameCount++;
@@ -466,6 +480,10 @@ namespace UnityEngine
                 }
             }
             ResumeWhere(Ready);
+            while (mainThread.posted.TryDequeue(out var post))
+            {
+                Raise(() => post.work(post.state));
+            }
             Raise(PostUpdate);
             CallAll("LateUpdate");
             Renderer.UpdateVisibility();
@@ -681,6 +699,7 @@ namespace UnityEngine
             destroyQueue.Clear();
             routines.Clear();
             invokes.Clear();
+            mainThread.posted.Clear();
             Errors.Clear();
             Resources.ClearCache();
             PlayerPrefs.Reload();

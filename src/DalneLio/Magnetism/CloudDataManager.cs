@@ -10,6 +10,8 @@ namespace DalneLio.Magnetism
 
     using System.Linq;
 
+    using System.Threading.Tasks;
+
     using UnityEngine;
 
     /// <summary>
@@ -297,7 +299,7 @@ namespace DalneLio.Magnetism
                         HiddenBlock();
                         DisplayUtil.ShowOKWindow("Notify_UpdateSuc", null, null);
                     }
-                }
+                }, TaskScheduler.FromCurrentSynchronizationContext()
             );
         }
 
@@ -327,7 +329,7 @@ namespace DalneLio.Magnetism
                             }
                         }
                     }
-                }
+                }, TaskScheduler.FromCurrentSynchronizationContext()
             );
         }
 
@@ -359,7 +361,7 @@ namespace DalneLio.Magnetism
                     {
                         SaveToCloud();
                     }
-                }
+                }, TaskScheduler.FromCurrentSynchronizationContext()
             );
         }
 
@@ -387,7 +389,7 @@ namespace DalneLio.Magnetism
                     {
                         LoadDataFromCloud(PlayerDataObject, HandlePlayerCloudData);
                     }
-                }
+                }, TaskScheduler.FromCurrentSynchronizationContext()
             );
         }
 
