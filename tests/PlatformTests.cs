@@ -190,6 +190,8 @@ namespace Tests
 
         private static int[] Ints(object list) => ((System.Collections.IEnumerable)list).Cast<object>().Select(Convert.ToInt32).ToArray();
 
+        private static int CloudCopies() => ParseObject.GetQuery("PlayerDataObject").FindAsync().Result.Count();
+
         [Fact]
         public void CloudSaveRegistersThenMergesTheProgressWithTheCloudCopyBothWays()
         {
@@ -210,18 +212,46 @@ namespace Tests
                 ParseObject cloud = ParseObject.GetQuery("PlayerDataObject").WhereEqualTo("PlayerUserNameKey", ParseUser.CurrentUser.Username).FindAsync().Result.Single();
                 Assert.Equal(new[] { 100 }, Ints(cloud["DayStarRecordDicKeys"]));
                 cloud["MoneyNum"] = PlayerModel.Instance.MoneyNum + 100;
+                cloud["NewSectionMap"] = PlayerModel.Instance.NewSectionMap + 1;
                 cloud["DayStarRecordDicKeys"] = new[] { 100, 101 };
                 cloud["DayStarRecordDicValues"] = new[] { 2, 1 };
                 cloud.SaveAsync().Wait();
-                int money = PlayerModel.Instance.MoneyNum + 100;
+                int money = PlayerModel.Instance.MoneyNum + 100, map = PlayerModel.Instance.NewSectionMap + 1;
 
                 CloudDataManager.Instance.UpdateCloudData();
                 Assert.True(game.RunUntil(() => windows.childCount == 2));
                 Assert.Equal(money, PlayerModel.Instance.MoneyNum);
+                Assert.Equal(map, PlayerModel.Instance.NewSectionMap);
                 Assert.Equal(3, PlayerModel.Instance.DayStarRecordDic[100]);
                 Assert.Equal(1, PlayerModel.Instance.DayStarRecordDic[101]);
                 cloud = ParseObject.GetQuery("PlayerDataObject").FindAsync().Result.Single();
                 Assert.Equal(new[] { 3, 1 }, Ints(cloud["DayStarRecordDicValues"]));
+                Assert.Equal(map, cloud.Get<int>("NewSectionMap"));
+            }
+        }
+
+        // A second device on the same Parse server (the first one's store, without its login), then a user of it whose
+        // first upload never landed.
+        [Fact]
+        public void CloudSaveOnASecondDeviceGetsAnAccountOfItsOwnAndAUserWithNoCloudCopyUploadsOne()
+        {
+            string store;
+            using (var game = new InProcessGame())
+            {
+                CloudDataManager.Instance.UpdateCloudData();
+                Assert.True(game.RunUntil(() => GameObject.Find("WindowCanvas").transform.childCount == 2));
+                store = File.ReadAllText(Path.Combine(game.SaveFolder, "parse_store.json")).Replace("\"currentUser\"", "\"firstDevice\"");
+            }
+            using (var game = new InProcessGame(beforeBoot: () => File.WriteAllText(Path.Combine(Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH"), "parse_store.json"), store)))
+            {
+                Assert.Null(ParseUser.CurrentUser);
+                CloudDataManager.Instance.UpdateCloudData();
+                Assert.True(game.RunUntil(() => GameObject.Find("WindowCanvas").transform.childCount == 2));
+                Assert.Equal(2, CloudCopies());
+
+                new ParseUser { Username = "player", Password = "secret" }.SignUpAsync().Wait();
+                CloudDataManager.Instance.UpdateCloudData();
+                Assert.True(game.RunUntil(() => GameObject.Find("EventSystem") != null && CloudCopies() == 3));
             }
         }
 

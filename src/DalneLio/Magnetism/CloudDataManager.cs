@@ -92,7 +92,8 @@ namespace DalneLio.Magnetism
             else
             {
                 DisplayUtil.ShowOKCancelWindow("Notify_RegisterOrLogin", PopDlgAction, null, null);
-                RegisterUser("demo_player", "PASSWORD_PLACEHOLDER");
+                // An account of this device's own, which Parse keeps logged in.
+                RegisterUser(Guid.NewGuid().ToString("N"), Guid.NewGuid().ToString("N"));
             }
         }
 
@@ -170,6 +171,7 @@ namespace DalneLio.Magnetism
             playerModel.MoneyNum = playerModel.MoneyNum > cloudMoneyNum ? playerModel.MoneyNum : cloudMoneyNum;
             playerModel.StarNum = playerModel.StarNum > cloudStarNum ? playerModel.StarNum : cloudStarNum;
             playerModel.CurrentHealth = playerModel.CurrentHealth > cloudCurrentHealth ? playerModel.CurrentHealth : cloudCurrentHealth;
+            playerModel.NewSectionMap = playerModel.NewSectionMap > cloudNewSectionMap ? playerModel.NewSectionMap : cloudNewSectionMap;
             playerModel.NewDaySection = playerModel.NewDaySection > cloudNewDaySection ? playerModel.NewDaySection : cloudNewDaySection;
             playerModel.NewNightSection = playerModel.NewNightSection > cloudNewNightSection ? playerModel.NewNightSection : cloudNewNightSection;
             CompareDictionary(playerModel.DayTimeRecordDic, cloudDayTimeRecordDic);
@@ -321,6 +323,12 @@ namespace DalneLio.Magnetism
                     else
                     {
                         IEnumerable<ParseObject> players = t.Result;
+                        if (!players.Any())
+                        {
+                            // No cloud copy yet: upload the local data.
+                            SaveToCloud();
+                        }
+
                         foreach (var player in players)
                         {
                             if (receiveAction != null)
