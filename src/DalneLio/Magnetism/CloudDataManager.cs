@@ -298,6 +298,7 @@ namespace DalneLio.Magnetism
                     }
                     else
                     {
+                        WaitTimes = 0;
                         HiddenBlock();
                         DisplayUtil.ShowOKWindow("Notify_UpdateSuc", null, null);
                     }
@@ -386,7 +387,7 @@ namespace DalneLio.Magnetism
                 return;
             }
 
-            HiddenBlock();
+            ShowBlock();
             ParseUser.LogInAsync(username, password).ContinueWith(t =>
                 {
                     if (t.IsFaulted || t.IsCanceled)
@@ -427,6 +428,7 @@ namespace DalneLio.Magnetism
             }
             else
             {
+                WaitTimes = 0;
                 HiddenBlock();
                 DisplayUtil.ShowOKWindow("Notify_RegisterOrLoginFaild", null, null);
             }
