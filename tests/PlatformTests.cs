@@ -175,6 +175,15 @@ namespace Tests
                     Assert.Contains("link_info=", link.body);
                     Assert.Contains(Uri.EscapeDataString("a \\\"quoted\\\" line"), link.body);
 
+                    // Not a story user: the panel closes and nothing is posted.
+                    server.StoryUser = false;
+                    kakao.KakaoShare(KakaoSDKMgr.SHARE_TYPE.LINK, "title", "line", ok => shared = ok);
+                    Assert.True(EventSystem.Tap(kakao.shareBtn.gameObject));
+                    Assert.True(game.RunUntil(() => kakao.transform.localScale == Vector3.zero));
+                    System.Threading.Thread.Sleep(200);
+                    Assert.Single(server.Requests, r => r.path == "/v1/api/story/post/link");
+                    server.StoryUser = true;
+
                     shared = null;
                     kakao.KakaoShare(KakaoSDKMgr.SHARE_TYPE.SCREENSHOT, "title", "photo", ok => shared = ok);
                     game.Run(0.1f);
@@ -184,6 +193,13 @@ namespace Tests
                     var photo = server.Requests.Single(r => r.path == "/v1/api/story/post/photo");
                     Assert.Contains(Uri.EscapeDataString("[\"/story/img/1.png\"]"), photo.body);
                     Assert.Equal(2, server.Requests.Count(r => r.path == "/oauth/token"));
+
+                    // After a logout, the next share logs in again.
+                    kakao.LoginOut();
+                    kakao.KakaoShare(KakaoSDKMgr.SHARE_TYPE.LINK, "title", "line", ok => shared = ok);
+                    Assert.True(EventSystem.Tap(kakao.shareBtn.gameObject));
+                    Assert.True(kakao.webview.Visibility);
+                    Assert.StartsWith(server.Url + "/oauth/authorize?client_id=", kakao.webview.Url);
                 }
             }
         }

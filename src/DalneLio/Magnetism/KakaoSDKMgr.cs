@@ -86,6 +86,10 @@ namespace DalneLio.Magnetism
         #region Share Data
         private bool isLoaded = false;
         public bool IsLogined { get; set; }
+        /// <summary>
+        /// Set when the story-user check passed, for the share it calls again.
+        /// </summary>
+        private bool isStoryUserChecked = false;
         private System.Action actionAfterSuccessLogin = null;
         private SHARE_TYPE shareType;
         /// <summary>
@@ -395,9 +399,10 @@ namespace DalneLio.Magnetism
 
         /// <summary>
         /// Without a login, this opens the login page and returns false, so the caller stops and
-        /// waits for StartLoginProcess to retry. With a login, it queries the story-user endpoint;
-        /// if the value contains "false" or "False" (the result of false.ToString()), it closes the
-        /// panel and shows the same toast as a failed share.
+        /// waits for StartLoginProcess to retry. With a login, it queries the story-user endpoint and
+        /// returns false; if the value contains "false" or "False" (the result of false.ToString()), it
+        /// closes the panel and shows the same toast as a failed share, else it calls
+        /// OnClickShareButton again, and then returns true.
         /// </summary>
         bool CanIShare()
         {
@@ -406,6 +411,11 @@ namespace DalneLio.Magnetism
             {
                 StartLogin();
                 canShare = false;
+                return canShare;
+            }
+            if (isStoryUserChecked)
+            {
+                isStoryUserChecked = false;
                 return canShare;
             }
             //check if we has some authorize to share story
@@ -425,7 +435,13 @@ namespace DalneLio.Magnetism
                     OnClickCloseButton();
                     ToastView.Instance.ShowToast("작업이 실패");
                 }
+                else
+                {
+                    isStoryUserChecked = true;
+                    OnClickShareButton();
+                }
             }, tokenAuthrizeHeader));
+            canShare = false;
             return canShare;
         }
 
@@ -567,8 +583,8 @@ namespace DalneLio.Magnetism
         }
 
         /// <summary>
-        /// Does nothing unless logged in; the reply is ignored, and IsLogined and the stored header
-        /// keep their values.
+        /// Does nothing unless logged in; the reply is ignored, and IsLogined turns false, so the
+        /// next share logs in again.
         /// </summary>
         public void LoginOut()
         {
@@ -580,10 +596,11 @@ namespace DalneLio.Magnetism
             StartCoroutine(HttpCommunicator.getInstance().sendPostRequestWithHeader(logout_url, tokenAuthrizeHeader, null, (result) =>
             {
             }));
+            IsLogined = false;
         }
 
         /// <summary>
-        /// Like LoginOut, this runs only when logged in, ignores the reply and leaves the login
+        /// Like LoginOut, this runs only when logged in and ignores the reply, but it leaves the login
         /// state unchanged.
         /// </summary>
         public void UnLinkApp()
