@@ -189,21 +189,29 @@ namespace DalneLio.Magnetism
                     break;
             }
 
-            // Before login, either share method only starts the login and returns early;
-            // StartLoginProcess calls this method again once a token is stored. Each call starts
-            // its own timeout.
-            StartCoroutine(CoCheckRequestOutTime());
+            // Before login or the story-user check, either share method returns early, and
+            // StartLoginProcess or the check calls this method again; only the call whose request
+            // went out, with the loading indicator up, starts the timeout.
+            if (LoadingWait.Instance.loadingState == LoadingWait.LOADING_STATE.LOADING)
+            {
+                StartCoroutine(CoCheckRequestOutTime());
+            }
         }
 
         /// <summary>
-        /// After shareOutTime, acts only if the loading indicator is still showing: it closes the
-        /// panel and shows the connection error window, whose confirmation clears the indicator.
+        /// After shareOutTime, acts only if the loading indicator is still showing: it reports the
+        /// failure to the caller, closes the panel and shows the connection error window, whose
+        /// confirmation clears the indicator.
         /// </summary>
         private IEnumerator CoCheckRequestOutTime()
         {
             yield return new WaitForSeconds(shareOutTime);
             if (LoadingWait.Instance.loadingState == LoadingWait.LOADING_STATE.LOADING)
             {
+                if (shareResult != null)
+                {
+                    shareResult(false);
+                }
                 OnClickCloseButton();
                 DisplayUtil.ShowOKWindow("Shop/Error_ConnectFailed", () =>
                 {
@@ -213,8 +221,8 @@ namespace DalneLio.Magnetism
         }
 
         /// <summary>
-        /// Resets the panel to its hidden state: web view off, scale zero, captured texture
-        /// destroyed and sprite references dropped, so the next link share reloads its sprite.
+        /// Resets the panel to its hidden state: web view off, scale zero, captured texture and its
+        /// sprite destroyed and sprite references dropped, so the next link share reloads its sprite.
         /// StopAllCoroutines also ends the HTTP, capture and timeout coroutines started on this
         /// component.
         /// </summary>
@@ -224,6 +232,10 @@ namespace DalneLio.Magnetism
             this.transform.localScale = Vector3.zero;
             if (texture != null)
             {
+                if (reviewImg.sprite != originSprite)
+                {
+                    Destroy(reviewImg.sprite);
+                }
                 Destroy(texture);
                 texture = null;
             }
@@ -423,6 +435,10 @@ namespace DalneLio.Magnetism
             {
                 if (result == null)
                 {
+                    if (shareResult != null)
+                    {
+                        shareResult(false);
+                    }
                     OnClickCloseButton();
                     ToastView.Instance.ShowToast("작업이 실패");
                     return;
@@ -432,6 +448,10 @@ namespace DalneLio.Magnetism
                 if (isValid.Contains("false") || isValid.Contains(false.ToString()))
                 {
                     canShare = false;
+                    if (shareResult != null)
+                    {
+                        shareResult(false);
+                    }
                     OnClickCloseButton();
                     ToastView.Instance.ShowToast("작업이 실패");
                 }
