@@ -67,6 +67,7 @@ public class DynamicShortcut
 		int state = 0;
 		string propertyName = string.Empty;
 		string propertyValue = string.Empty;
+		bool escaped = false;
 		StringBuilder builder = new StringBuilder();
 
 		char[] chars = json.ToCharArray();
@@ -85,10 +86,9 @@ public class DynamicShortcut
 					break;
 				//first inner string
 				case 1:
-					// A quote preceded by a backslash is kept as text, so escaped quotes stay in
-					// the raw string passed to FromJsonString.
-					if (chars[i] == '\"' &&
-						(i == 0 || chars[i - 1] != '\\'))
+					// A quote escaped by a backslash (not one after an escaped backslash) is kept
+					// as text, so escaped quotes stay in the raw string passed to FromJsonString.
+					if (chars[i] == '\"' && !escaped)
 					{
 						//close quote
 						propertyName = builder.ToString();
@@ -97,6 +97,7 @@ public class DynamicShortcut
 					}
 					else
 					{
+						escaped = chars[i] == '\\' && !escaped;
 						builder.Append(chars[i]);
 					}
 					break;
@@ -110,8 +111,7 @@ public class DynamicShortcut
 					break;
 				//second inner string
 				case 3:
-					if (chars[i] == '\"' &&
-						(i == 0 || chars[i - 1] != '\\'))
+					if (chars[i] == '\"' && !escaped)
 					{
 						//close quote
 						propertyValue = builder.ToString();
@@ -121,6 +121,7 @@ public class DynamicShortcut
 					}
 					else
 					{
+						escaped = chars[i] == '\\' && !escaped;
 						builder.Append(chars[i]);
 					}
 					break;

@@ -173,7 +173,10 @@ namespace DalneLio.Magnetism
 			WWW www = new WWW(url, form);
 			yield return www;
 			if (result == null)
+			{
+				www.Dispose();
 				yield break;
+			}
 			if(!string.IsNullOrEmpty(www.error))
 			{
 				Debug.LogError(www.error);
@@ -182,6 +185,7 @@ namespace DalneLio.Magnetism
 			else{
 				result(www.text);
 			}
+			www.Dispose();
 		}
 
         // 不能启动协助.
