@@ -620,8 +620,7 @@ namespace DalneLio.Magnetism
         }
 
         /// <summary>
-        /// Like LoginOut, this runs only when logged in and ignores the reply, but it leaves the login
-        /// state unchanged.
+        /// Like LoginOut, this runs only when logged in, ignores the reply and turns IsLogined false.
         /// </summary>
         public void UnLinkApp()
         {
@@ -633,6 +632,7 @@ namespace DalneLio.Magnetism
             StartCoroutine(HttpCommunicator.getInstance().sendPostRequestWithHeader(unLink_url, tokenAuthrizeHeader, null, (result) =>
             {
             }));
+            IsLogined = false;
         }
     }
 }
