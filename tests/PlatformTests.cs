@@ -175,6 +175,15 @@ namespace Tests
                     Assert.Contains("link_info=", link.body);
                     Assert.Contains(Uri.EscapeDataString("a \\\"quoted\\\" line"), link.body);
 
+                    // Not a story user: the panel closes and nothing is posted.
+                    server.StoryUser = false;
+                    kakao.KakaoShare(KakaoSDKMgr.SHARE_TYPE.LINK, "title", "line", ok => shared = ok);
+                    Assert.True(EventSystem.Tap(kakao.shareBtn.gameObject));
+                    Assert.True(game.RunUntil(() => kakao.transform.localScale == Vector3.zero));
+                    System.Threading.Thread.Sleep(200);
+                    Assert.Single(server.Requests, r => r.path == "/v1/api/story/post/link");
+                    server.StoryUser = true;
+
                     shared = null;
                     kakao.KakaoShare(KakaoSDKMgr.SHARE_TYPE.SCREENSHOT, "title", "photo", ok => shared = ok);
                     game.Run(0.1f);
@@ -184,22 +193,20 @@ namespace Tests
                     var photo = server.Requests.Single(r => r.path == "/v1/api/story/post/photo");
                     Assert.Contains(Uri.EscapeDataString("[\"/story/img/1.png\"]"), photo.body);
                     Assert.Equal(2, server.Requests.Count(r => r.path == "/oauth/token"));
+
+                    // After a logout, the next share logs in again.
+                    kakao.LoginOut();
+                    kakao.KakaoShare(KakaoSDKMgr.SHARE_TYPE.LINK, "title", "line", ok => shared = ok);
+                    Assert.True(EventSystem.Tap(kakao.shareBtn.gameObject));
+                    Assert.True(kakao.webview.Visibility);
+                    Assert.StartsWith(server.Url + "/oauth/authorize?client_id=", kakao.webview.Url);
                 }
             }
         }
 
-        // Parse tasks continue on the thread pool, off the frame loop: wait for them without running frames.
-        private static bool Settle(Func<bool> done)
-        {
-            for (int i = 0; i < 500 && !done(); i++)
-            {
-                System.Threading.Thread.Sleep(10);
-            }
-            System.Threading.Thread.Sleep(50);
-            return done();
-        }
-
         private static int[] Ints(object list) => ((System.Collections.IEnumerable)list).Cast<object>().Select(Convert.ToInt32).ToArray();
+
+        private static int CloudCopies() => ParseObject.GetQuery("PlayerDataObject").FindAsync().Result.Count();
 
         [Fact]
         public void CloudSaveRegistersThenMergesTheProgressWithTheCloudCopyBothWays()
@@ -209,7 +216,11 @@ namespace Tests
                 Transform windows = GameObject.Find("WindowCanvas").transform;
                 PlayerModel.Instance.DayStarRecordDic[100] = 3;
                 CloudDataManager.Instance.UpdateCloudData();
-                Assert.True(Settle(() => windows.childCount == 2));
+                // Parse answers off the main thread; the game takes each answer up in a frame.
+                System.Threading.Thread.Sleep(200);
+                Assert.Equal(1, windows.childCount);
+                Assert.True(game.RunUntil(() => windows.childCount == 2));
+                Assert.NotNull(GameObject.Find("EventSystem"));
                 game.Run(1.5f);
                 Assert.True(EventSystem.Tap(GameObject.Find("WindowCanvas/OKWindow(Clone)/Panel/WindowBG/OKButton")));
                 game.Run(1f);
@@ -217,18 +228,46 @@ namespace Tests
                 ParseObject cloud = ParseObject.GetQuery("PlayerDataObject").WhereEqualTo("PlayerUserNameKey", ParseUser.CurrentUser.Username).FindAsync().Result.Single();
                 Assert.Equal(new[] { 100 }, Ints(cloud["DayStarRecordDicKeys"]));
                 cloud["MoneyNum"] = PlayerModel.Instance.MoneyNum + 100;
+                cloud["NewSectionMap"] = PlayerModel.Instance.NewSectionMap + 1;
                 cloud["DayStarRecordDicKeys"] = new[] { 100, 101 };
                 cloud["DayStarRecordDicValues"] = new[] { 2, 1 };
                 cloud.SaveAsync().Wait();
-                int money = PlayerModel.Instance.MoneyNum + 100;
+                int money = PlayerModel.Instance.MoneyNum + 100, map = PlayerModel.Instance.NewSectionMap + 1;
 
                 CloudDataManager.Instance.UpdateCloudData();
-                Assert.True(Settle(() => windows.childCount == 2));
+                Assert.True(game.RunUntil(() => windows.childCount == 2));
                 Assert.Equal(money, PlayerModel.Instance.MoneyNum);
+                Assert.Equal(map, PlayerModel.Instance.NewSectionMap);
                 Assert.Equal(3, PlayerModel.Instance.DayStarRecordDic[100]);
                 Assert.Equal(1, PlayerModel.Instance.DayStarRecordDic[101]);
                 cloud = ParseObject.GetQuery("PlayerDataObject").FindAsync().Result.Single();
                 Assert.Equal(new[] { 3, 1 }, Ints(cloud["DayStarRecordDicValues"]));
+                Assert.Equal(map, cloud.Get<int>("NewSectionMap"));
+            }
+        }
+
+        // A second device on the same Parse server (the first one's store, without its login), then a user of it whose
+        // first upload never landed.
+        [Fact]
+        public void CloudSaveOnASecondDeviceGetsAnAccountOfItsOwnAndAUserWithNoCloudCopyUploadsOne()
+        {
+            string store;
+            using (var game = new InProcessGame())
+            {
+                CloudDataManager.Instance.UpdateCloudData();
+                Assert.True(game.RunUntil(() => GameObject.Find("WindowCanvas").transform.childCount == 2));
+                store = File.ReadAllText(Path.Combine(game.SaveFolder, "parse_store.json")).Replace("\"currentUser\"", "\"firstDevice\"");
+            }
+            using (var game = new InProcessGame(beforeBoot: () => File.WriteAllText(Path.Combine(Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH"), "parse_store.json"), store)))
+            {
+                Assert.Null(ParseUser.CurrentUser);
+                CloudDataManager.Instance.UpdateCloudData();
+                Assert.True(game.RunUntil(() => GameObject.Find("WindowCanvas").transform.childCount == 2));
+                Assert.Equal(2, CloudCopies());
+
+                new ParseUser { Username = "player", Password = "secret" }.SignUpAsync().Wait();
+                CloudDataManager.Instance.UpdateCloudData();
+                Assert.True(game.RunUntil(() => GameObject.Find("EventSystem") != null && CloudCopies() == 3));
             }
         }
 

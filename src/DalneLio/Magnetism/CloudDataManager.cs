@@ -10,6 +10,8 @@ namespace DalneLio.Magnetism
 
     using System.Linq;
 
+    using System.Threading.Tasks;
+
     using UnityEngine;
 
     /// <summary>
@@ -90,7 +92,8 @@ namespace DalneLio.Magnetism
             else
             {
                 DisplayUtil.ShowOKCancelWindow("Notify_RegisterOrLogin", PopDlgAction, null, null);
-                RegisterUser("demo_player", "PASSWORD_PLACEHOLDER");
+                // An account of this device's own, which Parse keeps logged in.
+                RegisterUser(Guid.NewGuid().ToString("N"), Guid.NewGuid().ToString("N"));
             }
         }
 
@@ -168,6 +171,7 @@ namespace DalneLio.Magnetism
             playerModel.MoneyNum = playerModel.MoneyNum > cloudMoneyNum ? playerModel.MoneyNum : cloudMoneyNum;
             playerModel.StarNum = playerModel.StarNum > cloudStarNum ? playerModel.StarNum : cloudStarNum;
             playerModel.CurrentHealth = playerModel.CurrentHealth > cloudCurrentHealth ? playerModel.CurrentHealth : cloudCurrentHealth;
+            playerModel.NewSectionMap = playerModel.NewSectionMap > cloudNewSectionMap ? playerModel.NewSectionMap : cloudNewSectionMap;
             playerModel.NewDaySection = playerModel.NewDaySection > cloudNewDaySection ? playerModel.NewDaySection : cloudNewDaySection;
             playerModel.NewNightSection = playerModel.NewNightSection > cloudNewNightSection ? playerModel.NewNightSection : cloudNewNightSection;
             CompareDictionary(playerModel.DayTimeRecordDic, cloudDayTimeRecordDic);
@@ -294,10 +298,11 @@ namespace DalneLio.Magnetism
                     }
                     else
                     {
+                        WaitTimes = 0;
                         HiddenBlock();
                         DisplayUtil.ShowOKWindow("Notify_UpdateSuc", null, null);
                     }
-                }
+                }, TaskScheduler.FromCurrentSynchronizationContext()
             );
         }
 
@@ -319,6 +324,12 @@ namespace DalneLio.Magnetism
                     else
                     {
                         IEnumerable<ParseObject> players = t.Result;
+                        if (!players.Any())
+                        {
+                            // No cloud copy yet: upload the local data.
+                            SaveToCloud();
+                        }
+
                         foreach (var player in players)
                         {
                             if (receiveAction != null)
@@ -327,7 +338,7 @@ namespace DalneLio.Magnetism
                             }
                         }
                     }
-                }
+                }, TaskScheduler.FromCurrentSynchronizationContext()
             );
         }
 
@@ -359,7 +370,7 @@ namespace DalneLio.Magnetism
                     {
                         SaveToCloud();
                     }
-                }
+                }, TaskScheduler.FromCurrentSynchronizationContext()
             );
         }
 
@@ -376,7 +387,7 @@ namespace DalneLio.Magnetism
                 return;
             }
 
-            HiddenBlock();
+            ShowBlock();
             ParseUser.LogInAsync(username, password).ContinueWith(t =>
                 {
                     if (t.IsFaulted || t.IsCanceled)
@@ -387,7 +398,7 @@ namespace DalneLio.Magnetism
                     {
                         LoadDataFromCloud(PlayerDataObject, HandlePlayerCloudData);
                     }
-                }
+                }, TaskScheduler.FromCurrentSynchronizationContext()
             );
         }
 
@@ -417,6 +428,7 @@ namespace DalneLio.Magnetism
             }
             else
             {
+                WaitTimes = 0;
                 HiddenBlock();
                 DisplayUtil.ShowOKWindow("Notify_RegisterOrLoginFaild", null, null);
             }

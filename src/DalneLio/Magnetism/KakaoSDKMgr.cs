@@ -86,6 +86,10 @@ namespace DalneLio.Magnetism
         #region Share Data
         private bool isLoaded = false;
         public bool IsLogined { get; set; }
+        /// <summary>
+        /// Set when the story-user check passed, for the share it calls again.
+        /// </summary>
+        private bool isStoryUserChecked = false;
         private System.Action actionAfterSuccessLogin = null;
         private SHARE_TYPE shareType;
         /// <summary>
@@ -185,21 +189,29 @@ namespace DalneLio.Magnetism
                     break;
             }
 
-            // Before login, either share method only starts the login and returns early;
-            // StartLoginProcess calls this method again once a token is stored. Each call starts
-            // its own timeout.
-            StartCoroutine(CoCheckRequestOutTime());
+            // Before login or the story-user check, either share method returns early, and
+            // StartLoginProcess or the check calls this method again; only the call whose request
+            // went out, with the loading indicator up, starts the timeout.
+            if (LoadingWait.Instance.loadingState == LoadingWait.LOADING_STATE.LOADING)
+            {
+                StartCoroutine(CoCheckRequestOutTime());
+            }
         }
 
         /// <summary>
-        /// After shareOutTime, acts only if the loading indicator is still showing: it closes the
-        /// panel and shows the connection error window, whose confirmation clears the indicator.
+        /// After shareOutTime, acts only if the loading indicator is still showing: it reports the
+        /// failure to the caller, closes the panel and shows the connection error window, whose
+        /// confirmation clears the indicator.
         /// </summary>
         private IEnumerator CoCheckRequestOutTime()
         {
             yield return new WaitForSeconds(shareOutTime);
             if (LoadingWait.Instance.loadingState == LoadingWait.LOADING_STATE.LOADING)
             {
+                if (shareResult != null)
+                {
+                    shareResult(false);
+                }
                 OnClickCloseButton();
                 DisplayUtil.ShowOKWindow("Shop/Error_ConnectFailed", () =>
                 {
@@ -209,8 +221,8 @@ namespace DalneLio.Magnetism
         }
 
         /// <summary>
-        /// Resets the panel to its hidden state: web view off, scale zero, captured texture
-        /// destroyed and sprite references dropped, so the next link share reloads its sprite.
+        /// Resets the panel to its hidden state: web view off, scale zero, captured texture and its
+        /// sprite destroyed and sprite references dropped, so the next link share reloads its sprite.
         /// StopAllCoroutines also ends the HTTP, capture and timeout coroutines started on this
         /// component.
         /// </summary>
@@ -220,6 +232,10 @@ namespace DalneLio.Magnetism
             this.transform.localScale = Vector3.zero;
             if (texture != null)
             {
+                if (reviewImg.sprite != originSprite)
+                {
+                    Destroy(reviewImg.sprite);
+                }
                 Destroy(texture);
                 texture = null;
             }
@@ -395,9 +411,10 @@ namespace DalneLio.Magnetism
 
         /// <summary>
         /// Without a login, this opens the login page and returns false, so the caller stops and
-        /// waits for StartLoginProcess to retry. With a login, it queries the story-user endpoint;
-        /// if the value contains "false" or "False" (the result of false.ToString()), it closes the
-        /// panel and shows the same toast as a failed share.
+        /// waits for StartLoginProcess to retry. With a login, it queries the story-user endpoint and
+        /// returns false; if the value contains "false" or "False" (the result of false.ToString()), it
+        /// closes the panel and shows the same toast as a failed share, else it calls
+        /// OnClickShareButton again, and then returns true.
         /// </summary>
         bool CanIShare()
         {
@@ -408,11 +425,20 @@ namespace DalneLio.Magnetism
                 canShare = false;
                 return canShare;
             }
+            if (isStoryUserChecked)
+            {
+                isStoryUserChecked = false;
+                return canShare;
+            }
             //check if we has some authorize to share story
             StartCoroutine(HttpCommunicator.getInstance().sendGetRequest(isStoyUser_url, (result) =>
             {
                 if (result == null)
                 {
+                    if (shareResult != null)
+                    {
+                        shareResult(false);
+                    }
                     OnClickCloseButton();
                     ToastView.Instance.ShowToast("작업이 실패");
                     return;
@@ -422,10 +448,20 @@ namespace DalneLio.Magnetism
                 if (isValid.Contains("false") || isValid.Contains(false.ToString()))
                 {
                     canShare = false;
+                    if (shareResult != null)
+                    {
+                        shareResult(false);
+                    }
                     OnClickCloseButton();
                     ToastView.Instance.ShowToast("작업이 실패");
                 }
+                else
+                {
+                    isStoryUserChecked = true;
+                    OnClickShareButton();
+                }
             }, tokenAuthrizeHeader));
+            canShare = false;
             return canShare;
         }
 
@@ -567,8 +603,8 @@ namespace DalneLio.Magnetism
         }
 
         /// <summary>
-        /// Does nothing unless logged in; the reply is ignored, and IsLogined and the stored header
-        /// keep their values.
+        /// Does nothing unless logged in; the reply is ignored, and IsLogined turns false, so the
+        /// next share logs in again.
         /// </summary>
         public void LoginOut()
         {
@@ -580,11 +616,11 @@ namespace DalneLio.Magnetism
             StartCoroutine(HttpCommunicator.getInstance().sendPostRequestWithHeader(logout_url, tokenAuthrizeHeader, null, (result) =>
             {
             }));
+            IsLogined = false;
         }
 
         /// <summary>
-        /// Like LoginOut, this runs only when logged in, ignores the reply and leaves the login
-        /// state unchanged.
+        /// Like LoginOut, this runs only when logged in, ignores the reply and turns IsLogined false.
         /// </summary>
         public void UnLinkApp()
         {
@@ -596,6 +632,7 @@ namespace DalneLio.Magnetism
             StartCoroutine(HttpCommunicator.getInstance().sendPostRequestWithHeader(unLink_url, tokenAuthrizeHeader, null, (result) =>
             {
             }));
+            IsLogined = false;
         }
     }
 }
