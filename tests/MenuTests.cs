@@ -25,7 +25,9 @@ namespace Tests
         {
             using (var run = new HostRun())
             {
-                string[] screens = Screens(Menu(run, "screen", "drag 3 0 -3 0 0.5", "wait 1", "screen", "drag 3 0 -3 0 0.5", "wait 2",
+                // every map open, as the debug hook opens them
+                string[] screens = Screens(Menu(run, "screen", "send DebugManager OpenAllSections",
+                    "drag 3 0 -3 0 0.5", "wait 1", "screen", "drag 3 0 -3 0 0.5", "wait 2",
                     "click BottomAnchor/SectionPopButton", "click BottomAnchor/SectionList/6", "wait 2", "screen",
                     "click SelectMapPopUpButton", "wait 1", "click SelectMapPopUpButton/Container/0", "wait 2", "screen"));
                 Assert.Contains("FirstSectionGuide spine:ani", screens[0]);
@@ -37,6 +39,22 @@ namespace Tests
                 Assert.Contains("Music playing:MapDayBGM0_loop", screens[3]);
                 Assert.Equal(3, screens[3].Split("UIMap_Day_").Length - 1);
                 Assert.DoesNotContain("Container", screens[3]);
+            }
+        }
+
+        [Fact]
+        public void InDayModeALockedMapIsRefusedByDragAndBySectionList()
+        {
+            using (var run = new HostRun())
+            {
+                HostRun.SavePlayer(run.SaveFolder, 30, 5, 0, 105, 100);
+                string[] screens = Screens(Menu(run, "click LeftTopAnchor/ModeButton", "click LeftTopAnchor/MenuList/DayButton", "wait 2",
+                    "drag 3 0 -3 0 0.5", "wait 2", "screen", "click WindowCanvas/OKWindow(Clone)/Panel/WindowBG/OKButton", "wait 1",
+                    "click BottomAnchor/SectionPopButton", "click BottomAnchor/SectionList/3", "wait 2", "screen"));
+                Assert.Contains("\"Collect 30 stars to open this map.\"", screens[0]);
+                Assert.Contains("Music playing:MapDayBGM0_loop", screens[0]);
+                Assert.Contains("\"Collect 90 stars to open this map.\"", screens[1]);
+                Assert.Contains("Music playing:MapDayBGM0_loop", screens[1]);
             }
         }
 

@@ -269,14 +269,13 @@ namespace DalneLio.Magnetism
         /// <returns></returns>
         public bool IsMaplocked(int targetMapId = -1,int targetSectionID = -1)
         {
-            if(targetSectionID == -1)
-                return false;
+            if(targetSectionID != -1)
+                targetMapId = targetSectionID / 100 - 1;
             
-            targetMapId = targetSectionID / 100 - 1;
             //检查之前有没有解锁过
             if (PlayerModel.Instance.NewSectionMap >= targetMapId)
             {
-                return true;
+                return false;
             }
             //第一张地图不用检查
             if (targetMapId <= 0)
@@ -355,7 +354,7 @@ namespace DalneLio.Magnetism
                     }
             }
             
-            return false;
+            return result;
         }
 
         private void ShowUnlockWindow(int targetMapId, int unlockStarNum, int unlockMoneyNum)
