@@ -96,6 +96,7 @@ namespace Tests
                 Assert.Equal(1, screen.Split('\n').Count(l => l.Trim() == "SectionElement"));
                 Assert.Contains("LifeCountText \"3 / 5\"", screen);
                 Assert.True((Find("BlueCube(Clone)").position - start).magnitude < 0.05f);
+                Assert.True(AudioManager.Instance.MusicSource.volume > 0.9f, "the section's music fades back in");
 
                 screen = game.Do("touch 3.2 -1.95 3", "wait 8", "screen");
                 Assert.Contains("WinWindow(Clone)", screen);

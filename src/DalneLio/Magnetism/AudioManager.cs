@@ -217,13 +217,13 @@ namespace DalneLio.Magnetism
 
             if (!SoundOff && scene != GameScene.Transation)
             {
-                if (transedIsEnded) {
-					return;
-				}
                 if (scene != GameScene.Menu)
                 {
                     MusicSource.DOFade(GetCurrentMusicVolume, GameSceneManager.Instance.FadeInTime);
                 }
+                if (transedIsEnded) {
+					return;
+				}
                 MusicSource.Play();
             }
         }
