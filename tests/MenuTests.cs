@@ -90,6 +90,12 @@ namespace Tests
                 string menu = Menu(run, "screen");
                 Assert.Contains("Section815", menu);
                 Assert.Equal("815", File.ReadAllLines(Path.Combine(run.SaveFolder, "PlayerData.bytes"))[5]);
+
+                // night mode on the same map, with no night stars: the hidden section goes
+                HostRun.SavePlayer(run.SaveFolder, 30, 5, 7, 814, 800, all);
+                string night = Menu(run, "click LeftTopAnchor/ModeButton", "click LeftTopAnchor/MenuList/NightButton", "wait 2", "screen");
+                Assert.Contains("MapNightGround(Clone)", night);
+                Assert.DoesNotContain("Section815", night);
             }
         }
 

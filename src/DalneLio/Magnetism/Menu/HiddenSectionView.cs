@@ -36,6 +36,7 @@ namespace DalneLio.Magnetism.Menu
 
         private void OnChangeMode(PlayMode mode)
         {
+            Root.SetActive(false);
             switch (mode)
             {
                 case PlayMode.Day:
