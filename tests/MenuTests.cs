@@ -194,6 +194,15 @@ namespace Tests
         }
 
         [Fact]
+        public void ASecondTouchMaskLeavesTheFirstToMaskTheWindows()
+        {
+            using var game = new InProcessGame();
+            new UnityEngine.GameObject("TouchMask2").AddComponent<DalneLio.Magnetism.TouchMask>();
+            string screen = game.Do("wait 0.1", "click LeftTopAnchor/MenuList/NightButton", "wait 0.1", "screen");
+            Assert.Contains("  TouchMask\n    Mask", screen.Replace("\r", ""));
+        }
+
+        [Fact]
         public void TheAnnouncementRemovesItselfAfterItsFinalDate()
         {
             using (var run = new HostRun())

@@ -35,7 +35,10 @@ namespace DalneLio.Magnetism
 
         void OnDestroy()
         {
-            Instance = null;
+            if (Instance == this)
+            {
+                Instance = null;
+            }
         }
     }
 }
