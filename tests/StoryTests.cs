@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using DalneLio.Magnetism;
+using DalneLio.Magnetism.Battle;
+using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -72,7 +75,7 @@ namespace Tests
 
         // The first map's guide drops the UFO and points a finger, whose line blinks and goes, while the newest section is
         // 100. Winning the newest 214 greys out restart and go-on and points home; on map 1 a tap on the mode button
-        // (top left) opens the modes and a tap below it picks Night, once.
+        // (top left, here its lower part, level with the Night button) opens the modes and a tap below it picks Night, once.
         [Fact]
         public void TheFirstMapGuidesToSection100AndWinning214GuidesToTheNightButton()
         {
@@ -90,17 +93,40 @@ namespace Tests
             {
                 SavePlayer(run, 1, 214);
                 string[] screens = Screens(run.Play("wait 10", "touch 4 -1.6 0.1", "wait 4", "touch 3.2 -1.95 3", "wait 6", "screen",
-                    "click WindowCanvas/WinWindow(Clone)/Panel/HomeButton", "wait 6", "screen", "touch -4.5 2.56 0.1", "wait 1",
+                    "click WindowCanvas/WinWindow(Clone)/Panel/HomeButton", "wait 6", "screen", "touch -5 2.2 0.1", "wait 1", "screen",
                     "touch -4.5 0.64 0.1", "wait 3", "screen"));
                 Assert.Contains("GoonButton [button, off]", screens[0]);
                 Assert.Contains("RestartButton [button, off]", screens[0]);
                 Assert.Contains("GuideClickUFO(Clone)", screens[0]);
                 Assert.Contains("GuideClickUFO(Clone)", screens[1]);
                 Assert.DoesNotContain("GuideFinger", screens[1]);
-                Assert.DoesNotContain("GuideClickUFO", screens[2]);
-                Assert.Contains("MapNightGround(Clone)", screens[2]);
+                Assert.Contains("GuideClickUFO(Clone)", screens[2]);
+                Assert.Contains("MapDayGround(Clone)", screens[2]);
+                Assert.DoesNotContain("GuideClickUFO", screens[3]);
+                Assert.Contains("MapNightGround(Clone)", screens[3]);
                 Assert.Contains("isGuidedNightModel\t1", File.ReadAllText(Path.Combine(run.SaveFolder, "playerprefs.txt")));
             }
+        }
+
+        // Going home leaves the battle one frame without its windows; the night guide looks for the greyed buttons
+        // every third frame, so the Home tap is timed to put that frame on it.
+        [Fact]
+        public void TheNightGuideOutlivesTheWinWindowGoingHome()
+        {
+            using var game = new InProcessGame(beforeBoot: () =>
+            {
+                HostRun.SavePlayer(Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH"), 30, 5, 1, 214, 100);
+                BattleManager.Instance.CurrentPlayMode = PlayMode.Day;
+            });
+            game.Do("wait 1", "touch 4 -1.6 0.1", "wait 4", "touch 3.2 -1.95 3", "wait 6");
+            while (Time.frameCount % 3 != 1)
+            {
+                EngineLoop.Step();
+            }
+            EngineLoop.Errors.Clear();
+            string screen = game.Do("click WindowCanvas/WinWindow(Clone)/Panel/HomeButton", "wait 6", "screen");
+            Assert.Empty(EngineLoop.Errors);
+            Assert.Contains("GuideClickUFO(Clone)", screen);
         }
     }
 }

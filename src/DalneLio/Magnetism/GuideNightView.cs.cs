@@ -43,12 +43,12 @@ namespace DalneLio.Magnetism
 
         void FindAndDisableRestartAndGoOn()
         {
-            if (restartBtn == null)
+            if (restartBtn == null && GameObject.Find("RestartButton") != null)
             {
                 restartBtn = GameObject.Find("RestartButton").GetComponent<Button>();
                 restartBtn.interactable = false;
             }
-            if (goOnBtn == null)
+            if (goOnBtn == null && GameObject.Find("GoonButton") != null)
             {
                 goOnBtn = GameObject.Find("GoonButton").GetComponent<Button>();
                 goOnBtn.interactable = false;
@@ -106,7 +106,7 @@ namespace DalneLio.Magnetism
                     openedMenu = true;
                     DisplayFinger(new Vector3(-0.6f, 0.2f));
                 }
-                if (Input.GetMouseButtonDown(0) && CheckMousePos(clickNight) && openedMenu)
+                else if (Input.GetMouseButtonDown(0) && CheckMousePos(clickNight) && openedMenu)
                 {
                     Destroy(finger);
                     menuScritp.NightButtonAction();
