@@ -100,7 +100,10 @@ namespace DalneLio.Magnetism
             switch (State)
             {
                 case BlackMaskView.FadeState.FadeOut:
-                    fadeOutTweener.Complete();
+                    if (fadeOutTweener != null)
+                    {
+                        fadeOutTweener.Complete();
+                    }
                     break;
                 case BlackMaskView.FadeState.FadeIn:
                     fadeInTweener.Complete();
