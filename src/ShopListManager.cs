@@ -30,6 +30,9 @@ public class ShopListManager : MonoBehaviour
         int count = Listitems.Count - 1;
         _maxPage = count / MaxItemsOnePage;
         _pageIndex = 0;
+        for (int page = 1; page <= _maxPage; page++) {
+            SetShowStatusByPageIndex (page, false);
+        }
         SetShowStatusByPageIndex (_pageIndex, true);
     }
 

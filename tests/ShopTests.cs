@@ -162,6 +162,25 @@ namespace Tests
         }
 
         [Fact]
+        public void TheItemListShowsNineItemsAPage()
+        {
+            using var game = new InProcessGame();
+            var grid = new GameObject("Grid").AddComponent<UnityEngine.UI.GridLayoutGroup>();
+            for (int i = 0; i < 10; i++)
+            {
+                new GameObject("Item" + i).transform.SetParent(grid.transform, false);
+            }
+            ShopListManager list = new GameObject("Garment").AddComponent<ShopListManager>();
+            list.Grid = grid;
+            game.Run(0.1f);
+            Assert.True(grid.transform.GetChild(8).gameObject.activeSelf);
+            Assert.False(grid.transform.GetChild(9).gameObject.activeSelf);
+            list.NextPage();
+            Assert.False(grid.transform.GetChild(8).gameObject.activeSelf);
+            Assert.True(grid.transform.GetChild(9).gameObject.activeSelf);
+        }
+
+        [Fact]
         public void TheHeroInBattleWearsTheEquippedSkinAndClothing()
         {
             using var game = new InProcessGame();
