@@ -33,7 +33,9 @@ public class ShopListManager : MonoBehaviour
         for (int page = 1; page <= _maxPage; page++) {
             SetShowStatusByPageIndex (page, false);
         }
-        SetShowStatusByPageIndex (_pageIndex, true);
+        if (Items.Count > 0) {
+            SetShowStatusByPageIndex (_pageIndex, true);
+        }
     }
 
     public void NextPage ()
