@@ -56,8 +56,8 @@ namespace DalneLio.Magnetism.Shop
                 wearText = "装備済み";
                 break;
             case ("zh-TW"):
-                ownText = "已获得";
-                wearText = "已选择";
+                ownText = "已獲得";
+                wearText = "已選擇";
                 font = _chineseTraditionalFont;
                 break;
             case ("en"):    
