@@ -14,7 +14,7 @@ namespace DalneLio.Magnetism
         public BoxCollider2D iconCollider;
         private bool isContentIn = false;
         private bool isMaskIn = false;
-        private bool canClick = false;
+        private bool canClick = true;
         private Tweener contentTweener;
         private Tweener maskTweener;
         private Sequence scaleSequ;
@@ -52,7 +52,8 @@ namespace DalneLio.Magnetism
 
         public void OpenAnnouncePoster(int toScale)
         {
-            if (canClick) return;
+            if (!canClick) return;
+            canClick = false;
             if (toScale == 1)
             {
                 iconCollider.enabled = false;
@@ -70,10 +71,7 @@ namespace DalneLio.Magnetism
             maskTweener = maskImg.GetComponent<SpriteRenderer>().DOFade(maskAlpha, 0.5f).SetAutoKill().OnComplete(() =>
                 {
                     isMaskIn = isMaskIn ? false : true;
-                    if (isMaskIn)
-                    {
-                        canClick = true;
-                    }
+                    canClick = true;
                     if (toScale == 0)
                     {
                         maskImg.localScale = Vector3.zero;
