@@ -55,10 +55,12 @@ namespace DalneLio.Magnetism
 
 			if (noticeTween != null) {
 				noticeTween.Kill ();
+				noticeTween = null;
 			}
 
 			if (exclamatoryTween != null) {
 				exclamatoryTween.Kill ();
+				exclamatoryTween = null;
 			}
 		}
 
