@@ -203,12 +203,12 @@ namespace DalneLio.Magnetism
 		{
 			if(_spiderDisplayTweener != null && _spiderDisplayTweener.IsPlaying())
 			{
-				_spiderDisplayTweener.Pause();
+				_spiderDisplayTweener.Kill();
 			}
 
 			if(_spiderHideTweener != null && _spiderHideTweener.IsPlaying())
 			{
-				_spiderHideTweener.Pause();
+				_spiderHideTweener.Kill();
 			}
 		}
 
