@@ -90,7 +90,7 @@ public class SelectMapPopUpButton : ForceTouchButtonBase
 		StopAllTweeners();
 
 		DalneLio.Magnetism.AudioManager.Instance.PlayPanelSound(false);
-		_containerDisplayTweener = _containerRt.DOScale(Vector3.zero, TweenerDuration)
+		_containerHideTweener = _containerRt.DOScale(Vector3.zero, TweenerDuration)
 			.OnComplete(() => 
 				{
 					_itemContainer.SetActive(false);
@@ -139,12 +139,12 @@ public class SelectMapPopUpButton : ForceTouchButtonBase
 	{
 		if(_containerDisplayTweener != null && _containerDisplayTweener.IsPlaying())
 		{
-			_containerDisplayTweener.Pause();
+			_containerDisplayTweener.Kill();
 		}
 
 		if(_containerHideTweener != null && _containerHideTweener.IsPlaying())
 		{
-			_containerHideTweener.Pause();
+			_containerHideTweener.Kill();
 		}
 	}
 
