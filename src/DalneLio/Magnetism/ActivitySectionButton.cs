@@ -113,15 +113,15 @@ namespace DalneLio.Magnetism
 
         private void StopAllTweener()
         {
-            // Pausing whichever tween is running keeps a display and a hide from both moving
+            // Killing whichever tween is running keeps a display and a hide from both moving
             // anchoredPosition at once.
             if (_displayTweener != null && _displayTweener.IsPlaying())
             {
-                _displayTweener.Pause();
+                _displayTweener.Kill();
             }
             if (_hideTweener != null && _hideTweener.IsPlaying())
             {
-                _hideTweener.Pause();
+                _hideTweener.Kill();
             }
         }
 
