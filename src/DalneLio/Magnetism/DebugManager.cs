@@ -75,7 +75,7 @@ namespace DalneLio.Magnetism
 
             float rate = 1;
 
-            if (width / height > Screen.width / Screen.height)
+            if (width / height > (float)Screen.width / Screen.height)
 
             {
 
