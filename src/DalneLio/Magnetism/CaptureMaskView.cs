@@ -51,6 +51,10 @@ namespace DalneLio.Magnetism
 		private void OnDestroy()
 		{
 			Instance = null;
+			if (tweener != null)
+			{
+				tweener.Kill();
+			}
 		}
 	}
 }
