@@ -146,15 +146,15 @@ namespace DalneLio.Magnetism
             {
                 loadingWait.transform.localScale = Vector3.one * 110f;
             }
-            else if (Screen.width > 1136)
+            else if (Screen.width <= 1536)
             {
                 loadingWait.transform.localScale = Vector3.one * 150f;
             }
-            else if (Screen.width > 1536)
+            else if (Screen.width <= 2048)
             {
                 loadingWait.transform.localScale = Vector3.one * 220f;
             }
-            else if (Screen.width > 2048)
+            else if (Screen.width <= 2500)
             {
                 loadingWait.transform.localScale = Vector3.one * 350f;
             }
