@@ -183,7 +183,7 @@ namespace DalneLio.Magnetism
         private IEnumerator CoMakeCanDrag()
         {
             yield return null;
-            if (!IsPullCloudsComplete())
+            while (!IsPullCloudsComplete())
             {
                 yield return null;
             }
