@@ -30,7 +30,12 @@ public class ShopListManager : MonoBehaviour
         int count = Listitems.Count - 1;
         _maxPage = count / MaxItemsOnePage;
         _pageIndex = 0;
-        SetShowStatusByPageIndex (_pageIndex, true);
+        for (int page = 1; page <= _maxPage; page++) {
+            SetShowStatusByPageIndex (page, false);
+        }
+        if (Items.Count > 0) {
+            SetShowStatusByPageIndex (_pageIndex, true);
+        }
     }
 
     public void NextPage ()

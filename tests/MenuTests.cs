@@ -25,7 +25,9 @@ namespace Tests
         {
             using (var run = new HostRun())
             {
-                string[] screens = Screens(Menu(run, "screen", "drag 3 0 -3 0 0.5", "wait 1", "screen", "drag 3 0 -3 0 0.5", "wait 2",
+                // every map open, as the debug hook opens them
+                string[] screens = Screens(Menu(run, "screen", "send DebugManager OpenAllSections",
+                    "drag 3 0 -3 0 0.5", "wait 1", "screen", "drag 3 0 -3 0 0.5", "wait 2",
                     "click BottomAnchor/SectionPopButton", "click BottomAnchor/SectionList/6", "wait 2", "screen",
                     "click SelectMapPopUpButton", "wait 1", "click SelectMapPopUpButton/Container/0", "wait 2", "screen"));
                 Assert.Contains("FirstSectionGuide spine:ani", screens[0]);
@@ -37,6 +39,22 @@ namespace Tests
                 Assert.Contains("Music playing:MapDayBGM0_loop", screens[3]);
                 Assert.Equal(3, screens[3].Split("UIMap_Day_").Length - 1);
                 Assert.DoesNotContain("Container", screens[3]);
+            }
+        }
+
+        [Fact]
+        public void InDayModeALockedMapIsRefusedByDragAndBySectionList()
+        {
+            using (var run = new HostRun())
+            {
+                HostRun.SavePlayer(run.SaveFolder, 30, 5, 0, 105, 100);
+                string[] screens = Screens(Menu(run, "click LeftTopAnchor/ModeButton", "click LeftTopAnchor/MenuList/DayButton", "wait 2",
+                    "drag 3 0 -3 0 0.5", "wait 2", "screen", "click WindowCanvas/OKWindow(Clone)/Panel/WindowBG/OKButton", "wait 1",
+                    "click BottomAnchor/SectionPopButton", "click BottomAnchor/SectionList/3", "wait 2", "screen"));
+                Assert.Contains("\"Collect 30 stars to open this map.\"", screens[0]);
+                Assert.Contains("Music playing:MapDayBGM0_loop", screens[0]);
+                Assert.Contains("\"Collect 90 stars to open this map.\"", screens[1]);
+                Assert.Contains("Music playing:MapDayBGM0_loop", screens[1]);
             }
         }
 
@@ -72,6 +90,12 @@ namespace Tests
                 string menu = Menu(run, "screen");
                 Assert.Contains("Section815", menu);
                 Assert.Equal("815", File.ReadAllLines(Path.Combine(run.SaveFolder, "PlayerData.bytes"))[5]);
+
+                // night mode on the same map, with no night stars: the hidden section goes
+                HostRun.SavePlayer(run.SaveFolder, 30, 5, 7, 814, 800, all);
+                string night = Menu(run, "click LeftTopAnchor/ModeButton", "click LeftTopAnchor/MenuList/NightButton", "wait 2", "screen");
+                Assert.Contains("MapNightGround(Clone)", night);
+                Assert.DoesNotContain("Section815", night);
             }
         }
 
@@ -167,6 +191,15 @@ namespace Tests
                 Assert.DoesNotContain("NoticeImage", rewarded);
                 Assert.DoesNotContain("ExclamatoryImage", rewarded);
             }
+        }
+
+        [Fact]
+        public void ASecondTouchMaskLeavesTheFirstToMaskTheWindows()
+        {
+            using var game = new InProcessGame();
+            new UnityEngine.GameObject("TouchMask2").AddComponent<DalneLio.Magnetism.TouchMask>();
+            string screen = game.Do("wait 0.1", "click LeftTopAnchor/MenuList/NightButton", "wait 0.1", "screen");
+            Assert.Contains("  TouchMask\n    Mask", screen.Replace("\r", ""));
         }
 
         [Fact]
