@@ -88,6 +88,7 @@ namespace DalneLio.Magnetism.Battle
             internal bool isFullForce;
             internal float currentForce;
             internal Tweener tweener;
+            internal Vector2 direction;
         }
 
         internal FingerGroup[] fingerGroupS;
@@ -185,7 +186,7 @@ namespace DalneLio.Magnetism.Battle
 
             if (fingerGroupS[index].tweener != null)
             {
-                fingerGroupS[index].tweener.Pause();
+                fingerGroupS[index].tweener.Kill();
             }
         }
 
@@ -200,6 +201,11 @@ namespace DalneLio.Magnetism.Battle
         /// <param name="touchPosition"></param>
         protected void OnTouchDown(Vector3 touchPosition, Gesture gesture)
         {
+            if (gesture.fingerIndex > fingerSupportNum - 1)
+            {
+                return;
+            }
+
             direction = (Vector2) (this.transform.position - touchPosition);
             float sqrMagnitude = direction.sqrMagnitude;
             if (sqrMagnitude < RespondRadiusSqr)
@@ -209,6 +215,7 @@ namespace DalneLio.Magnetism.Battle
 
                 if (GameSceneManager.Instance.CurrentScene == GameScene.Battle)
                 {
+                    fingerGroupS[gesture.fingerIndex].direction = direction;
                     if (fingerGroupS[gesture.fingerIndex].isFullForce)
                     {
                         selfRigidbody.AddForce(direction.normalized * force * FullForceFixRate, ForceMode2D.Impulse);
@@ -235,7 +242,7 @@ namespace DalneLio.Magnetism.Battle
                             (float x) =>
                             {
                                 increaseForce = x;
-                                selfRigidbody.AddForce(direction.normalized * increaseForce, ForceMode2D.Impulse);
+                                selfRigidbody.AddForce(fingerGroupS[gesture.fingerIndex].direction.normalized * increaseForce, ForceMode2D.Impulse);
                                 fingerGroupS[gesture.fingerIndex].currentForce = increaseForce;
                             }, force, toFullForceDuration);
                     }

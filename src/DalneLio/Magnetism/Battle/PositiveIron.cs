@@ -51,6 +51,7 @@ namespace DalneLio.Magnetism.Battle
             internal bool isFullForce;
             internal float currentForce;
             internal Tweener tweener;
+            internal Vector2 direction;
         }
 
         internal FingerGroup[] fingerGroupS;
@@ -166,7 +167,7 @@ namespace DalneLio.Magnetism.Battle
 
             if (fingerGroupS[index].tweener != null)
             {
-                fingerGroupS[index].tweener.Pause();
+                fingerGroupS[index].tweener.Kill();
             }
         }
         #endregion
@@ -178,6 +179,11 @@ namespace DalneLio.Magnetism.Battle
         /// <param name="touchPosition"></param>
         private void OnTouchDown(Vector3 touchPosition, Gesture gesture)
         {
+            if (gesture.fingerIndex > fingerSupportNum - 1)
+            {
+                return;
+            }
+
             direction = (Vector2)(touchPosition - this.transform.position);
             float sqrMagnitude = direction.sqrMagnitude;
             float sqrMagnitudeLeft, sqrMagnitudeRight;
@@ -194,6 +200,7 @@ namespace DalneLio.Magnetism.Battle
 
             if (sqrMagnitude < RespondRadiusSqr || sqrMagnitudeLeft < RespondRadiusSqr || sqrMagnitudeRight < RespondRadiusSqr)
             {
+                fingerGroupS[gesture.fingerIndex].direction = direction;
                 if (fingerGroupS[gesture.fingerIndex].isFullForce)
                 {
                     selfRigidbody.AddForce(direction.normalized * Rate, ForceMode2D.Impulse);
@@ -205,7 +212,7 @@ namespace DalneLio.Magnetism.Battle
                             (float x) =>
                             {
                                 increaseForce = x;
-                                selfRigidbody.AddForce(direction.normalized * increaseForce, ForceMode2D.Impulse);
+                                selfRigidbody.AddForce(fingerGroupS[gesture.fingerIndex].direction.normalized * increaseForce, ForceMode2D.Impulse);
                                 fingerGroupS[gesture.fingerIndex].currentForce = increaseForce;
                             }, Rate, toFullForceDuration);
                 }
