@@ -102,6 +102,64 @@ namespace Tests
             }
         }
 
+        // Section 100 held with two fingers, its end count broken off and begun again, and pieces a map may hold: an end
+        // stone that needs to lie level, tilted a little below it, and a hero with a single sprite
+        [Fact]
+        public void TwoFingersEachPullTheirOwnWayAndTheEndCountAndFingerRingsStartAfresh()
+        {
+            using (var game = new InProcessGame())
+            {
+                Enter(game, -4, 1.6f);
+                Transform hero = Find("BlueCube(Clone)");
+                float x = hero.position.x;
+                for (int i = 0; i < 8; i++)
+                {
+                    Input.SetFinger(0, Camera.main.WorldToScreenPoint(new Vector3(x + 1, -1.95f, 0)));
+                    Input.SetFinger(1, Camera.main.WorldToScreenPoint(new Vector3(-4, -1.95f, 0)));
+                    EngineLoop.Step();
+                }
+                Input.ReleaseFinger(0);
+                Input.ReleaseFinger(1);
+                game.Do("wait 0.1");
+                Assert.True(hero.position.x > x, "the far finger does not turn the near one's pull");
+
+                var stone = new GameObject("Thin");
+                stone.SetActive(false);
+                var level = stone.AddComponent<EndCollision>();
+                level.EndCollider = stone.AddComponent<BoxCollider2D>();
+                level.NeedHorizontal = true;
+                stone.transform.eulerAngles = new Vector3(0, 0, -5);
+                stone.SetActive(true);
+                var single = new GameObject("Hero");
+                single.AddComponent<SpriteRenderer>();
+                var arc = new GameObject("Lightning");
+                arc.transform.SetParent(single.transform);
+                arc.AddComponent<LineRenderer>();
+                arc.AddComponent<LightningScript>().InitLightning(SectionHeroType.BlueCube);
+                game.Do("wait 0.2");
+                Assert.True(level.EndCollider.enabled);
+                Assert.Equal(10, single.GetComponent<SpriteRenderer>().sortingOrder);
+                UnityEngine.Object.Destroy(stone);
+                UnityEngine.Object.Destroy(single);
+
+                game.Do("touch 3.2 -1.95 1.5", "wait 1");
+                Assert.True(BattleController.Instance.IsEndCount);
+                GameObject first = UnityEngine.Object.FindObjectOfType<SectionUIView>().EndCounts[0];
+                Vector3 end = hero.position;
+                hero.position = new Vector3(0, -1.95f, 0);
+                game.Do("wait 0.2");
+                Assert.False(BattleController.Instance.IsEndCount);
+                hero.position = end;
+                game.Do("wait 1.5");
+                Assert.True(first.activeSelf, "the first digit shows again");
+                game.Do("wait 4");
+                Assert.Contains("WinWindow(Clone)", game.Do("screen"));
+                var rings = (System.Collections.Generic.List<GameObject>)typeof(BattleController)
+                    .GetField("fingerFXList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(BattleController.Instance);
+                Assert.Equal(rings.Count, rings.Distinct().Count());
+            }
+        }
+
         [Fact]
         public void ANightSectionDarkensAndBlinksWithPointLightsAndItsStarsAreKeptApartFromTheDays()
         {

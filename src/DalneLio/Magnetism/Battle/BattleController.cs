@@ -550,6 +550,7 @@ namespace DalneLio.Magnetism.Battle
             if (fingerFXDic.ContainsKey(gesture.fingerIndex) && fingerFXDic[gesture.fingerIndex] != null)
             {
                 RecycleFingerFX(fingerFXDic[gesture.fingerIndex].gameObject);
+                fingerFXDic.Remove(gesture.fingerIndex);
             }
         }
 
@@ -698,7 +699,7 @@ namespace DalneLio.Magnetism.Battle
                     IsEndCount = true;
                     SignalManager.EndCountStartSignal.Dispatch();
                 }
-                else
+                else if (!win)
                 {
                     IsPlaying = false;
                     CoroutineUtil.StartMonoCoroutine(CoShowLose());
@@ -707,6 +708,7 @@ namespace DalneLio.Magnetism.Battle
                 {
                     RecycleFingerFX(item.Value.gameObject);
                 }
+                fingerFXDic.Clear();
                 if (touching)
                 {
                     touching = false;

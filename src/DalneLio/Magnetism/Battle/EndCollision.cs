@@ -79,7 +79,7 @@ namespace DalneLio.Magnetism.Battle
                 if (NeedHorizontal && BattleController.Instance.IsPlaying)
                 {
                     float rotateZ = (this.transform.eulerAngles.z + rotateDelta) % 360;
-                    if (rotateZ >= -10 && rotateZ <= 10)
+                    if ((rotateZ >= 0 && rotateZ <= 10) || (rotateZ <= 360 && rotateZ >= 350))
                     {
                         EndCollider.enabled = true;
                     }

@@ -166,6 +166,7 @@ namespace DalneLio.Magnetism.Battle
             BattleController.Instance.IsGoGameStopTime = true;
             for (int i = 0; i < EndCounts.Length; i++)
             {
+                EndCounts[i].SetActive(true);
                 EndCounts[i].transform.localPosition = new Vector3(0, 0, endCountOriginZ);
                 EndCountImages[i].color = new Color(1, 1, 1, 0);
             }
