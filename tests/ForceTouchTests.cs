@@ -43,6 +43,14 @@ namespace Tests
                     game.Do("wait 1", "press " + Section, "wait 0.5", "release", "wait 0.5");
                     GameObject preview = GameObject.Find("WindowCanvas/SectionPreviewWindow(Clone)/Window/Preview");
                     Assert.Equal("Section_100", preview.GetComponent<Image>().sprite.name);
+
+                    // the pressure-touch controller a scene brings stays, and reads the finger's pressure
+                    var pressure = new GameObject("ThreeDTouch");
+                    pressure.AddComponent<InputManager>();
+                    pressure.AddComponent<ThreeDTouchCtr>();
+                    game.Do("wait 0.1");
+                    Assert.True(ThreeDTouchCtr.Instance != null, "the controller is destroyed");
+                    Assert.Equal(-1f, ThreeDTouchCtr.Instance.TouchForce);
                     Assert.Equal(GameScene.Menu, GameSceneManager.Instance.CurrentScene);
 
                     Environment.SetEnvironmentVariable("FORCE_TOUCH_PRESSURE", "1");

@@ -71,7 +71,8 @@ namespace DalneLio.Magnetism.Battle
         #region life
         private void Awake()
         {
-            Destroy(gameObject);
+            if (Instance != null)
+                Destroy(Instance.gameObject);
             Instance = null;
             Instance = this;
 
