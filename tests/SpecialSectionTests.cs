@@ -44,6 +44,12 @@ namespace Tests
                 Assert.Equal(0.5f, end.offset.y, 3);
                 Assert.Contains("WinWindow(Clone)", game.Do("touch 3.2 -1.95 3", "wait 8", "screen"));
                 Assert.Equal(3, StorageDataUtil.LoadConfig<PlayerModel>().DayStarRecordDic[407]);
+
+                // a separator of 708 that steps past its stop in one frame still turns back there
+                var separator = new GameObject("Separate").AddComponent<SpecialSection708Separate>();
+                separator.moveSpeed = 1.5f;
+                game.Do("wait 3");
+                Assert.InRange(separator.transform.localPosition.y, 0f, 0.35f);
             }
         }
     }

@@ -66,7 +66,7 @@ namespace DalneLio.Magnetism
             {
                 transform.Translate(realDir * Time.deltaTime * moveSpeed);
 
-                if (Vector3.Distance(transform.localPosition, targetPos) < threshold)
+                if ((targetPos.y - transform.localPosition.y) * realDir.y < threshold)
                 {
                     transform.localPosition = targetPos;
                     targetPos = targetPos == edgePos ? midPos : edgePos;
