@@ -67,6 +67,7 @@ namespace DalneLio.Magnetism.Battle
             {
                 sectionTweener = rotateRoot.DOLocalRotate((circleData.Value.IsClockwise ? Vector3.back : Vector3.forward) * 360, circleData.Value.Speed, RotateMode.LocalAxisAdd)
                 .SetSpeedBased()
+                .SetAutoKill(false)
                 .SetUpdate(false);
                 switch (circleData.Value.LoopType)
                 {
@@ -82,7 +83,7 @@ namespace DalneLio.Magnetism.Battle
 
         void OnDestroy()
         {
-            if (sectionTweener != null && sectionTweener.IsPlaying())
+            if (sectionTweener != null)
             {
                 sectionTweener.Kill();
             }
