@@ -74,15 +74,15 @@ public class ForceTestScript : MonoBehaviour
         for (int i = 0; i < forceFields.Length; i++)
         {
             int temp = i;
-            forceUpButtons[i].onClick.AddListener(() => forceFields[temp].text = (float.Parse(forceFields[temp].text) + 0.1f).ToString());
-            timeUpButtons[i].onClick.AddListener(() => timeFields[temp].text = (float.Parse(timeFields[temp].text) + 1.0f).ToString());
+            forceUpButtons[i].onClick.AddListener(() => { if (float.TryParse(forceFields[temp].text, out float f)) forceFields[temp].text = (f + 0.1f).ToString(); });
+            timeUpButtons[i].onClick.AddListener(() => { if (float.TryParse(timeFields[temp].text, out float t)) timeFields[temp].text = (t + 1.0f).ToString(); });
         }
 
         for(int i = 0;i<forceFields.Length;i++)
         {
             int temp = i;
-            forceDownButtons[i].onClick.AddListener(() => forceFields[temp].text = (float.Parse(forceFields[temp].text) - 0.1f).ToString());
-            timeDownButtons[i].onClick.AddListener(() => timeFields[temp].text = (float.Parse(timeFields[temp].text) - 1.0f).ToString());
+            forceDownButtons[i].onClick.AddListener(() => { if (float.TryParse(forceFields[temp].text, out float f)) forceFields[temp].text = (f - 0.1f).ToString(); });
+            timeDownButtons[i].onClick.AddListener(() => { if (float.TryParse(timeFields[temp].text, out float t)) timeFields[temp].text = (t - 1.0f).ToString(); });
         }
 
         forceFields[0].onValueChange.AddListener(OnForceT0Change);
@@ -98,11 +98,11 @@ public class ForceTestScript : MonoBehaviour
         Debug.Log("t0 chage");
         if (!initOK)
             return;
-        if(CheckInit())
+        if(CheckInit() && float.TryParse(arg0, out float parsed))
         {
             foreach(var temp in negativeIrons)
             {
-                temp.TimeT0 = float.Parse(arg0);
+                temp.TimeT0 = parsed;
             }
         }
     }
@@ -112,11 +112,11 @@ public class ForceTestScript : MonoBehaviour
         Debug.Log("t1 chage");
         if (!initOK)
             return;
-        if (CheckInit())
+        if (CheckInit() && float.TryParse(arg0, out float parsed))
         {
             foreach (var temp in negativeIrons)
             {
-                temp.TimeT1 = float.Parse(arg0);
+                temp.TimeT1 = parsed;
             }
         }
     }
@@ -126,11 +126,11 @@ public class ForceTestScript : MonoBehaviour
         Debug.Log("t2 chage");
         if (!initOK)
             return;
-        if (CheckInit())
+        if (CheckInit() && float.TryParse(arg0, out float parsed))
         {
             foreach (var temp in negativeIrons)
             {
-                temp.TimeT2 = float.Parse(arg0);
+                temp.TimeT2 = parsed;
             }
         }
     }
@@ -141,11 +141,11 @@ public class ForceTestScript : MonoBehaviour
         if (!initOK)
             return;
 
-        if (CheckInit())
+        if (CheckInit() && float.TryParse(arg0, out float parsed))
         {
             foreach (var temp in negativeIrons)
             {
-                temp.ForceT1 = float.Parse(arg0);
+                temp.ForceT1 = parsed;
             }
         }
     }
@@ -155,11 +155,11 @@ public class ForceTestScript : MonoBehaviour
         Debug.Log("f0 chage");
         if (!initOK)
             return;
-        if(CheckInit())
+        if(CheckInit() && float.TryParse(value, out float parsed))
         {
             foreach(var temp in negativeIrons)
             {
-                temp.ForceT0 = float.Parse(value);
+                temp.ForceT0 = parsed;
             }
         }
     }

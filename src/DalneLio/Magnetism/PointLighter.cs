@@ -52,7 +52,7 @@ namespace DalneLio.Magnetism
                            {
                                Lights[i].intensity = intensity;
                            }
-                       }, 0, 1.5f);
+                       }, 0, time);
                     fadeOffTweener.SetAutoKill(false);
                 }
                 else
@@ -71,7 +71,7 @@ namespace DalneLio.Magnetism
                            {
                                Lights[i].intensity = intensity;
                            }
-                       }, originIntensity, 1.5f);
+                       }, originIntensity, time);
                     fadeOnTweener.SetAutoKill(false);
                 }
                 else

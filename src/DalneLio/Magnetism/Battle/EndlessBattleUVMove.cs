@@ -26,9 +26,8 @@ namespace DalneLio.Magnetism.Battle
 
             _render.material.mainTextureOffset += offsetPos;
 
-            // Resets the offset once x is within 0.01 of 1, so the offset stays between 0 and
-            // about 1.
-            if (Mathf.Abs(1 - _render.material.mainTextureOffset.x) <= 0.01f)
+            // Resets the offset once x reaches 0.99, so the offset stays between 0 and about 1.
+            if (_render.material.mainTextureOffset.x >= 0.99f)
             {
                 _render.material.mainTextureOffset = Vector3.zero;
             }

@@ -57,6 +57,10 @@ namespace DalneLio.Magnetism.Battle
         private void FixRotation()
         {
             this.transform.localRotation = Quaternion.Euler(_rotationVec);
+            if (_tween != null)
+            {
+                _tween.Kill(false);
+            }
 	        _tween=this.transform.DOLocalRotate(Vector3.zero, _fixDuration);
             _tween.SetAutoKill(false);
             _tween.OnComplete(() =>

@@ -41,7 +41,7 @@ namespace DalneLio.Magnetism.Battle
 		{
             if (CurMapId == MapId)
             {
-                _text.fontSize = (int)Mathf.Lerp(_text.fontSize, TEXT_SIZE_MAX, TEXT_SIZE_SPEED);
+                _text.fontSize = Mathf.CeilToInt(Mathf.Lerp(_text.fontSize, TEXT_SIZE_MAX, TEXT_SIZE_SPEED));
             }
             else
             {

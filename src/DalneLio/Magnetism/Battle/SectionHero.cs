@@ -196,6 +196,10 @@ namespace DalneLio.Magnetism.Battle
 
         void OnDestroy()
         {
+            if (dieScaleTweener != null && dieScaleTweener.IsPlaying())
+            {
+                dieScaleTweener.Kill();
+            }
             if (dieFallTweener != null && dieFallTweener.IsPlaying())
             {
                 dieFallTweener.Kill();
