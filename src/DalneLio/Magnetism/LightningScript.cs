@@ -43,7 +43,9 @@ namespace DalneLio.Magnetism
                 this._lineRenderer.sortingLayerID = _heroRender[0].sortingLayerID;
                 this._heroRender[0].sortingOrder = 10;
                 if (_heroRender.Length > 1)
+                {
                     this._heroRender[1].sortingOrder = 12;
+                }
                 this._lineRenderer.sortingOrder = this._heroRender[0].sortingOrder - 1;
             }
 

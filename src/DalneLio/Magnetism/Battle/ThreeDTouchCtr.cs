@@ -72,7 +72,9 @@ namespace DalneLio.Magnetism.Battle
         private void Awake()
         {
             if (Instance != null)
+            {
                 Destroy(Instance.gameObject);
+            }
             Instance = null;
             Instance = this;
 
