@@ -69,14 +69,18 @@ namespace Tests
 
                 HostRun.SavePlayer(run.SaveFolder, 30, 5, 2, 314, 100);
                 string[] screens = Screens(Menu(run, "click LeftTopAnchor/ModeButton", "click LeftTopAnchor/MenuList/NightButton", "wait 2", "screen",
+                    "drag 3 0 -3 0 0.5", "wait 2", "drag 3 0 -3 0 0.5", "wait 2", "screen", "click WindowCanvas/OKWindow(Clone)/Panel/WindowBG/OKButton", "wait 1",
                     "click LeftTopAnchor/ModeButton", "click LeftTopAnchor/MenuList/DayButton", "wait 2", "screen",
                     "click LeftTopAnchor/MenuList/EndlessButton", "wait 3", "screen"));
                 Assert.Contains("MapNightGround(Clone)", screens[0]);
                 Assert.Contains("Background sprite:map_night_0", screens[0]);
                 Assert.DoesNotContain("OKWindow", screens[0]);
-                Assert.Contains("MapDayGround(Clone)", screens[1]);
-                Assert.Contains("Background sprite:map_day_2", screens[1]);
-                Assert.StartsWith("EndlessBattle", screens[2]);
+                // day progress 314 opens night map 1 alone, though day map 2 is open
+                Assert.Contains("\"This night map is still locked. Clear more day sections first.\"", screens[1]);
+                Assert.Contains("Music playing:MapDayBGM1_loop", screens[1]);
+                Assert.Contains("MapDayGround(Clone)", screens[2]);
+                Assert.Contains("Background sprite:map_day_2", screens[2]);
+                Assert.StartsWith("EndlessBattle", screens[3]);
             }
         }
 

@@ -273,7 +273,7 @@ namespace DalneLio.Magnetism
                 targetMapId = targetSectionID / 100 - 1;
             
             //检查之前有没有解锁过
-            if (PlayerModel.Instance.NewSectionMap >= targetMapId)
+            if (BattleManager.Instance.CurrentPlayMode == PlayMode.Day && PlayerModel.Instance.NewSectionMap >= targetMapId)
             {
                 return false;
             }
