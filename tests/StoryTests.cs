@@ -83,7 +83,7 @@ namespace Tests
             {
                 Directory.CreateDirectory(run.SaveFolder);
                 File.WriteAllText(Path.Combine(run.SaveFolder, "FIRST_STORY_KEY"), "FIRST_STORY_KEY\n");
-                string[] menu = Screens(run.Play("wait 10", "screen", "wait 3", "screen"));
+                string[] menu = Screens(run.Play("wait 11", "screen", "wait 2", "screen"));
                 Assert.Contains("Ufo spine:in", menu[0]);
                 Assert.Contains("GuideFinger(Clone)\n          Line", menu[0].Replace("\r", ""));
                 Assert.Contains("GuideFinger(Clone)", menu[1]);
