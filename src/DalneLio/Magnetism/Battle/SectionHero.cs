@@ -173,14 +173,14 @@ namespace DalneLio.Magnetism.Battle
             }
             if (BattleController.Instance.SectionConfig.ID == 507)
             {
-                DorpHeroSection507();
+                DropHeroSection507();
             }
         }
 
         /// <summary>
         /// 第507关 特殊处理
         /// </summary>
-        void DorpHeroSection507()
+        void DropHeroSection507()
         {
             HingeJoint2D[] axles = transform.parent.GetComponentsInChildren<HingeJoint2D>();
             Array.ForEach(axles, (sender) =>
