@@ -76,7 +76,7 @@ namespace DalneLio.Magnetism
         private void Enter()
         {
             // CanRestart is false while a scene change runs, so a second tap does not start another.
-            if (!BattleModel.IsSectionUplock(SectionID) || !GameSceneManager.Instance.CanRestart)
+            if (!BattleModel.IsSectionUnlock(SectionID) || !GameSceneManager.Instance.CanRestart)
             {
                 return;
             }

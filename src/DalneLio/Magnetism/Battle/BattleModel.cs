@@ -103,7 +103,7 @@ namespace DalneLio.Magnetism.Battle
         /// A play mode other than Day or Night leaves every section open. For example, in Day with
         /// NewDaySection 305, section 305 is open and 306 is not.
         /// </summary>
-        public static bool IsSectionUplock(int targetSectionId)
+        public static bool IsSectionUnlock(int targetSectionId)
         {
             var result = true;
 
