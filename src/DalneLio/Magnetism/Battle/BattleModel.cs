@@ -123,20 +123,20 @@ namespace DalneLio.Magnetism.Battle
 
         /// <summary>
         /// The return value says whether the map counts as reachable, while isUnlock says whether
-        /// the previous map's final section has been reached. isLasrMap depends only on targetMapId
+        /// the previous map's final section has been reached. isLastMap depends only on targetMapId
         /// and ShowMapNum.
         /// </summary>
-        public static bool IsMapUnlock(int targetMapId, out bool isUnlock, out bool isLasrMap) 
+        public static bool IsMapUnlock(int targetMapId, out bool isUnlock, out bool isLastMap) 
         {
             var result = true;
             isUnlock = false;
             if (targetMapId >= ShowMapNum - 1)
             {
-                isLasrMap = true;
+                isLastMap = true;
             }
             else
             {
-                isLasrMap = false;
+                isLastMap = false;
             }
             switch (BattleManager.Instance.CurrentPlayMode)
             {
