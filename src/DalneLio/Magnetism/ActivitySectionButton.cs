@@ -47,7 +47,7 @@ namespace DalneLio.Magnetism
             SectionID = sectionId;
 
             var starDic = PlayerModel.Instance.DayStarRecordDic;
-            if (SectionID == ActivitySectionDataConfig.HallowmasBaseSecitionId)
+            if (SectionID == ActivitySectionDataConfig.HallowmasBaseSectionId)
             {
                 //暂定活动的第一章默认解锁
                 _isSectionUnlocked = true;

@@ -1,7 +1,7 @@
 /*
  * Holds hard-coded settings for the five event chapters as parallel static arrays, one entry per
  * chapter, and hands them out by chapter id. An id maps to its array index by taking it modulo
- * HallowmasBaseSecitionId, so ids 10000 through 10004 read entries 0 through 4.
+ * HallowmasBaseSectionId, so ids 10000 through 10004 read entries 0 through 4.
  */
 using UnityEngine;
 
@@ -10,18 +10,18 @@ namespace DalneLio.Magnetism.Battle
     //伪·数据表
     public class ActivitySectionDataConfig : MonoBehaviour
     {
-        public const int HallowmasBaseSecitionId = 10000;    
+        public const int HallowmasBaseSectionId = 10000;    
 
         /// <summary>
         /// 活动章节节点
         /// </summary>
         public static int[] HallowmasSectionIds = 
             {
-                HallowmasBaseSecitionId ,
-                HallowmasBaseSecitionId + 1 ,
-                HallowmasBaseSecitionId + 2 ,
-                HallowmasBaseSecitionId + 3 ,
-                HallowmasBaseSecitionId + 4 
+                HallowmasBaseSectionId ,
+                HallowmasBaseSectionId + 1 ,
+                HallowmasBaseSectionId + 2 ,
+                HallowmasBaseSectionId + 3 ,
+                HallowmasBaseSectionId + 4 
             };
 
         /// <summary>
@@ -78,7 +78,7 @@ namespace DalneLio.Magnetism.Battle
         {
             // Integer division makes every id from 10000 to 19999 count as an event id, while 814
             // or 20000 do not.
-            return sectionId / HallowmasBaseSecitionId == 1;
+            return sectionId / HallowmasBaseSectionId == 1;
         }
         public static bool IsLastSection(int sectionId)
         {
@@ -92,11 +92,11 @@ namespace DalneLio.Magnetism.Battle
         {
             // The index is the id modulo 10000, so 10003 gives 3. Ids whose remainder is above 4
             // throw IndexOutOfRangeException here and in HasMagnetismArea.
-            return getConfigData(sectionId % HallowmasBaseSecitionId);
+            return getConfigData(sectionId % HallowmasBaseSectionId);
         }
         public static bool HasMagnetismArea(int sectionId)
         {
-            return MagnetismArea[sectionId % HallowmasBaseSecitionId];
+            return MagnetismArea[sectionId % HallowmasBaseSectionId];
         }
         private static SectionConfigData getConfigData(int index)
         {
