@@ -8,7 +8,7 @@ namespace DalneLio.Magnetism.Battle
 		#region 常量
 		private const int _obstacleNum = 9;							//障碍个数
 
-		private const float StatrSpeed = 0.75f;						//开始速度（m/s）
+		private const float StartSpeed = 0.75f;						//开始速度（m/s）
 		private const float SpeedIncrement = 0.01f;					//速度增量
 		private const float SpeedInterval = 1f;						//速度增量间隔（单位：s）
 
@@ -56,7 +56,7 @@ namespace DalneLio.Magnetism.Battle
 		public float Speed
 		{
 			get {
-				speed = StatrSpeed * (1f + SpeedIncrement * (int)(playTimeCounter / SpeedInterval));
+				speed = StartSpeed * (1f + SpeedIncrement * (int)(playTimeCounter / SpeedInterval));
 				return speed; }
 		}
 
@@ -358,7 +358,7 @@ namespace DalneLio.Magnetism.Battle
 			ObstacleNumb = 0;
 			score = 0;
 			playTimeCounter = 0;
-			speed = StatrSpeed;
+			speed = StartSpeed;
 			obstacleScale = MinObstacleScale;
 			obstacleDistance = MaxObstacleDistance;
 
