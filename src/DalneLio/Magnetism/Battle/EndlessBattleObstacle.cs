@@ -42,7 +42,7 @@ namespace DalneLio.Magnetism.Battle
             _speedByTimer = 0;
             ResetScale();
             ResetRotation();
-            ResetPostion();
+            ResetPosition();
             ResetMoveAndRotate();
         }
 
@@ -81,7 +81,7 @@ namespace DalneLio.Magnetism.Battle
                     break;
             }
         }
-        private void ResetPostion()
+        private void ResetPosition()
         {
             switch (obstaleType)
             {
