@@ -75,11 +75,11 @@ namespace DalneLio.Magnetism.Battle
 
         private GameObject iceFXPref;
         private GameObject iceFx;
-        private ParticleSystem[] iceParticeFX;
+        private ParticleSystem[] iceParticleFX;
 
         private void ShowSnowFx()
         {
-            if (iceParticeFX == null)
+            if (iceParticleFX == null)
             {
                 if (iceFXPref == null)
                 {
@@ -90,14 +90,14 @@ namespace DalneLio.Magnetism.Battle
                 {
                     iceFx = GameObject.Instantiate(iceFXPref) as GameObject;
                     iceFx.transform.SetParent(GameTotalManager.Instance.nativeRoot.transform);
-                    iceParticeFX = iceFx.GetComponentsInChildren<ParticleSystem>();
+                    iceParticleFX = iceFx.GetComponentsInChildren<ParticleSystem>();
                 }
             }
             else
             {
-                for (int i = 0; i < iceParticeFX.Length; i++)
+                for (int i = 0; i < iceParticleFX.Length; i++)
                 {
-                    iceParticeFX[i].Play();
+                    iceParticleFX[i].Play();
                 }
             }
 
@@ -122,7 +122,7 @@ namespace DalneLio.Magnetism.Battle
                 GameObject.Destroy(iceFx);
             }
             iceFx = null;
-            iceParticeFX = null;
+            iceParticleFX = null;
 
             isTrapEffective = true;
             
