@@ -110,7 +110,7 @@ namespace DalneLio.Magnetism.Battle
 
             BattleController.Instance.StarChangedEvent += OnStarChanged;
 
-            SignalManager.ChangeHealthNumSignal.AddListener(ChangHealthNum);
+            SignalManager.ChangeHealthNumSignal.AddListener(ChangeHealthNum);
             SignalManager.EndCountStartSignal.AddListener(OnEndCountStart);
             SignalManager.EndCountCancelSignal.AddListener(OnEndCountCancel);
         }
@@ -129,7 +129,7 @@ namespace DalneLio.Magnetism.Battle
             }
         }
 
-        private void ChangHealthNum(int value)
+        private void ChangeHealthNum(int value)
         {
             LifeCountText.text = string.Format("{0} / {1}", value, GameConfigModel.Instance.HealthMax);
         }
@@ -324,7 +324,7 @@ namespace DalneLio.Magnetism.Battle
                     break;
             }
             if (gun != null) Destroy(gun);
-            SignalManager.ChangeHealthNumSignal.RemoveListener(ChangHealthNum);
+            SignalManager.ChangeHealthNumSignal.RemoveListener(ChangeHealthNum);
             BattleController.Instance.StarChangedEvent -= OnStarChanged;
             SignalManager.EndCountStartSignal.RemoveListener(OnEndCountStart);
             SignalManager.EndCountCancelSignal.RemoveListener(OnEndCountCancel);
