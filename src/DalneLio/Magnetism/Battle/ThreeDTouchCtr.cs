@@ -17,7 +17,7 @@ namespace DalneLio.Magnetism.Battle
         /// </summary>
         public bool IsEnabled;
 
-        const float DefaltTag = -1;
+        const float DefaultTag = -1;
         /// <summary>
         /// 触点压力值，无触点时返回-1
         /// </summary>
@@ -40,7 +40,7 @@ namespace DalneLio.Magnetism.Battle
                 }
                 else
                 {
-                    return DefaltTag;
+                    return DefaultTag;
                 }
             }
         }
@@ -168,7 +168,7 @@ namespace DalneLio.Magnetism.Battle
 
         private void SetTouchSize()
         {
-            if (TouchForce == DefaltTag)
+            if (TouchForce == DefaultTag)
             {
                 return;
             }
