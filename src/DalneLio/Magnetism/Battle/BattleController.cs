@@ -391,7 +391,7 @@ namespace DalneLio.Magnetism.Battle
 
                 if (nativeRoot.FindChild("ElementInfoBuffer") == null )
                 {
-                    GameObject go = GameObject.Instantiate(infoBufferPref) as GameObject;
+                    GameObject go = GameObject.Instantiate(infoBufferPref);
                     go.name = "ElementInfoBuffer";
                     go.transform.SetParent(nativeRoot);
                     ElementInfoBufferManager.Instance.RememberInfo();
@@ -831,7 +831,7 @@ namespace DalneLio.Magnetism.Battle
                 if ((BattleManager.Instance.CurrentPlayMode == PlayMode.Day && PlayerModel.Instance.NewDaySection == 814) || (BattleManager.Instance.CurrentPlayMode == PlayMode.Night && PlayerModel.Instance.NewNightSection == 814))
                 {
                     GameObject storyPre = Resources.Load<GameObject>("Stories/StoryFinal");
-                    GameObject fs = GameObject.Instantiate(storyPre) as GameObject;
+                    GameObject fs = GameObject.Instantiate(storyPre);
                     fs.transform.SetParent(nativeRoot);
                     sa = fs.GetComponent<SkeletonAnimation>();
                     sa.state.Complete += OnAnimationComplete1;
@@ -1005,7 +1005,7 @@ namespace DalneLio.Magnetism.Battle
             }
             else
             {
-                GameObject tmpGo = GameObject.Instantiate(Resources.Load<GameObject>("FingerRing/Ring" + PlayerModel.Instance.CurrentFingerFXId % 300)) as GameObject;
+                GameObject tmpGo = GameObject.Instantiate(Resources.Load<GameObject>("FingerRing/Ring" + PlayerModel.Instance.CurrentFingerFXId % 300));
                 tmpGo.GetComponent<FingerFX>().InitFingerFX(BattleModel.Instance.DefaultPhysicConfig.FingerMagnetismRadius);
                 tmpGo.transform.SetParent(nativeRoot, false);
                 return tmpGo;

@@ -188,7 +188,7 @@ namespace DalneLio.Magnetism.Battle
                 string path = string.Format("newprefabs/section{0}.prefab", instance.CurrentMap);
                 AssetLoadManager.Instance.LoadObject<GameObject>(path, "SpecialSection" + sectionId, (pref) => {
 
-                    GameObject go = UnityEngine.Object.Instantiate(pref) as GameObject;
+                    GameObject go = UnityEngine.Object.Instantiate(pref);
                     go.transform.SetParent(root, false);
 
                     // 祚AGAME里面添加SectionMapObject的脚本，因为直接在预置物点上，会引起NULL，现在必须创完预置物，才可添加脚本。
@@ -201,7 +201,7 @@ namespace DalneLio.Magnetism.Battle
                 ResourceRequest request = Resources.LoadAsync<GameObject>(string.Format("SpecialSections/SpecialSection{0}", sectionId));
                 yield return request;
 
-                GameObject go = UnityEngine.Object.Instantiate(request.asset as GameObject) as GameObject;
+                GameObject go = UnityEngine.Object.Instantiate(request.asset as GameObject);
                 go.transform.SetParent(root, false);
 
                 // 祚AGAME里面添加SectionMapObject的脚本，因为直接在预置物点上，会引起NULL，现在必须创完预置物，才可添加脚本。
@@ -231,7 +231,7 @@ namespace DalneLio.Magnetism.Battle
                 string path = string.Format("newprefabs/section{0}.prefab", instance.CurrentMap);
                 AssetLoadManager.Instance.LoadObject<GameObject>( path, string.Format("{0}Background", CurrentMapPrefabPrefix), (pref)=> {
 
-                    GameObject go = UnityEngine.Object.Instantiate(pref) as GameObject;
+                    GameObject go = UnityEngine.Object.Instantiate(pref);
                     go.transform.SetParent(root, false);
                 });
             }
@@ -243,7 +243,7 @@ namespace DalneLio.Magnetism.Battle
                    );
                 yield return request;
 
-                GameObject go = UnityEngine.Object.Instantiate(request.asset as GameObject) as GameObject;
+                GameObject go = UnityEngine.Object.Instantiate(request.asset as GameObject);
                 go.transform.SetParent(root, false);
             }
         }

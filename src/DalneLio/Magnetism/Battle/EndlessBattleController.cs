@@ -218,7 +218,7 @@ namespace DalneLio.Magnetism.Battle
 			else
 			{
 				int idx = Random.Range(0, _obstacleNum);
-				go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Endless/Endless_Obstacle_0" + (idx + 1)));
+				go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Endless/Endless_Obstacle_0" + (idx + 1)));
 				go.transform.SetParent(nativeRoot, false);
 			}
 			if (!ObstacleOnBattleList.Contains(go))
@@ -275,7 +275,7 @@ namespace DalneLio.Magnetism.Battle
 				for (int i = 0; i < _obstacleNum; i++)
 				{
 					GameObject go = Resources.Load<GameObject>("Endless/Endless_Obstacle_0" + (i + 1));
-					GameObject itemObj = (GameObject)UnityEngine.Object.Instantiate(go);
+					GameObject itemObj = UnityEngine.Object.Instantiate(go);
 					itemObj.transform.SetParent(nativeRoot, false);
 					RecycleObstacle(itemObj);
 				}

@@ -88,7 +88,7 @@ namespace DalneLio.Magnetism.Battle
 
                 if (iceFx == null)
                 {
-                    iceFx = GameObject.Instantiate(iceFXPref) as GameObject;
+                    iceFx = GameObject.Instantiate(iceFXPref);
                     iceFx.transform.SetParent(GameTotalManager.Instance.nativeRoot.transform);
                     iceParticleFX = iceFx.GetComponentsInChildren<ParticleSystem>();
                 }

@@ -48,7 +48,7 @@ namespace DalneLio.Magnetism.Battle
             {
                 ResourceRequest request = Resources.LoadAsync<GameObject>(string.Format("Decoration/Decoration{0}", decorationIndex));
                 yield return request;
-                GameObject go = GameObject.Instantiate(request.asset as GameObject) as GameObject;
+                GameObject go = GameObject.Instantiate(request.asset as GameObject);
                 decorationRender = go.GetComponent<Renderer>();
                 go.transform.SetParent(transform, false);
                 go.transform.localPosition = Vector3.zero;

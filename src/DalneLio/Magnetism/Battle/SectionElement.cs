@@ -142,7 +142,7 @@ namespace DalneLio.Magnetism.Battle
 
             ResourceRequest request = Resources.LoadAsync<GameObject>(prefabPath);
             yield return request;
-            GameObject go = (GameObject)Instantiate(request.asset as GameObject);
+            GameObject go = Instantiate(request.asset as GameObject);
             go.transform.SetParent(transform, false);
              go.AddComponent<ElementComponent>().InitComponent(component, isAxleChild);
 
@@ -238,7 +238,7 @@ namespace DalneLio.Magnetism.Battle
             {
                 ResourceRequest request = Resources.LoadAsync<GameObject>(prefabPath);
                 yield return request;
-                GameObject go = (GameObject)Instantiate(request.asset as GameObject);
+                GameObject go = Instantiate(request.asset as GameObject);
                 go.transform.SetParent(transform, false);
                 go.AddComponent<ElementComponent>().InitComponent(component, isAxleChild);
             }
@@ -248,7 +248,7 @@ namespace DalneLio.Magnetism.Battle
                     prefabPath.Split('/')[1],
                     (obj) =>
                     {
-                        GameObject go = (GameObject)Instantiate(obj);
+                        GameObject go = Instantiate(obj);
                         go.transform.SetParent(transform, false);
                         go.AddComponent<ElementComponent>().InitComponent(component, isAxleChild);
                     });

@@ -30,7 +30,7 @@ namespace DalneLio.Magnetism.Battle
             {
                 ResourceRequest request = Resources.LoadAsync<GameObject>("Common/PointLights");
                 yield return request;
-                GameObject go = (GameObject)Instantiate(request.asset as GameObject);
+                GameObject go = Instantiate(request.asset as GameObject);
                 go.transform.SetParent(transform, false);
                 go.transform.localPosition = Vector3.zero;
             }
@@ -75,7 +75,7 @@ namespace DalneLio.Magnetism.Battle
         {
             ResourceRequest request = Resources.LoadAsync<GameObject>(path);
             yield return request;
-            flag = (GameObject)Instantiate(request.asset as GameObject);
+            flag = Instantiate(request.asset as GameObject);
             flag.transform.SetParent(transform, false);
             Vector3 flagExtents = flag.GetComponent<SpriteRenderer>().sprite.bounds.extents;
             Vector3 selfExtents = GetComponent<SpriteRenderer>().sprite.bounds.extents;
@@ -103,7 +103,7 @@ namespace DalneLio.Magnetism.Battle
                 path.Split('/')[1],
                 (pref) =>
                 {
-                    flag = (GameObject)Instantiate(pref);
+                    flag = Instantiate(pref);
                     flag.transform.SetParent(transform, false);
                     Vector3 flagExtents = flag.GetComponent<SpriteRenderer>().sprite.bounds.extents;
                     Vector3 selfExtents = GetComponent<SpriteRenderer>().sprite.bounds.extents;
@@ -138,10 +138,10 @@ namespace DalneLio.Magnetism.Battle
             switch (endColorType)
             {
                 case EndPointColorType.BlueEnd:
-                    endStoneFXPref = (GameObject)(Instantiate(endStoneBlueFXPref, flag.transform.position, Quaternion.identity));
+                    endStoneFXPref = Instantiate(endStoneBlueFXPref, flag.transform.position, Quaternion.identity);
                     break;
                 case EndPointColorType.RedEnd:
-                    endStoneFXPref = (GameObject)(Instantiate(endStoneRedFXPref, flag.transform.position, Quaternion.identity));
+                    endStoneFXPref = Instantiate(endStoneRedFXPref, flag.transform.position, Quaternion.identity);
                     break;
             }
             if (endStoneFXPref != null)

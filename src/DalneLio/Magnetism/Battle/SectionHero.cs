@@ -50,7 +50,7 @@ namespace DalneLio.Magnetism.Battle
             {
                 ResourceRequest request = Resources.LoadAsync<GameObject>("Common/PointLights");
                 yield return request;
-                GameObject go = (GameObject)Instantiate(request.asset as GameObject);
+                GameObject go = Instantiate(request.asset as GameObject);
                 go.transform.SetParent(transform, false);
                 go.transform.localPosition = Vector3.zero;
             }
