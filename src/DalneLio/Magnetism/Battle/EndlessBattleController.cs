@@ -386,7 +386,7 @@ namespace DalneLio.Magnetism.Battle
 		{
 			OnResetScene();
 			heroObj.GetComponent<Rigidbody2D>().isKinematic = false;
-			(heroObj.GetComponent<EndlessNegativeIron>() as MonoBehaviour).enabled = true;
+			heroObj.GetComponent<EndlessNegativeIron>().enabled = true;
 			heroObj.transform.position = Vector3.left * 3;
 			heroObj.transform.localEulerAngles = Vector3.zero;
 			heroObj.SetActive(true);
@@ -398,7 +398,7 @@ namespace DalneLio.Magnetism.Battle
 		public void OverGame()
 		{
 			gameState = GameState.Over;
-			(heroObj.GetComponent<EndlessNegativeIron>() as MonoBehaviour).enabled = false;
+			heroObj.GetComponent<EndlessNegativeIron>().enabled = false;
 			
 			heroObj.GetComponent<Rigidbody2D>().isKinematic = true;
 			heroObj.transform.position = Vector3.left * 3;
