@@ -129,7 +129,7 @@ namespace DalneLio.Magnetism.Battle
             negativeIrons.Clear();
             sanStartSize = -1;
 
-            FingerForceColor = fingerColorDic[(int)PlayerModel.Instance.CurrentFingerFXId];
+            FingerForceColor = fingerColorDic[PlayerModel.Instance.CurrentFingerFXId];
             fingerForceAlpha = FingerForceColor.a;
 
             for (int i = 0; i < irons.Count; i++)
