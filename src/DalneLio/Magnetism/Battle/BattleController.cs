@@ -65,7 +65,7 @@ namespace DalneLio.Magnetism.Battle
 
         public GameTimer PlayTimeCount { get; set; }
 
-        private int leftStar = 3;
+        private int leftStar = OriginStarNum;
 
         public int LeftStar
         {
@@ -525,7 +525,7 @@ namespace DalneLio.Magnetism.Battle
                         break;
                     }
                 }
-                LeftStar = 3 - i;
+                LeftStar = OriginStarNum - i;
                 if (TouchTimeCountEvent != null)
                 {
 				    TouchTimeCountEvent(LeftPower);
@@ -569,7 +569,7 @@ namespace DalneLio.Magnetism.Battle
                     break;
                 }
             }
-            LeftStar = 3 - i;
+            LeftStar = OriginStarNum - i;
             if (TimeCountEvent != null)
             {
                 TimeCountEvent(TotalSeconds);

@@ -137,7 +137,7 @@ namespace DalneLio.Magnetism.Battle
         private void OnTimeCount(int seconds)
         {
             TimeCountText.text = string.Format("{0:d2} : {1:d2}", seconds / 60, seconds % 60);
-            var activeStar = 3 - BattleController.Instance.LeftStar;
+            var activeStar = BattleController.OriginStarNum - BattleController.Instance.LeftStar;
             var remainTime = starNodes[activeStar] - (seconds + 1);
             remainTime = remainTime > 0 ? remainTime : 0;
             currentTweener = bars[activeStar].DOSizeDelta(new Vector2(originBarLength * remainTime / barLengths[activeStar], originBarHeight), 0.99f);
@@ -155,7 +155,7 @@ namespace DalneLio.Magnetism.Battle
         private void OnTouchTimeCount(float leftPower)
         {
             TimeCountText.text = Convert.ToInt32(leftPower).ToString();
-            var activeStar = 3 - BattleController.Instance.LeftStar;
+            var activeStar = BattleController.OriginStarNum - BattleController.Instance.LeftStar;
             var remainPower = leftPower - starNodes[activeStar];
             remainPower = remainPower > 0 ? remainPower : 0;
             bars[activeStar].sizeDelta = new Vector2(originBarLength * remainPower / barLengths[activeStar], originBarHeight);
