@@ -408,7 +408,7 @@ namespace DalneLio.Magnetism.Battle
 
 
                 // 除去珍藏地图.
-                if (SectionConfig.MapID >= 9)
+                if (SectionConfig.MapID >= Tags.loadOnlineFromMapID)
                 {
                     CoroutineUtil.StartMonoCoroutine(CoUnloadOtherBundleCach());
                 }

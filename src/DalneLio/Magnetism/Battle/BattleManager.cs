@@ -182,7 +182,7 @@ namespace DalneLio.Magnetism.Battle
         IEnumerator CreateSpecialSection(int sectionId, Transform root)
         {
             //当地图编号大于8时，直接读取
-            if (CurrentMap >= 9)
+            if (CurrentMap >= Tags.loadOnlineFromMapID)
             {
                 //组合预置物路径
                 string path = string.Format("newprefabs/section{0}.prefab", instance.CurrentMap);
@@ -225,7 +225,7 @@ namespace DalneLio.Magnetism.Battle
         {
 
             //当地图编号大于8时，直接读取
-            if (Instance.CurrentMap >= 9)
+            if (Instance.CurrentMap >= Tags.loadOnlineFromMapID)
             {
                 //组合预置物路径
                 string path = string.Format("newprefabs/section{0}.prefab", instance.CurrentMap);

@@ -39,7 +39,7 @@ namespace DalneLio.Magnetism.Battle
 
             for (int i = 0; i < element.Components.Length; ++i)
             {
-                if (BattleManager.Instance.CurrentMap >= 9)
+                if (BattleManager.Instance.CurrentMap >= Tags.loadOnlineFromMapID)
                 {
                     StartCoroutine(CreateComponentOnLine(element.Components[i], isAxle));
                 }

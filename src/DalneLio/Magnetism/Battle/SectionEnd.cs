@@ -48,7 +48,7 @@ namespace DalneLio.Magnetism.Battle
             switch (colorType)
             {
                 case EndPointColorType.BlueEnd:
-                    if (BattleManager.Instance.CurrentMap >= 9)
+                    if (BattleManager.Instance.CurrentMap >= Tags.loadOnlineFromMapID)
                     {
                         LoadFlagOnLine(string.Format("{0}/{1}EndBlue", "prefabs", BattleManager.Instance.CurrentMapPrefabPrefix));
                     }
@@ -58,7 +58,7 @@ namespace DalneLio.Magnetism.Battle
                     }
                     break;
                 case EndPointColorType.RedEnd:
-                    if (BattleManager.Instance.CurrentMap >= 9)
+                    if (BattleManager.Instance.CurrentMap >= Tags.loadOnlineFromMapID)
                     {
                         LoadFlagOnLine(string.Format("{0}/{1}EndRed", "prefabs", BattleManager.Instance.CurrentMapPrefabPrefix));
                     }
