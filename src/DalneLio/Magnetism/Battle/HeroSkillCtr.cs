@@ -169,7 +169,7 @@ namespace DalneLio.Magnetism.Battle
             {
                 HeroSkillCtr.Instance.TrapEffective = false;
                 SignalManager.InvincibleSignal.Dispatch(true);
-				invincibleTimer += 6;
+				invincibleTimer += Tags.SectionInvincibleDuration;
                 if (iceAnimS != null)
                 {
                     for (int i = 0; i < iceAnimS.Count; i++)
