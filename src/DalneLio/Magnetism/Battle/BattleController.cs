@@ -456,13 +456,13 @@ namespace DalneLio.Magnetism.Battle
                     if (lightOn)
                     {
                         LightManager.Instance.FadeOn();
-                        yield return new WaitForSeconds(1.5f);
+                        yield return new WaitForSeconds(LightManager.LIGHT_FADE_TIME);
 
                     }
                     else
                     {
                         LightManager.Instance.FadeOff();
-                        yield return new WaitForSeconds(1.5f);
+                        yield return new WaitForSeconds(LightManager.LIGHT_FADE_TIME);
 
                     }
                 }
