@@ -18,18 +18,15 @@ namespace DalneLio.Magnetism.Battle
         {
             EndlessBattleController.Instance.IsPause = true;
             EndlessBattleController.Instance.StopAllObstacle();
-            string _path = "Window/Pause/PauseWindow";
-            GameObject _window = Resources.Load<GameObject>(_path);
-            DisplayUtil.OpenWindow(_window, null, 0.5f);
+            DisplayUtil.OpenWindow(Resources.Load<GameObject>("Window/Pause/PauseWindow"), null, 0.5f);
         }
 
         public void FixedUpdate()
         {
             EndlessBattleController.Instance.Update();
-            string str = string.Format("{0} {1}"
+            Score.text = string.Format("{0} {1}"
                 , EndlessBattleController.Instance.Score.ToString("N0")
                 , LanguageHandler.IsCurrentChinese() ? "米" : "m");
-            Score.text = str;
         }
     }
 }
