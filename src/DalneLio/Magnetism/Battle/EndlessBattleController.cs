@@ -412,7 +412,7 @@ namespace DalneLio.Magnetism.Battle
 				RecycleFingerFX(item);
 			}
 			heroObj.SetActive(false);
-			DisplayUtil.OpenWindow(Resources.Load("Window/Win/EndlessWinWindow") as GameObject, null, 0.5f);
+			DisplayUtil.OpenWindow(Resources.Load("Window/Win/EndlessWinWindow") as GameObject, null, DisplayUtil.WINDOW_OPEN_TIME);
 		}
 
 		public void Update()

@@ -18,7 +18,7 @@ namespace DalneLio.Magnetism.Battle
         {
             EndlessBattleController.Instance.IsPause = true;
             EndlessBattleController.Instance.StopAllObstacle();
-            DisplayUtil.OpenWindow(Resources.Load<GameObject>("Window/Pause/PauseWindow"), null, 0.5f);
+            DisplayUtil.OpenWindow(Resources.Load<GameObject>("Window/Pause/PauseWindow"), null, DisplayUtil.WINDOW_OPEN_TIME);
         }
 
         public void FixedUpdate()
