@@ -365,15 +365,15 @@ namespace DalneLio.Magnetism.Battle
 			gameState = GameState.InScene;
 
 			_spawn_Timer = 0;
-			_spawn_Interval = 10f;
+			_spawn_Interval = EndlessProperty.spawn_Interval;
 			_spawn_incrementTimer = 0;
-			_spawn_intervalIncrementInterval = 5f;
-			_spawn_intervalIncrement = 0.2f;
+			_spawn_intervalIncrementInterval = EndlessProperty.spawn_intervalIncrementInterval;
+			_spawn_intervalIncrement = EndlessProperty.spawn_intervalIncrement;
 
 			_speed_Timer = 0;
-			_speed_incrementInterval = 8f;
-			_speed_intervalIncrement = 0.1f;
-			_speed_startSpeed = 0.5f;
+			_speed_incrementInterval = EndlessProperty.speed_incrementInterval;
+			_speed_intervalIncrement = EndlessProperty.speed_intervalIncrement;
+			_speed_startSpeed = EndlessProperty.speed_startSpeed;
 			_speed_nowSpeed = 0;
 
 			gameState = GameState.InScene;
@@ -443,10 +443,10 @@ namespace DalneLio.Magnetism.Battle
 
 		#region 障碍生成间隔控制
 		private float _spawn_Timer;
-		private float _spawn_Interval = 10f;
+		private float _spawn_Interval = EndlessProperty.spawn_Interval;
 		private float _spawn_incrementTimer;
-		private float _spawn_intervalIncrementInterval = 5f;
-		private float _spawn_intervalIncrement = 0.2f;
+		private float _spawn_intervalIncrementInterval = EndlessProperty.spawn_intervalIncrementInterval;
+		private float _spawn_intervalIncrement = EndlessProperty.spawn_intervalIncrement;
 
 		private void SpawnHandler()
 		{
@@ -481,9 +481,9 @@ namespace DalneLio.Magnetism.Battle
 		#region 速度控制
 
 		private float _speed_Timer;
-		private float _speed_incrementInterval = 8f;
-		private float _speed_intervalIncrement = 0.1f;
-		private float _speed_startSpeed = 0.5f;
+		private float _speed_incrementInterval = EndlessProperty.speed_incrementInterval;
+		private float _speed_intervalIncrement = EndlessProperty.speed_intervalIncrement;
+		private float _speed_startSpeed = EndlessProperty.speed_startSpeed;
 		private float _speed_nowSpeed;
 
 		private void SpeedHandler()
