@@ -110,7 +110,7 @@ namespace DalneLio.Magnetism.Battle
             {
                 ScoreValue = (int)Mathf.Lerp(0, EndlessBattleController.Instance.Score, time / 1.5f - 0.5f);
 
-                if (ScoreValue < 100)
+                if (ScoreValue < EndlessProperty.scoreMinThreshold)
                 {
                     TitleValue = 0;
                 }
@@ -119,7 +119,7 @@ namespace DalneLio.Magnetism.Battle
                     // Scores from 100 upward map linearly onto 0 to 99 percent, and 5100 or more
                     // reaches the 0.99 cap. For example, 2600 gives 2500 / 5000 = 0.5, so 0.495,
                     // shown by "P0" as about 50 percent.
-                    TitleValue = Mathf.Lerp(0, 0.99f, (ScoreValue - 100) / 5000.0f);//最高 达到 5100 的分数会超过99%以上
+                    TitleValue = Mathf.Lerp(0, 0.99f, (ScoreValue - EndlessProperty.scoreMinThreshold) / EndlessProperty.scoreMaxThreshold);//最高 达到 5100 的分数会超过99%以上
                 }
 
                 string p0 = TitleValue.ToString("P0");
