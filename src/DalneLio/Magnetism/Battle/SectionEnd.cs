@@ -50,7 +50,7 @@ namespace DalneLio.Magnetism.Battle
                 case EndPointColorType.BlueEnd:
                     if (BattleManager.Instance.CurrentMap >= Tags.loadOnlineFromMapID)
                     {
-                        LoadFlagOnLine(string.Format("{0}/{1}EndBlue", "prefabs", BattleManager.Instance.CurrentMapPrefabPrefix));
+                        LoadFlagOnLine(string.Format("{0}/{1}EndBlue", Tags.elementOnlinePrefix, BattleManager.Instance.CurrentMapPrefabPrefix));
                     }
                     else
                     {
@@ -60,7 +60,7 @@ namespace DalneLio.Magnetism.Battle
                 case EndPointColorType.RedEnd:
                     if (BattleManager.Instance.CurrentMap >= Tags.loadOnlineFromMapID)
                     {
-                        LoadFlagOnLine(string.Format("{0}/{1}EndRed", "prefabs", BattleManager.Instance.CurrentMapPrefabPrefix));
+                        LoadFlagOnLine(string.Format("{0}/{1}EndRed", Tags.elementOnlinePrefix, BattleManager.Instance.CurrentMapPrefabPrefix));
                     }
                     else
                     {
