@@ -141,13 +141,11 @@ namespace DalneLio.Magnetism.Battle
                 }
                 if (item is PositiveIron)
                 {
-                    var tmp = item as PositiveIron;
-                    positiveIrons.Add(tmp);
+                    positiveIrons.Add(item as PositiveIron);
                 }
                 else if (item is NegativeIron)
                 {
-                    var tmp = item as NegativeIron;
-                    negativeIrons.Add(tmp);
+                    negativeIrons.Add(item as NegativeIron);
                 }
             }
         }
