@@ -134,19 +134,19 @@ namespace DalneLio.Magnetism.Battle
             }
             endStoneBlueFXPref = Resources.Load<GameObject>(endStoneBlueFXName);
             endStoneRedFXPref = Resources.Load<GameObject>(endStoneRedFXName);
-            GameObject endStoneFXPref = null;
+            GameObject endStoneFX = null;
             switch (endColorType)
             {
                 case EndPointColorType.BlueEnd:
-                    endStoneFXPref = Instantiate(endStoneBlueFXPref, flag.transform.position, Quaternion.identity);
+                    endStoneFX = Instantiate(endStoneBlueFXPref, flag.transform.position, Quaternion.identity);
                     break;
                 case EndPointColorType.RedEnd:
-                    endStoneFXPref = Instantiate(endStoneRedFXPref, flag.transform.position, Quaternion.identity);
+                    endStoneFX = Instantiate(endStoneRedFXPref, flag.transform.position, Quaternion.identity);
                     break;
             }
-            if (endStoneFXPref != null)
+            if (endStoneFX != null)
             {
-                endStoneFXPref.transform.SetParent(transform);
+                endStoneFX.transform.SetParent(transform);
             }
 
         }
