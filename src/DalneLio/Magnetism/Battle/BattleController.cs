@@ -65,7 +65,7 @@ namespace DalneLio.Magnetism.Battle
 
         public GameTimer PlayTimeCount { get; set; }
 
-        private int leftStar = 3;
+        private int leftStar = OriginStarNum;
 
         public int LeftStar
         {
@@ -391,7 +391,7 @@ namespace DalneLio.Magnetism.Battle
 
                 if (nativeRoot.FindChild("ElementInfoBuffer") == null )
                 {
-                    GameObject go = GameObject.Instantiate(infoBufferPref) as GameObject;
+                    GameObject go = GameObject.Instantiate(infoBufferPref);
                     go.name = "ElementInfoBuffer";
                     go.transform.SetParent(nativeRoot);
                     ElementInfoBufferManager.Instance.RememberInfo();
@@ -408,7 +408,7 @@ namespace DalneLio.Magnetism.Battle
 
 
                 // 除去珍藏地图.
-                if (SectionConfig.MapID >= 9)
+                if (SectionConfig.MapID >= Tags.loadOnlineFromMapID)
                 {
                     CoroutineUtil.StartMonoCoroutine(CoUnloadOtherBundleCach());
                 }
@@ -456,13 +456,13 @@ namespace DalneLio.Magnetism.Battle
                     if (lightOn)
                     {
                         LightManager.Instance.FadeOn();
-                        yield return new WaitForSeconds(1.5f);
+                        yield return new WaitForSeconds(LightManager.LIGHT_FADE_TIME);
 
                     }
                     else
                     {
                         LightManager.Instance.FadeOff();
-                        yield return new WaitForSeconds(1.5f);
+                        yield return new WaitForSeconds(LightManager.LIGHT_FADE_TIME);
 
                     }
                 }
@@ -525,7 +525,7 @@ namespace DalneLio.Magnetism.Battle
                         break;
                     }
                 }
-                LeftStar = 3 - i;
+                LeftStar = OriginStarNum - i;
                 if (TouchTimeCountEvent != null)
                 {
 				    TouchTimeCountEvent(LeftPower);
@@ -569,7 +569,7 @@ namespace DalneLio.Magnetism.Battle
                     break;
                 }
             }
-            LeftStar = 3 - i;
+            LeftStar = OriginStarNum - i;
             if (TimeCountEvent != null)
             {
                 TimeCountEvent(TotalSeconds);
@@ -831,7 +831,7 @@ namespace DalneLio.Magnetism.Battle
                 if ((BattleManager.Instance.CurrentPlayMode == PlayMode.Day && PlayerModel.Instance.NewDaySection == 814) || (BattleManager.Instance.CurrentPlayMode == PlayMode.Night && PlayerModel.Instance.NewNightSection == 814))
                 {
                     GameObject storyPre = Resources.Load<GameObject>("Stories/StoryFinal");
-                    GameObject fs = GameObject.Instantiate(storyPre) as GameObject;
+                    GameObject fs = GameObject.Instantiate(storyPre);
                     fs.transform.SetParent(nativeRoot);
                     sa = fs.GetComponent<SkeletonAnimation>();
                     sa.state.Complete += OnAnimationComplete1;
@@ -1005,7 +1005,7 @@ namespace DalneLio.Magnetism.Battle
             }
             else
             {
-                GameObject tmpGo = GameObject.Instantiate(Resources.Load<GameObject>("FingerRing/Ring" + PlayerModel.Instance.CurrentFingerFXId % 300)) as GameObject;
+                GameObject tmpGo = GameObject.Instantiate(Resources.Load<GameObject>("FingerRing/Ring" + PlayerModel.Instance.CurrentFingerFXId % 300));
                 tmpGo.GetComponent<FingerFX>().InitFingerFX(BattleModel.Instance.DefaultPhysicConfig.FingerMagnetismRadius);
                 tmpGo.transform.SetParent(nativeRoot, false);
                 return tmpGo;

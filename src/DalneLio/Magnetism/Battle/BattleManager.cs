@@ -182,13 +182,13 @@ namespace DalneLio.Magnetism.Battle
         IEnumerator CreateSpecialSection(int sectionId, Transform root)
         {
             //当地图编号大于8时，直接读取
-            if (CurrentMap >= 9)
+            if (CurrentMap >= Tags.loadOnlineFromMapID)
             {
                 //组合预置物路径
                 string path = string.Format("newprefabs/section{0}.prefab", instance.CurrentMap);
                 AssetLoadManager.Instance.LoadObject<GameObject>(path, "SpecialSection" + sectionId, (pref) => {
 
-                    GameObject go = UnityEngine.Object.Instantiate(pref) as GameObject;
+                    GameObject go = UnityEngine.Object.Instantiate(pref);
                     go.transform.SetParent(root, false);
 
                     // 祚AGAME里面添加SectionMapObject的脚本，因为直接在预置物点上，会引起NULL，现在必须创完预置物，才可添加脚本。
@@ -201,7 +201,7 @@ namespace DalneLio.Magnetism.Battle
                 ResourceRequest request = Resources.LoadAsync<GameObject>(string.Format("SpecialSections/SpecialSection{0}", sectionId));
                 yield return request;
 
-                GameObject go = UnityEngine.Object.Instantiate(request.asset as GameObject) as GameObject;
+                GameObject go = UnityEngine.Object.Instantiate(request.asset as GameObject);
                 go.transform.SetParent(root, false);
 
                 // 祚AGAME里面添加SectionMapObject的脚本，因为直接在预置物点上，会引起NULL，现在必须创完预置物，才可添加脚本。
@@ -225,13 +225,13 @@ namespace DalneLio.Magnetism.Battle
         {
 
             //当地图编号大于8时，直接读取
-            if (Instance.CurrentMap >= 9)
+            if (Instance.CurrentMap >= Tags.loadOnlineFromMapID)
             {
                 //组合预置物路径
                 string path = string.Format("newprefabs/section{0}.prefab", instance.CurrentMap);
                 AssetLoadManager.Instance.LoadObject<GameObject>( path, string.Format("{0}Background", CurrentMapPrefabPrefix), (pref)=> {
 
-                    GameObject go = UnityEngine.Object.Instantiate(pref) as GameObject;
+                    GameObject go = UnityEngine.Object.Instantiate(pref);
                     go.transform.SetParent(root, false);
                 });
             }
@@ -243,7 +243,7 @@ namespace DalneLio.Magnetism.Battle
                    );
                 yield return request;
 
-                GameObject go = UnityEngine.Object.Instantiate(request.asset as GameObject) as GameObject;
+                GameObject go = UnityEngine.Object.Instantiate(request.asset as GameObject);
                 go.transform.SetParent(root, false);
             }
         }

@@ -103,7 +103,7 @@ namespace DalneLio.Magnetism.Battle
         /// A play mode other than Day or Night leaves every section open. For example, in Day with
         /// NewDaySection 305, section 305 is open and 306 is not.
         /// </summary>
-        public static bool IsSectionUplock(int targetSectionId)
+        public static bool IsSectionUnlock(int targetSectionId)
         {
             var result = true;
 
@@ -123,20 +123,20 @@ namespace DalneLio.Magnetism.Battle
 
         /// <summary>
         /// The return value says whether the map counts as reachable, while isUnlock says whether
-        /// the previous map's final section has been reached. isLasrMap depends only on targetMapId
+        /// the previous map's final section has been reached. isLastMap depends only on targetMapId
         /// and ShowMapNum.
         /// </summary>
-        public static bool IsMapUnlock(int targetMapId, out bool isUnlock, out bool isLasrMap) 
+        public static bool IsMapUnlock(int targetMapId, out bool isUnlock, out bool isLastMap) 
         {
             var result = true;
             isUnlock = false;
             if (targetMapId >= ShowMapNum - 1)
             {
-                isLasrMap = true;
+                isLastMap = true;
             }
             else
             {
-                isLasrMap = false;
+                isLastMap = false;
             }
             switch (BattleManager.Instance.CurrentPlayMode)
             {

@@ -8,7 +8,7 @@ namespace DalneLio.Magnetism.Battle
 		#region 常量
 		private const int _obstacleNum = 9;							//障碍个数
 
-		private const float StatrSpeed = 0.75f;						//开始速度（m/s）
+		private const float StartSpeed = 0.75f;						//开始速度（m/s）
 		private const float SpeedIncrement = 0.01f;					//速度增量
 		private const float SpeedInterval = 1f;						//速度增量间隔（单位：s）
 
@@ -56,7 +56,7 @@ namespace DalneLio.Magnetism.Battle
 		public float Speed
 		{
 			get {
-				speed = StatrSpeed * (1f + SpeedIncrement * (int)(playTimeCounter / SpeedInterval));
+				speed = StartSpeed * (1f + SpeedIncrement * (int)(playTimeCounter / SpeedInterval));
 				return speed; }
 		}
 
@@ -218,7 +218,7 @@ namespace DalneLio.Magnetism.Battle
 			else
 			{
 				int idx = Random.Range(0, _obstacleNum);
-				go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Endless/Endless_Obstacle_0" + (idx + 1)));
+				go = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Endless/Endless_Obstacle_0" + (idx + 1)));
 				go.transform.SetParent(nativeRoot, false);
 			}
 			if (!ObstacleOnBattleList.Contains(go))
@@ -275,7 +275,7 @@ namespace DalneLio.Magnetism.Battle
 				for (int i = 0; i < _obstacleNum; i++)
 				{
 					GameObject go = Resources.Load<GameObject>("Endless/Endless_Obstacle_0" + (i + 1));
-					GameObject itemObj = (GameObject)UnityEngine.Object.Instantiate(go);
+					GameObject itemObj = UnityEngine.Object.Instantiate(go);
 					itemObj.transform.SetParent(nativeRoot, false);
 					RecycleObstacle(itemObj);
 				}
@@ -358,22 +358,22 @@ namespace DalneLio.Magnetism.Battle
 			ObstacleNumb = 0;
 			score = 0;
 			playTimeCounter = 0;
-			speed = StatrSpeed;
+			speed = StartSpeed;
 			obstacleScale = MinObstacleScale;
 			obstacleDistance = MaxObstacleDistance;
 
 			gameState = GameState.InScene;
 
 			_spawn_Timer = 0;
-			_spawn_Interval = 10f;
+			_spawn_Interval = EndlessProperty.spawn_Interval;
 			_spawn_incrementTimer = 0;
-			_spawn_intervalIncrementInterval = 5f;
-			_spawn_intervalIncrement = 0.2f;
+			_spawn_intervalIncrementInterval = EndlessProperty.spawn_intervalIncrementInterval;
+			_spawn_intervalIncrement = EndlessProperty.spawn_intervalIncrement;
 
 			_speed_Timer = 0;
-			_speed_incrementInterval = 8f;
-			_speed_intervalIncrement = 0.1f;
-			_speed_startSpeed = 0.5f;
+			_speed_incrementInterval = EndlessProperty.speed_incrementInterval;
+			_speed_intervalIncrement = EndlessProperty.speed_intervalIncrement;
+			_speed_startSpeed = EndlessProperty.speed_startSpeed;
 			_speed_nowSpeed = 0;
 
 			gameState = GameState.InScene;
@@ -386,7 +386,7 @@ namespace DalneLio.Magnetism.Battle
 		{
 			OnResetScene();
 			heroObj.GetComponent<Rigidbody2D>().isKinematic = false;
-			(heroObj.GetComponent<EndlessNegativeIron>() as MonoBehaviour).enabled = true;
+			heroObj.GetComponent<EndlessNegativeIron>().enabled = true;
 			heroObj.transform.position = Vector3.left * 3;
 			heroObj.transform.localEulerAngles = Vector3.zero;
 			heroObj.SetActive(true);
@@ -398,7 +398,7 @@ namespace DalneLio.Magnetism.Battle
 		public void OverGame()
 		{
 			gameState = GameState.Over;
-			(heroObj.GetComponent<EndlessNegativeIron>() as MonoBehaviour).enabled = false;
+			heroObj.GetComponent<EndlessNegativeIron>().enabled = false;
 			
 			heroObj.GetComponent<Rigidbody2D>().isKinematic = true;
 			heroObj.transform.position = Vector3.left * 3;
@@ -412,7 +412,7 @@ namespace DalneLio.Magnetism.Battle
 				RecycleFingerFX(item);
 			}
 			heroObj.SetActive(false);
-			DisplayUtil.OpenWindow(Resources.Load("Window/Win/EndlessWinWindow") as GameObject, null, 0.5f);
+			DisplayUtil.OpenWindow(Resources.Load("Window/Win/EndlessWinWindow") as GameObject, null, DisplayUtil.WINDOW_OPEN_TIME);
 		}
 
 		public void Update()
@@ -443,10 +443,10 @@ namespace DalneLio.Magnetism.Battle
 
 		#region 障碍生成间隔控制
 		private float _spawn_Timer;
-		private float _spawn_Interval = 10f;
+		private float _spawn_Interval = EndlessProperty.spawn_Interval;
 		private float _spawn_incrementTimer;
-		private float _spawn_intervalIncrementInterval = 5f;
-		private float _spawn_intervalIncrement = 0.2f;
+		private float _spawn_intervalIncrementInterval = EndlessProperty.spawn_intervalIncrementInterval;
+		private float _spawn_intervalIncrement = EndlessProperty.spawn_intervalIncrement;
 
 		private void SpawnHandler()
 		{
@@ -481,9 +481,9 @@ namespace DalneLio.Magnetism.Battle
 		#region 速度控制
 
 		private float _speed_Timer;
-		private float _speed_incrementInterval = 8f;
-		private float _speed_intervalIncrement = 0.1f;
-		private float _speed_startSpeed = 0.5f;
+		private float _speed_incrementInterval = EndlessProperty.speed_incrementInterval;
+		private float _speed_intervalIncrement = EndlessProperty.speed_intervalIncrement;
+		private float _speed_startSpeed = EndlessProperty.speed_startSpeed;
 		private float _speed_nowSpeed;
 
 		private void SpeedHandler()

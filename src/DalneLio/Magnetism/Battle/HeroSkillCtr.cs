@@ -75,11 +75,11 @@ namespace DalneLio.Magnetism.Battle
 
         private GameObject iceFXPref;
         private GameObject iceFx;
-        private ParticleSystem[] iceParticeFX;
+        private ParticleSystem[] iceParticleFX;
 
         private void ShowSnowFx()
         {
-            if (iceParticeFX == null)
+            if (iceParticleFX == null)
             {
                 if (iceFXPref == null)
                 {
@@ -88,16 +88,16 @@ namespace DalneLio.Magnetism.Battle
 
                 if (iceFx == null)
                 {
-                    iceFx = GameObject.Instantiate(iceFXPref) as GameObject;
+                    iceFx = GameObject.Instantiate(iceFXPref);
                     iceFx.transform.SetParent(GameTotalManager.Instance.nativeRoot.transform);
-                    iceParticeFX = iceFx.GetComponentsInChildren<ParticleSystem>();
+                    iceParticleFX = iceFx.GetComponentsInChildren<ParticleSystem>();
                 }
             }
             else
             {
-                for (int i = 0; i < iceParticeFX.Length; i++)
+                for (int i = 0; i < iceParticleFX.Length; i++)
                 {
-                    iceParticeFX[i].Play();
+                    iceParticleFX[i].Play();
                 }
             }
 
@@ -122,7 +122,7 @@ namespace DalneLio.Magnetism.Battle
                 GameObject.Destroy(iceFx);
             }
             iceFx = null;
-            iceParticeFX = null;
+            iceParticleFX = null;
 
             isTrapEffective = true;
             
@@ -169,7 +169,7 @@ namespace DalneLio.Magnetism.Battle
             {
                 HeroSkillCtr.Instance.TrapEffective = false;
                 SignalManager.InvincibleSignal.Dispatch(true);
-				invincibleTimer += 6;
+				invincibleTimer += Tags.SectionInvincibleDuration;
                 if (iceAnimS != null)
                 {
                     for (int i = 0; i < iceAnimS.Count; i++)

@@ -30,7 +30,7 @@ namespace DalneLio.Magnetism.Battle
             {
                 ResourceRequest request = Resources.LoadAsync<GameObject>("Common/PointLights");
                 yield return request;
-                GameObject go = (GameObject)Instantiate(request.asset as GameObject);
+                GameObject go = Instantiate(request.asset as GameObject);
                 go.transform.SetParent(transform, false);
                 go.transform.localPosition = Vector3.zero;
             }
@@ -48,9 +48,9 @@ namespace DalneLio.Magnetism.Battle
             switch (colorType)
             {
                 case EndPointColorType.BlueEnd:
-                    if (BattleManager.Instance.CurrentMap >= 9)
+                    if (BattleManager.Instance.CurrentMap >= Tags.loadOnlineFromMapID)
                     {
-                        LoadFlagOnLine(string.Format("{0}/{1}EndBlue", "prefabs", BattleManager.Instance.CurrentMapPrefabPrefix));
+                        LoadFlagOnLine(string.Format("{0}/{1}EndBlue", Tags.elementOnlinePrefix, BattleManager.Instance.CurrentMapPrefabPrefix));
                     }
                     else
                     {
@@ -58,9 +58,9 @@ namespace DalneLio.Magnetism.Battle
                     }
                     break;
                 case EndPointColorType.RedEnd:
-                    if (BattleManager.Instance.CurrentMap >= 9)
+                    if (BattleManager.Instance.CurrentMap >= Tags.loadOnlineFromMapID)
                     {
-                        LoadFlagOnLine(string.Format("{0}/{1}EndRed", "prefabs", BattleManager.Instance.CurrentMapPrefabPrefix));
+                        LoadFlagOnLine(string.Format("{0}/{1}EndRed", Tags.elementOnlinePrefix, BattleManager.Instance.CurrentMapPrefabPrefix));
                     }
                     else
                     {
@@ -75,7 +75,7 @@ namespace DalneLio.Magnetism.Battle
         {
             ResourceRequest request = Resources.LoadAsync<GameObject>(path);
             yield return request;
-            flag = (GameObject)Instantiate(request.asset as GameObject);
+            flag = Instantiate(request.asset as GameObject);
             flag.transform.SetParent(transform, false);
             Vector3 flagExtents = flag.GetComponent<SpriteRenderer>().sprite.bounds.extents;
             Vector3 selfExtents = GetComponent<SpriteRenderer>().sprite.bounds.extents;
@@ -103,7 +103,7 @@ namespace DalneLio.Magnetism.Battle
                 path.Split('/')[1],
                 (pref) =>
                 {
-                    flag = (GameObject)Instantiate(pref);
+                    flag = Instantiate(pref);
                     flag.transform.SetParent(transform, false);
                     Vector3 flagExtents = flag.GetComponent<SpriteRenderer>().sprite.bounds.extents;
                     Vector3 selfExtents = GetComponent<SpriteRenderer>().sprite.bounds.extents;
@@ -134,19 +134,19 @@ namespace DalneLio.Magnetism.Battle
             }
             endStoneBlueFXPref = Resources.Load<GameObject>(endStoneBlueFXName);
             endStoneRedFXPref = Resources.Load<GameObject>(endStoneRedFXName);
-            GameObject endStoneFXPref = null;
+            GameObject endStoneFX = null;
             switch (endColorType)
             {
                 case EndPointColorType.BlueEnd:
-                    endStoneFXPref = (GameObject)(Instantiate(endStoneBlueFXPref, flag.transform.position, Quaternion.identity));
+                    endStoneFX = Instantiate(endStoneBlueFXPref, flag.transform.position, Quaternion.identity);
                     break;
                 case EndPointColorType.RedEnd:
-                    endStoneFXPref = (GameObject)(Instantiate(endStoneRedFXPref, flag.transform.position, Quaternion.identity));
+                    endStoneFX = Instantiate(endStoneRedFXPref, flag.transform.position, Quaternion.identity);
                     break;
             }
-            if (endStoneFXPref != null)
+            if (endStoneFX != null)
             {
-                endStoneFXPref.transform.SetParent(transform);
+                endStoneFX.transform.SetParent(transform);
             }
 
         }

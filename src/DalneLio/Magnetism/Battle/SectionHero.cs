@@ -50,7 +50,7 @@ namespace DalneLio.Magnetism.Battle
             {
                 ResourceRequest request = Resources.LoadAsync<GameObject>("Common/PointLights");
                 yield return request;
-                GameObject go = (GameObject)Instantiate(request.asset as GameObject);
+                GameObject go = Instantiate(request.asset as GameObject);
                 go.transform.SetParent(transform, false);
                 go.transform.localPosition = Vector3.zero;
             }
@@ -173,14 +173,14 @@ namespace DalneLio.Magnetism.Battle
             }
             if (BattleController.Instance.SectionConfig.ID == 507)
             {
-                DorpHeroSection507();
+                DropHeroSection507();
             }
         }
 
         /// <summary>
         /// 第507关 特殊处理
         /// </summary>
-        void DorpHeroSection507()
+        void DropHeroSection507()
         {
             HingeJoint2D[] axles = transform.parent.GetComponentsInChildren<HingeJoint2D>();
             Array.ForEach(axles, (sender) =>

@@ -17,7 +17,7 @@ namespace DalneLio.Magnetism.Battle
         /// </summary>
         public bool IsEnabled;
 
-        const float DefaltTag = -1;
+        const float DefaultTag = -1;
         /// <summary>
         /// 触点压力值，无触点时返回-1
         /// </summary>
@@ -40,7 +40,7 @@ namespace DalneLio.Magnetism.Battle
                 }
                 else
                 {
-                    return DefaltTag;
+                    return DefaultTag;
                 }
             }
         }
@@ -129,7 +129,7 @@ namespace DalneLio.Magnetism.Battle
             negativeIrons.Clear();
             sanStartSize = -1;
 
-            FingerForceColor = fingerColorDic[(int)PlayerModel.Instance.CurrentFingerFXId];
+            FingerForceColor = fingerColorDic[PlayerModel.Instance.CurrentFingerFXId];
             fingerForceAlpha = FingerForceColor.a;
 
             for (int i = 0; i < irons.Count; i++)
@@ -141,13 +141,11 @@ namespace DalneLio.Magnetism.Battle
                 }
                 if (item is PositiveIron)
                 {
-                    var tmp = item as PositiveIron;
-                    positiveIrons.Add(tmp);
+                    positiveIrons.Add(item as PositiveIron);
                 }
                 else if (item is NegativeIron)
                 {
-                    var tmp = item as NegativeIron;
-                    negativeIrons.Add(tmp);
+                    negativeIrons.Add(item as NegativeIron);
                 }
             }
         }
@@ -168,7 +166,7 @@ namespace DalneLio.Magnetism.Battle
 
         private void SetTouchSize()
         {
-            if (TouchForce == DefaltTag)
+            if (TouchForce == DefaultTag)
             {
                 return;
             }
