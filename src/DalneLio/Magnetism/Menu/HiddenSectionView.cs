@@ -14,8 +14,8 @@ namespace DalneLio.Magnetism.Menu
         public Image RoadImage;
         public GameObject Root;
         int SectionID = 814;
-        int HidenSectionID = 815;
-        int totleStar = 360;
+        int HiddenSectionID = 815;
+        int totalStar = 360;
 
         void Awake()
         {
@@ -57,7 +57,7 @@ namespace DalneLio.Magnetism.Menu
             {
                 num += item.Value;
             }
-            if (PlayerModel.Instance.NewDaySection >= SectionID && num >= totleStar)
+            if (PlayerModel.Instance.NewDaySection >= SectionID && num >= totalStar)
             {
                 OpenSection(PlayMode.Day);
                 RoadImage.color = DayRoadColor;
@@ -72,7 +72,7 @@ namespace DalneLio.Magnetism.Menu
             {
                 num += item.Value;
             }
-            if (PlayerModel.Instance.NewNightSection >= SectionID && num >= totleStar)
+            if (PlayerModel.Instance.NewNightSection >= SectionID && num >= totalStar)
             {
                 OpenSection(PlayMode.Night);
                 RoadImage.color = NightRoadColor;
@@ -85,10 +85,10 @@ namespace DalneLio.Magnetism.Menu
             switch (mode)
             {
                 case PlayMode.Day:
-                    PlayerModel.Instance.NewDaySection = HidenSectionID;
+                    PlayerModel.Instance.NewDaySection = HiddenSectionID;
                     break;
                 case PlayMode.Night:
-                    PlayerModel.Instance.NewNightSection = HidenSectionID;
+                    PlayerModel.Instance.NewNightSection = HiddenSectionID;
                     break;
                 default:
                     break;
