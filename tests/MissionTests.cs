@@ -56,7 +56,7 @@ namespace Tests
                 int other = today.Keys.Single(id => id != 0 && id != 5);
                 Assert.InRange(other, 1, DailyMissionModel.Instance.MissionTemplates.Length - 1);
 
-                DailyMissionModel.Instance.ProceedWatchAdds(0);
+                DailyMissionModel.Instance.ProceedWatchAds(0);
                 TimeUtility.Instance.CheckTimeRefresh(DailyMissionModel.Instance.RefreshDailyMission);
                 DailyMissionModel.InitDailyMissionModel(10, 3, 24);
                 Assert.Equal(1, DailyMissionModel.Instance.MissionShowedToday[0]);
@@ -82,7 +82,7 @@ namespace Tests
                 Assert.True(missions.HasMissionFinished());
 
                 missions.ProceedCompleteNewSection(105, 3, PlayMode.Day);
-                missions.GetMissisonReward(1);
+                missions.GetMissionReward(1);
                 missions.ProceedCompleteNewSection(105, 3, PlayMode.Day);
                 DailyMissionModel.InitDailyMissionModel(10, 3, 24);
                 Assert.Equal(new[] { -1, 1, 1, 2, 1 }, DailyMissionModel.Instance.MissionShowedToday.Values);

@@ -144,7 +144,7 @@ namespace DalneLio.Magnetism
 
 			PlayGetRewardDiamondAnimAndSound ();
 			
-			DailyMissionModel.Instance.GetMissisonReward(missionData.ID);
+			DailyMissionModel.Instance.GetMissionReward(missionData.ID);
 			
 			SignalManager.RefreshMissionSignal.Dispatch ();
 		}
@@ -159,7 +159,7 @@ namespace DalneLio.Magnetism
 
 			AdsTotalMgr.Instance.ShowAds(delegate {
 
-				DailyMissionModel.Instance.ProceedWatchAdds (0);
+				DailyMissionModel.Instance.ProceedWatchAds (0);
 
 				SignalManager.RefreshMissionSignal.Dispatch();
 

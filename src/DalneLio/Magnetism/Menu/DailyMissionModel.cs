@@ -157,7 +157,7 @@ namespace DalneLio.Magnetism.Menu
         }
 
         //观看广告加1
-        public void ProceedWatchAdds(int id)
+        public void ProceedWatchAds(int id)
         {
             UpdateProgressSelfIncrease(id);
         }
@@ -259,7 +259,7 @@ namespace DalneLio.Magnetism.Menu
         /// 点击领取奖励
         /// </summary>
         /// <param name="id">点击的ID</param>
-        public void GetMissisonReward(int id)
+        public void GetMissionReward(int id)
         {
             MissionShowedToday[id] = MissionDoneFlag;
             ES2.Save(MissionShowedToday, MissionArrKey);
