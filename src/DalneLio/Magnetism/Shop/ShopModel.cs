@@ -41,7 +41,7 @@ namespace DalneLio.Magnetism.Shop
                 itemDictionary.Add (itemData.ID, itemData);
             }
             InitItemLayout ();
-            InitShopTiemData ();
+            InitShopItemData ();
         }
 
         //用于读取物品层级,仅用于渲染层级的修正
@@ -384,7 +384,7 @@ namespace DalneLio.Magnetism.Shop
 
         #endregion
 
-        private void InitShopTiemData ()
+        private void InitShopItemData ()
         {
             //选择的item 状态
             selectedItemState = ItemShopState.Wear;
