@@ -179,12 +179,12 @@ namespace DalneLio.Magnetism.Shop
             case ItemShopState.Own:
                 //装备
                 selectedItemState = ShopModel.ItemShopState.Wear;
-                buyItemId = selectedItemId;
+                equipItemId = selectedItemId;
                 OnEquipItem ();
                 break;
             case ItemShopState.Sell:
                 //如果是购买
-                equipItemId = selectedItemId;
+                buyItemId = selectedItemId;
                 OnBuyItem ();
                 break;
             }
@@ -197,25 +197,25 @@ namespace DalneLio.Magnetism.Shop
         {
             switch (itemDictionary [selectedItemId].DecorationType) {
             case DecorationItemType.Skin:
-                PlayerModel.Instance.CurrentSkinId = buyItemId;
+                PlayerModel.Instance.CurrentSkinId = equipItemId;
                 break;
             case DecorationItemType.Clothing:
-                PlayerModel.Instance.CurrentClothingId = buyItemId;
+                PlayerModel.Instance.CurrentClothingId = equipItemId;
                 break;
             case DecorationItemType.FingerFX:
-                PlayerModel.Instance.CurrentFingerFXId = buyItemId;
+                PlayerModel.Instance.CurrentFingerFXId = equipItemId;
                 break;
             }
         }
 
         private void OnBuyItem ()
         {
-            switch (itemDictionary [equipItemId].LootSource) {
+            switch (itemDictionary [buyItemId].LootSource) {
             //通过付费获得stone
             case ItemLootSource.Buy:
                     //不付费无法购买
-                if (PlayerModel.Instance.MoneyNum >= itemDictionary [equipItemId].ObtainLimit) {
-                    DisplayUtil.ShowOKCancelWindow ("Notify_Consumption_Item", OnOKBuyItem, null, null, itemDictionary [equipItemId].ObtainLimit, itemDictionary [equipItemId].DecorationName.CurrentString);
+                if (PlayerModel.Instance.MoneyNum >= itemDictionary [buyItemId].ObtainLimit) {
+                    DisplayUtil.ShowOKCancelWindow ("Notify_Consumption_Item", OnOKBuyItem, null, null, itemDictionary [buyItemId].ObtainLimit, itemDictionary [buyItemId].DecorationName.CurrentString);
                 } else {
                     DisplayUtil.ShowOKCancelWindow ("Notify_Consumption_Money", () => {
                         DisplayUtil.ShowDiamondShopWindow (null);
@@ -225,9 +225,9 @@ namespace DalneLio.Magnetism.Shop
             //通过获得的荒野星数计算
             case ItemLootSource.StarUnlock:
                     //不达到星级无法获得
-                if (PlayerModel.Instance.StarNum >= itemDictionary [equipItemId].ObtainLimit) {
+                if (PlayerModel.Instance.StarNum >= itemDictionary [buyItemId].ObtainLimit) {
                     selectedItemState = ItemShopState.Own;
-                    PlayerModel.Instance.DecorationList.Add (equipItemId);
+                    PlayerModel.Instance.DecorationList.Add (buyItemId);
                 } else {
                     DisplayUtil.ShowOKWindow ("Shop/Star_Not_Enough");
                 }
@@ -242,8 +242,8 @@ namespace DalneLio.Magnetism.Shop
         {
             //花钱购买
             selectedItemState = ShopModel.ItemShopState.Own;
-            PlayerModel.Instance.MoneyNum -= itemDictionary [equipItemId].ObtainLimit;
-            PlayerModel.Instance.DecorationList.Add (equipItemId);
+            PlayerModel.Instance.MoneyNum -= itemDictionary [buyItemId].ObtainLimit;
+            PlayerModel.Instance.DecorationList.Add (buyItemId);
             BuyOrEquipItem.Dispatch ();
             OnBuyOrEquipItem ();
         }
@@ -313,9 +313,9 @@ namespace DalneLio.Magnetism.Shop
         #region 商店数据
 
         //购物车
-        private int buyItemId;
-
         private int equipItemId;
+
+        private int buyItemId;
 
         //选中的衣服
         private int selectedSkinId;
@@ -405,10 +405,10 @@ namespace DalneLio.Magnetism.Shop
             }
             //展示的item
             selectedItemId = selectedSkinId;
-            //购买的item
-            buyItemId = selectedSkinId;
             //装备的item 可能是 引导物
             equipItemId = selectedSkinId;
+            //购买的item
+            buyItemId = selectedSkinId;
             //变身类型
             showHeroType = ShowHeroType.Cube;
             //当前选中的物品类型
