@@ -55,12 +55,12 @@ public class ForceTestScript : MonoBehaviour
     void Start()
     {
         initButton.onClick.AddListener(Init);
-        ToogleButton.onClick.AddListener(Toogle);
+        ToogleButton.onClick.AddListener(Toggle);
         InitButtons();
     }
 
     //显示隐藏场景消失界面
-    void Toogle()
+    void Toggle()
     {
         SectionEnd[] ends = nativeRoot.GetComponentsInChildren<SectionEnd>(true);
         foreach (SectionEnd end in ends)
@@ -88,12 +88,12 @@ public class ForceTestScript : MonoBehaviour
         forceFields[0].onValueChange.AddListener(OnForceT0Change);
         forceFields[1].onValueChange.AddListener(OnForceT1Change);
 
-        timeFields[0].onValueChange.AddListener(OTimeT0Change);
-        timeFields[1].onValueChange.AddListener(OTimeT1Change);
-        timeFields[2].onValueChange.AddListener(OTimeT2Change);
+        timeFields[0].onValueChange.AddListener(OnTimeT0Change);
+        timeFields[1].onValueChange.AddListener(OnTimeT1Change);
+        timeFields[2].onValueChange.AddListener(OnTimeT2Change);
     }
 
-    void OTimeT0Change(string arg0)
+    void OnTimeT0Change(string arg0)
     {
         Debug.Log("t0 chage");
         if (!initOK)
@@ -107,7 +107,7 @@ public class ForceTestScript : MonoBehaviour
         }
     }
 
-    void OTimeT1Change(string arg0)
+    void OnTimeT1Change(string arg0)
     {
         Debug.Log("t1 chage");
         if (!initOK)
@@ -121,7 +121,7 @@ public class ForceTestScript : MonoBehaviour
         }
     }
 
-    void OTimeT2Change(string arg0)
+    void OnTimeT2Change(string arg0)
     {
         Debug.Log("t2 chage");
         if (!initOK)
