@@ -211,7 +211,7 @@ public class ForceTouchItemGo : MonoBehaviour, IPointerEnterHandler, IPointerExi
 	private ForceTouchButtonBase _forceTouchButton;
 
 	private UnityAction<int> _onPointerEnterAction;
-	private UnityAction<int> _onpointerExitAction;
+	private UnityAction<int> _onPointerExitAction;
 
 	/// <summary>
 	/// Init the specified button with pointer index and action
@@ -226,7 +226,7 @@ public class ForceTouchItemGo : MonoBehaviour, IPointerEnterHandler, IPointerExi
 		_index = index;
 
 		_onPointerEnterAction = pointerEnter;
-		_onpointerExitAction = pointerExit;
+		_onPointerExitAction = pointerExit;
 	}
 
 	#region IPointer
@@ -240,9 +240,9 @@ public class ForceTouchItemGo : MonoBehaviour, IPointerEnterHandler, IPointerExi
 
 	public void OnPointerExit(PointerEventData eventData)
 	{
-		if(_onpointerExitAction != null)
+		if(_onPointerExitAction != null)
 		{
-			_onpointerExitAction(_index);
+			_onPointerExitAction(_index);
 		}
 
 	}
