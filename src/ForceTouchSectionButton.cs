@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class ForceTouchSectionButton : ForceTouchButtonBase
 {
-	private const string ArchieveWindowPrefPath = "Window/SectionPreviewWindow";
+	private const string PreviewWindowPrefPath = "Window/SectionPreviewWindow";
 
 	private int _sectionId;
 	private GameObject _previewWindowPref;
@@ -18,7 +18,7 @@ public class ForceTouchSectionButton : ForceTouchButtonBase
 				return _previewWindowPref;
 			}
 
-			return _previewWindowPref ??(_previewWindowPref = Resources.Load<GameObject>(ArchieveWindowPrefPath));
+			return _previewWindowPref ??(_previewWindowPref = Resources.Load<GameObject>(PreviewWindowPrefPath));
 		} 
 	}
 
