@@ -116,11 +116,11 @@ public class LanguageHandler : MonoBehaviour
         Debug.Log(skeletonAnimation.skeletonDataAsset.name);
     }
 
-    public const string cn_ShareTittle = "好游戏推荐";
-    public const string tw_ShareTittle = "好遊戲推薦嘍！";
-    public const string en_ShareTittle = "Funny game!";
-    public const string ko_ShareTittle = "좋은 게임 추천!";
-    public const string ja_ShareTittle = "面白いゲームオススメ";
+    public const string cn_ShareTitle = "好游戏推荐";
+    public const string tw_ShareTitle = "好遊戲推薦嘍！";
+    public const string en_ShareTitle = "Funny game!";
+    public const string ko_ShareTitle = "좋은 게임 추천!";
+    public const string ja_ShareTitle = "面白いゲームオススメ";
 
     public static string[] cn_contentS = new string[]{"玩MR.Q，便便蹲到麻，各种求挑战！","求帮助！臣妾过不去啊!","我又一次突破了极限！","分!"
         ,"太烧脑了，你能全三星通关吗？"};

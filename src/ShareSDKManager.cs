@@ -37,7 +37,7 @@ using UnityEngine.UI;
         string _content;
 
         string[] cur_contentS;
-        string cur_shareTittle;
+        string cur_shareTitle;
         Sprite _shareLativeImgSprite;
         void Awake()
         {
@@ -98,7 +98,7 @@ using UnityEngine.UI;
         {
             SwitchLanguage();
             string message = _content;
-            string title = cur_shareTittle;
+            string title = cur_shareTitle;
 			string title1 = "Mr.Q_description";
             string url = Tags.appURL;
             string path = string.Empty;
@@ -137,8 +137,8 @@ using UnityEngine.UI;
             string langugeCode = I2.Loc.LocalizationManager.CurrentLanguageCode;
             cur_contentS = I2.Loc.LocalizationManager.GetCurrentLanguageOfText(LanguageHandler.cn_contentS, LanguageHandler.en_contentS, LanguageHandler.ja_contentS, 
                 LanguageHandler.ko_contentS, LanguageHandler.tw_contentS);
-            cur_shareTittle = I2.Loc.LocalizationManager.GetCurrentLanguageOfText(LanguageHandler.cn_ShareTittle, LanguageHandler.en_ShareTittle, LanguageHandler.ja_ShareTittle,
-                LanguageHandler.ko_ShareTittle, LanguageHandler.tw_ShareTittle);
+            cur_shareTitle = I2.Loc.LocalizationManager.GetCurrentLanguageOfText(LanguageHandler.cn_ShareTitle, LanguageHandler.en_ShareTitle, LanguageHandler.ja_ShareTitle,
+                LanguageHandler.ko_ShareTitle, LanguageHandler.tw_ShareTitle);
 
             switch (Condition)
             {
