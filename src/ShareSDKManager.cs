@@ -38,13 +38,13 @@ using UnityEngine.UI;
 
         string[] cur_contentS;
         string cur_shareTitle;
-        Sprite _shareLativeImgSprite;
+        Sprite _shareNativeImgSprite;
         void Awake()
         {
             Instance = this;
             if (shareButtonImg != null)
             {
-                _shareLativeImgSprite = shareButtonImg.sprite;
+                _shareNativeImgSprite = shareButtonImg.sprite;
             }
         }
 
@@ -70,9 +70,9 @@ using UnityEngine.UI;
             switch (Tags.Platform)
             {
                 case ShareSDKManager.SHARE_PLATFORM.NATIVE:
-                    if (shareButtonImg != null && _shareLativeImgSprite != null)
+                    if (shareButtonImg != null && _shareNativeImgSprite != null)
                     {
-                        shareButtonImg.sprite = _shareLativeImgSprite;
+                        shareButtonImg.sprite = _shareNativeImgSprite;
                     }
                     break;
                 case ShareSDKManager.SHARE_PLATFORM.FACEBOOK:
