@@ -134,7 +134,6 @@ using UnityEngine.UI;
 
         void SwitchLanguage()
         {
-            string langugeCode = I2.Loc.LocalizationManager.CurrentLanguageCode;
             cur_contentS = I2.Loc.LocalizationManager.GetCurrentLanguageOfText(LanguageHandler.cn_contentS, LanguageHandler.en_contentS, LanguageHandler.ja_contentS, 
                 LanguageHandler.ko_contentS, LanguageHandler.tw_contentS);
             cur_shareTitle = I2.Loc.LocalizationManager.GetCurrentLanguageOfText(LanguageHandler.cn_ShareTitle, LanguageHandler.en_ShareTitle, LanguageHandler.ja_ShareTitle,
