@@ -14,7 +14,7 @@ public class NotificationController : MonoBehaviour
     [HideInInspector]
     public bool InitedTalkingData = false;
 
-    bool isQuiting;
+    bool isQuitting;
 
     public static string _deviceID = string.Empty;
 
@@ -74,15 +74,15 @@ public class NotificationController : MonoBehaviour
 
     void Update()
     {
-        if (!isQuiting && Input.GetKeyDown(KeyCode.Escape) && GameSceneManager.Instance.CurrentScene != GameScene.Null && GameSceneManager.Instance.CurrentScene != GameScene.Loading)
+        if (!isQuitting && Input.GetKeyDown(KeyCode.Escape) && GameSceneManager.Instance.CurrentScene != GameScene.Null && GameSceneManager.Instance.CurrentScene != GameScene.Loading)
         {
-            isQuiting = true;
+            isQuitting = true;
             DisplayUtil.ShowOKCancelWindow("Notify_Quit", () =>
                 {
                     Application.Quit();
                 }, () =>
                 {
-                    isQuiting = false;
+                    isQuitting = false;
                 });
         }
     }
