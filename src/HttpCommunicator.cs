@@ -63,8 +63,8 @@ class HttpCommunicator{
 			}
 		}
 
-		byte[] rowData = form.data;
-		WWW www = new WWW (url, rowData, fullHeaders);
+		byte[] rawData = form.data;
+		WWW www = new WWW (url, rawData, fullHeaders);
 		yield return www;
 		if (!String.IsNullOrEmpty (www.error)) {
 			result (null);
@@ -104,8 +104,8 @@ class HttpCommunicator{
 			}
 		}
 
-		byte[] rowData = form.data;
-		WWW www = new WWW (url, rowData, fullHeaders);
+		byte[] rawData = form.data;
+		WWW www = new WWW (url, rawData, fullHeaders);
 		yield return www;
 		if (!String.IsNullOrEmpty(www.error)) {
 			result (null);
