@@ -95,14 +95,14 @@ namespace BraraLio
         /// <summary>
         /// Nothing in this class fills it; it stays null until some caller sets it.
         /// </summary>
-        private static AssetBundleManifest manifestChach = null;
+        private static AssetBundleManifest manifestCache = null;
         /// <summary>
         /// AssetBundle清单信息。
         /// </summary>
-        public static AssetBundleManifest ManifestChach
+        public static AssetBundleManifest ManifestCache
         {
-            get { return manifestChach; }
-            set { manifestChach = value; }
+            get { return manifestCache; }
+            set { manifestCache = value; }
         }
 
         /// <summary>

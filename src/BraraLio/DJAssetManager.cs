@@ -43,11 +43,11 @@ namespace BraraLio
             DJAssetBundle bundle = DJAssetCache.GetBundleCache(ManifestName);
             if (bundle != null)
             {
-                DJAssetCache.ManifestChach = bundle.m_AssetBundle.LoadAsset("AssetBundleManifest", typeof(AssetBundleManifest)) as AssetBundleManifest;
+                DJAssetCache.ManifestCache = bundle.m_AssetBundle.LoadAsset("AssetBundleManifest", typeof(AssetBundleManifest)) as AssetBundleManifest;
             }
             if (InitBlock != null)
             {
-                InitBlock(DJAssetCache.ManifestChach);
+                InitBlock(DJAssetCache.ManifestCache);
             }
         }
 
@@ -62,10 +62,10 @@ namespace BraraLio
         /// </summary>
         public IEnumerator LoadAssetAsync(string assetBundleName, string assetName, Type type)
         {
-            if (DJAssetCache.ManifestChach != null && !DJAssetCache.InCache(assetBundleName)
+            if (DJAssetCache.ManifestCache != null && !DJAssetCache.InCache(assetBundleName)
                 && DJAssetCache.GetWWWCache(assetBundleName) == null && DJAssetCache.GetErrorCache(assetBundleName) == null)
             {
-                string[] deps = DJAssetCache.ManifestChach.GetAllDependencies(assetBundleName);
+                string[] deps = DJAssetCache.ManifestCache.GetAllDependencies(assetBundleName);
                 DJAssetCache.SetDependCache(assetBundleName, deps);
                 foreach (string dep in deps)
                 {
