@@ -9,7 +9,7 @@ public class ES2UserType_DalneLioMultiLanguageString : ES2Type
 	public override void Write(object obj, ES2Writer writer)
 	{
 		MultiLanguageString data = (MultiLanguageString)obj;
-		writer.Write(data.EngLish);
+		writer.Write(data.English);
 		writer.Write(data.SimplifiedChinese);
 		writer.Write(data.Korean);
 		writer.Write(data.Japanese);
@@ -19,7 +19,7 @@ public class ES2UserType_DalneLioMultiLanguageString : ES2Type
 	public override object Read(ES2Reader reader)
 	{
 		MultiLanguageString data = new MultiLanguageString();
-		data.EngLish = reader.Read<string>();
+		data.English = reader.Read<string>();
 		data.SimplifiedChinese = reader.Read<string>();
 		data.Korean = reader.Read<string>();
 		data.Japanese = reader.Read<string>();

@@ -8,7 +8,7 @@ namespace DalneLio
     /// </summary>
     public class MultiLanguageString
     {
-        public string EngLish { get; set; }
+        public string English { get; set; }
         public string SimplifiedChinese { get; set; }
         public string Korean { get; set; }
         public string Japanese { get; set; }
@@ -18,8 +18,8 @@ namespace DalneLio
         {
             get
             {
-                string text = LocalizationManager.GetCurrentLanguageOfText(SimplifiedChinese, EngLish, Japanese, Korean, TraditionalChinese);
-                return string.IsNullOrEmpty(text) ? EngLish : text;
+                string text = LocalizationManager.GetCurrentLanguageOfText(SimplifiedChinese, English, Japanese, Korean, TraditionalChinese);
+                return string.IsNullOrEmpty(text) ? English : text;
             }
         }
     }
