@@ -37,14 +37,14 @@ using UnityEngine.UI;
         string _content;
 
         string[] cur_contentS;
-        string cur_shareTittle;
-        Sprite _shareLativeImgSprite;
+        string cur_shareTitle;
+        Sprite _shareNativeImgSprite;
         void Awake()
         {
             Instance = this;
             if (shareButtonImg != null)
             {
-                _shareLativeImgSprite = shareButtonImg.sprite;
+                _shareNativeImgSprite = shareButtonImg.sprite;
             }
         }
 
@@ -70,9 +70,9 @@ using UnityEngine.UI;
             switch (Tags.Platform)
             {
                 case ShareSDKManager.SHARE_PLATFORM.NATIVE:
-                    if (shareButtonImg != null && _shareLativeImgSprite != null)
+                    if (shareButtonImg != null && _shareNativeImgSprite != null)
                     {
-                        shareButtonImg.sprite = _shareLativeImgSprite;
+                        shareButtonImg.sprite = _shareNativeImgSprite;
                     }
                     break;
                 case ShareSDKManager.SHARE_PLATFORM.FACEBOOK:
@@ -98,7 +98,7 @@ using UnityEngine.UI;
         {
             SwitchLanguage();
             string message = _content;
-            string title = cur_shareTittle;
+            string title = cur_shareTitle;
 			string title1 = "Mr.Q_description";
             string url = Tags.appURL;
             string path = string.Empty;
@@ -134,11 +134,10 @@ using UnityEngine.UI;
 
         void SwitchLanguage()
         {
-            string langugeCode = I2.Loc.LocalizationManager.CurrentLanguageCode;
             cur_contentS = I2.Loc.LocalizationManager.GetCurrentLanguageOfText(LanguageHandler.cn_contentS, LanguageHandler.en_contentS, LanguageHandler.ja_contentS, 
                 LanguageHandler.ko_contentS, LanguageHandler.tw_contentS);
-            cur_shareTittle = I2.Loc.LocalizationManager.GetCurrentLanguageOfText(LanguageHandler.cn_ShareTittle, LanguageHandler.en_ShareTittle, LanguageHandler.ja_ShareTittle,
-                LanguageHandler.ko_ShareTittle, LanguageHandler.tw_ShareTittle);
+            cur_shareTitle = I2.Loc.LocalizationManager.GetCurrentLanguageOfText(LanguageHandler.cn_ShareTitle, LanguageHandler.en_ShareTitle, LanguageHandler.ja_ShareTitle,
+                LanguageHandler.ko_ShareTitle, LanguageHandler.tw_ShareTitle);
 
             switch (Condition)
             {
