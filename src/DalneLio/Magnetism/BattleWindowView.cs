@@ -279,7 +279,7 @@ namespace DalneLio.Magnetism
             // zero.
             yield return CoroutineUtil.WaitForRealSeconds(0.5f);
 
-            TouchMask.Instance.SwichTouchMask(false, false);
+            TouchMask.Instance.SwitchTouchMask(false, false);
 
             switch (OperateType)
             {

@@ -67,7 +67,7 @@ namespace DalneLio.Magnetism
             // CloseWindow.
             EasyTouch.SetUICompatibily(true);
             CurWindowNum++;
-            TouchMask.Instance.SwichTouchMask(true);
+            TouchMask.Instance.SwitchTouchMask(true);
             var go = GameTotalManager.Instance.AddWindow(prefab);
             // The window starts at zero scale, and the tween grows it to Vector3.one over
             // windowOpenTime with an OutCubic ease, which moves fast at first and slows near the
@@ -85,7 +85,7 @@ namespace DalneLio.Magnetism
                 // the final layout; the mask switched on above is then switched off.
                 if (callback != null)
                     callback(go);
-                TouchMask.Instance.SwichTouchMask(false);
+                TouchMask.Instance.SwitchTouchMask(false);
             }).timeScale = 1f;
             // The window is returned at once, still at zero scale, so callers can set it up while
             // it animates.
@@ -173,7 +173,7 @@ namespace DalneLio.Magnetism
             CurWindowNum--;
             if (GameSceneManager.Instance.CurrentScene == GameScene.Menu && CurWindowNum <= 0)
                 EasyTouch.SetUICompatibily(false);
-            TouchMask.Instance.SwichTouchMask(true);
+            TouchMask.Instance.SwitchTouchMask(true);
             DOTween.To(() =>
             {
                 return go.transform.localScale;
@@ -187,7 +187,7 @@ namespace DalneLio.Magnetism
                 // The callback runs before the mask is released and before the window is
                 // destroyed, so it can still reach the window's objects.
                 if (callback != null) callback();
-                TouchMask.Instance.SwichTouchMask(false);
+                TouchMask.Instance.SwitchTouchMask(false);
                 MonoBehaviour.Destroy(go);
             }).timeScale = 1f;
         }

@@ -72,7 +72,7 @@ namespace DalneLio.Magnetism
             {
                 menuScritp = GameObject.Find("LeftTopAnchor").GetComponent<MenuLeftTopView>();
 
-                TouchMask.Instance.SwichTouchMask(true, true);
+                TouchMask.Instance.SwitchTouchMask(true, true);
                 DetectClick = true;
                 DisplayFinger(new Vector3(-0.15f, 1.75f, 0));
             }
@@ -82,7 +82,7 @@ namespace DalneLio.Magnetism
         {
             DetectClick = false;
             menuScritp.ModelButtonAction();
-            TouchMask.Instance.SwichTouchMask(false);
+            TouchMask.Instance.SwitchTouchMask(false);
             DalneLio.Magnetism.SignalManager.EnterMapSignal.RemoveListener(NightGuideWorkerInMap);
             PlayerPrefs.SetInt("isGuidedNightModel", 1);
             GameObject.Destroy(this);

@@ -219,7 +219,7 @@ namespace DalneLio.Magnetism
             });
 
             shouldPlayComplete = true;
-            TouchMask.Instance.SwichTouchMask(true, true);
+            TouchMask.Instance.SwitchTouchMask(true, true);
 
             this.skeletonAnim.state.SetAnimation(0, stepS[stepIndex], false);
             this.skeletonAnim.state.Complete += state_Complete;
@@ -267,7 +267,7 @@ namespace DalneLio.Magnetism
         {
             yield return new WaitForFixedUpdate();
 
-            TouchMask.Instance.SwichTouchMask(false, false);
+            TouchMask.Instance.SwitchTouchMask(false, false);
 
             BattleController.Instance.StartGoTime();
 

@@ -87,7 +87,7 @@ namespace DalneLio.Magnetism
 
             blackMask.sortingLayerID = render.sortingLayerID;
             this.loadingState = LOADING_STATE.LOADING;
-            TouchMask.Instance.SwichTouchMask(true, true);
+            TouchMask.Instance.SwitchTouchMask(true, true);
 
             if (trRoot != null)
             {
@@ -120,7 +120,7 @@ namespace DalneLio.Magnetism
             if (this.loadingState == LOADING_STATE.READY)
                 return;
 
-            TouchMask.Instance.SwichTouchMask(false, false);
+            TouchMask.Instance.SwitchTouchMask(false, false);
 
             if (trRoot != null)
             {

@@ -942,7 +942,7 @@ namespace DalneLio.Magnetism
         private void ReleaseControll(GameScene scene)
         {
             GameSceneManager.Instance.SceneTransedEvent -= new System.Action<GameScene>(ReleaseControll);
-            TouchMask.Instance.SwichTouchMask(false);
+            TouchMask.Instance.SwitchTouchMask(false);
         }
         #endregion function backs
 
@@ -951,7 +951,7 @@ namespace DalneLio.Magnetism
 
         void Awake()
         {
-            TouchMask.Instance.SwichTouchMask(true, true);
+            TouchMask.Instance.SwitchTouchMask(true, true);
             GameSceneManager.Instance.SceneTransedEvent += ReleaseControll;
             Instance = this;
             EasyTouch.On_DragStart += DragStart;

@@ -24,7 +24,7 @@ namespace DalneLio.Magnetism
             Instance = this;
         }
 
-        public void SwichTouchMask(bool enable, bool changeEasyTouch = false)
+        public void SwitchTouchMask(bool enable, bool changeEasyTouch = false)
         {
             TouchMaskGO.SetActive(enable);
             if (changeEasyTouch && GameSceneManager.Instance.CurrentScene == GameScene.Menu)

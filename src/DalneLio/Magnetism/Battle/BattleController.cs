@@ -419,7 +419,7 @@ namespace DalneLio.Magnetism.Battle
         IEnumerator CoMakeGameStart()
         {
             yield return new WaitForSeconds(1.5f);
-            TouchMask.Instance.SwichTouchMask(false, false);
+            TouchMask.Instance.SwitchTouchMask(false, false);
         }
 
         public void MakeEnvironmentOK()
@@ -689,7 +689,7 @@ namespace DalneLio.Magnetism.Battle
         {
             if (IsPlaying)
             {
-                TouchMask.Instance.SwichTouchMask(true, false);
+                TouchMask.Instance.SwitchTouchMask(true, false);
                 #region 判断即将进入闪电关则屏蔽闪电…
                 LightningsController.Instance.HideAllLightning();
                 #endregion
@@ -955,7 +955,7 @@ namespace DalneLio.Magnetism.Battle
 
         private void CancelSectionEnd(bool mask)
         {
-            TouchMask.Instance.SwichTouchMask(mask, false);
+            TouchMask.Instance.SwitchTouchMask(mask, false);
             
             IsEndCount = false;
             SignalManager.EndCountCancelSignal.Dispatch();
