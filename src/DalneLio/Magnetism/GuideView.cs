@@ -214,8 +214,8 @@ namespace DalneLio.Magnetism
             SectionHero[] heros = this.nativeRoot.GetComponentsInChildren<SectionHero>();
             Array.ForEach(heros, delegate (SectionHero sender)
             {
-                SwichRenderFade(sender.transform, 0f);
-                SwichSpineFade(sender.transform, 0f);
+                SwitchRenderFade(sender.transform, 0f);
+                SwitchSpineFade(sender.transform, 0f);
             });
 
             shouldPlayComplete = true;
@@ -255,8 +255,8 @@ namespace DalneLio.Magnetism
             SectionHero[] heros = this.nativeRoot.GetComponentsInChildren<SectionHero>();
             Array.ForEach(heros, delegate (SectionHero sender)
             {
-                SwichRenderFade(sender.transform, 1f);
-                SwichSpineFade(sender.transform, 1f, 0.55f, delegate
+                SwitchRenderFade(sender.transform, 1f);
+                SwitchSpineFade(sender.transform, 1f, 0.55f, delegate
                 {
                     StartCoroutine(CoDestroy());
                 });
@@ -274,7 +274,7 @@ namespace DalneLio.Magnetism
             GameObject.Destroy(this.gameObject);
         }
 
-        private void SwichRenderFade(Transform root, float alpha, float duration = 0.5f, Action block = null)
+        private void SwitchRenderFade(Transform root, float alpha, float duration = 0.5f, Action block = null)
         {
             Renderer[] rends = root.GetComponentsInChildren<SpriteRenderer>();
             Array.ForEach(rends, delegate (Renderer rend)
@@ -287,7 +287,7 @@ namespace DalneLio.Magnetism
             });
         }
 
-        private void SwichSpineFade(Transform root, float alpha, float duration = 0.5f, Action block = null)
+        private void SwitchSpineFade(Transform root, float alpha, float duration = 0.5f, Action block = null)
         {
             SkeletonAnimation[] sas = root.GetComponentsInChildren<SkeletonAnimation>();
             Array.ForEach(sas, delegate (SkeletonAnimation sa)
@@ -487,8 +487,8 @@ namespace DalneLio.Magnetism
                     GameSceneManager.Instance.CurrentScene == GameScene.Battle)
                 {
                     shouldPlayComplete = true;
-                    SwichRenderFade(this.transform, 0f);
-                    SwichSpineFade(this.transform, 0f, 1f, ReleaseControlAndDestroy);
+                    SwitchRenderFade(this.transform, 0f);
+                    SwitchSpineFade(this.transform, 0f, 1f, ReleaseControlAndDestroy);
                     ToastView.Instance.HideMsg();
                 }
                 else
