@@ -110,14 +110,14 @@ namespace DalneLio.Magnetism
             switch (OperateType)
             {
                 case OPERATE_TYPE.WIN_TYPE:
-                    SetTittleTextLanguage();
+                    SetTitleTextLanguage();
                     SavePassSection();
                     CreateMapMark();
                     ShowBestTime();
                     AudioManager.Instance.PlayWinSound();
                     break;
                 case OPERATE_TYPE.LOSE_TYPE:
-                    SetTittleTextLanguage();
+                    SetTitleTextLanguage();
                     CreateMapMark();
                     AudioManager.Instance.PlayLoseSound();
                     break;
@@ -135,7 +135,7 @@ namespace DalneLio.Magnetism
             StartCoroutine(YieldSlideStar());
         }
 
-        private void SetTittleTextLanguage()
+        private void SetTitleTextLanguage()
         {
             Sprite spriteObj;
             string currLanguage = LocalizationManager.CurrentLanguageCode;
