@@ -31,17 +31,17 @@ namespace DalneLio.Magnetism
             if (!isChecking)
             {
                 isChecking = true;
-                StartCoroutine(CoCheckShoudStart());
+                StartCoroutine(CoCheckShouldStart());
             }
         }
 
-        IEnumerator CoCheckShoudStart()
+        IEnumerator CoCheckShouldStart()
         {
             yield return null;
             if (preActionNum < ants.Count)
             {
                 preActionNum = ants.Count;
-                StartCoroutine(CoCheckShoudStart());
+                StartCoroutine(CoCheckShouldStart());
             }
             else
                 LoadAll();
