@@ -66,11 +66,11 @@ namespace Tests
             Assert.True(missingDone);
             Assert.Null(missing);
             Assert.Contains("DJAssetManager: can't load bundle " + Url + "newprefabs/section9.prefab: 404 Not Found", log.ToString());
-            Assert.Contains("newprefabs/common", manager.GetAllBundleCachKey());
+            Assert.Contains("newprefabs/common", manager.GetAllBundleCacheKey());
 
-            manager.GetAllBundleCachWithDic()["newprefabs/seciton3.prefab"].Release(true);
+            manager.GetAllBundleCacheWithDic()["newprefabs/seciton3.prefab"].Release(true);
             EngineLoop.Step();
-            Assert.DoesNotContain("newprefabs/seciton3.prefab", manager.GetAllBundleCachKey());
+            Assert.DoesNotContain("newprefabs/seciton3.prefab", manager.GetAllBundleCacheKey());
             Assert.True(bar == null);
             UnityEngine.Object.Destroy(manager.gameObject);
             EngineLoop.Step();

@@ -175,7 +175,7 @@ namespace DalneLio.Magnetism
             }
         }
 
-        public DJAssetBundle[] GetAllBundleCachValue()
+        public DJAssetBundle[] GetAllBundleCacheValue()
         {
             DJAssetBundle[] values = new DJAssetBundle[DJAssetCache.BundleCache.Count];
             int index = 0;
@@ -187,7 +187,7 @@ namespace DalneLio.Magnetism
             return values;
         }
 
-        public string[] GetAllBundleCachKey()
+        public string[] GetAllBundleCacheKey()
         {
             string[] values = new string[DJAssetCache.BundleCache.Count];
             int index = 0;
@@ -199,7 +199,7 @@ namespace DalneLio.Magnetism
             return values;
         }
 
-        public Dictionary<string, DJAssetBundle> GetAllBundleCachWithDic()
+        public Dictionary<string, DJAssetBundle> GetAllBundleCacheWithDic()
         {
             return DJAssetCache.BundleCache;
         }

@@ -1085,8 +1085,8 @@ namespace DalneLio.Magnetism.Battle
 
             yield return null;
 
-            string[] keys = AssetLoadManager.Instance.GetAllBundleCachKey();
-            BraraLio.DJAssetBundle[] bundles = AssetLoadManager.Instance.GetAllBundleCachValue();
+            string[] keys = AssetLoadManager.Instance.GetAllBundleCacheKey();
+            BraraLio.DJAssetBundle[] bundles = AssetLoadManager.Instance.GetAllBundleCacheValue();
             for (int i = 0; i < keys.Length; i++)
             {
                 if (keys[i].Contains("section")
