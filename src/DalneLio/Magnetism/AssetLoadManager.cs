@@ -10,7 +10,7 @@ namespace DalneLio.Magnetism
     {
         public static AssetLoadManager Instance;
 
-        Queue<System.Action> ants;
+        Queue<System.Action> loadQueue;
         DJAssetManager da;
         bool isChecking = false;    //是否在检查 开始下载
 
@@ -19,13 +19,13 @@ namespace DalneLio.Magnetism
         void Awake()
         {
             Instance = this;
-            ants = new Queue<System.Action>();
+            loadQueue = new Queue<System.Action>();
         }
 
         public void LoadObject<T>(string objPath, string objName, System.Action<T> setObjNotNullReturn) where T : Object
         {
-            ants.Enqueue(() => {
-                LoadAnt<T>(objPath, objName, setObjNotNullReturn);
+            loadQueue.Enqueue(() => {
+                StartLoad<T>(objPath, objName, setObjNotNullReturn);
             });
 
             if (!isChecking)
@@ -38,16 +38,16 @@ namespace DalneLio.Magnetism
         IEnumerator CoCheckShouldStart()
         {
             yield return null;
-            if (preActionNum < ants.Count)
+            if (preActionNum < loadQueue.Count)
             {
-                preActionNum = ants.Count;
+                preActionNum = loadQueue.Count;
                 StartCoroutine(CoCheckShouldStart());
             }
             else
                 LoadAll();
         }
 
-        void LoadAnt<T>(string objPath, string objName, System.Action<T> setObjNotNullReturn) where T : Object
+        void StartLoad<T>(string objPath, string objName, System.Action<T> setObjNotNullReturn) where T : Object
         {
             string[] pathArray = objPath.Split('/');
             string ext = objPath.ToLower();
@@ -86,9 +86,9 @@ namespace DalneLio.Magnetism
         IEnumerator CoLoadOneByOne()
         {
             yield return null;
-            if (ants.Count > 0)
+            if (loadQueue.Count > 0)
             {
-                System.Action ac = ants.Dequeue();
+                System.Action ac = loadQueue.Dequeue();
                 ac();
             }
             else
@@ -100,7 +100,7 @@ namespace DalneLio.Magnetism
         void ClearManager()
         {
             isChecking = false;
-            ants.Clear();
+            loadQueue.Clear();
             preActionNum = 0;
             Destroy(da.gameObject);
         }
@@ -111,34 +111,34 @@ namespace DalneLio.Magnetism
         /// </summary>
         public void LoadTarget()
         {
-            if (ants.Count > 0)
-                ants.Clear();
+            if (loadQueue.Count > 0)
+                loadQueue.Clear();
 
-            ants.Enqueue(() => {
-                LoadAnt<GameObject>("newprefabs/maps.prefab", "UIMap_Day_7", (obj) => { loadedNum++; });
+            loadQueue.Enqueue(() => {
+                StartLoad<GameObject>("newprefabs/maps.prefab", "UIMap_Day_7", (obj) => { loadedNum++; });
             });
 
-            ants.Enqueue(() => {
-                LoadAnt<GameObject>("newprefabs/seciton3.prefab", "ThreeIronBar", (obj) => { loadedNum++; });
+            loadQueue.Enqueue(() => {
+                StartLoad<GameObject>("newprefabs/seciton3.prefab", "ThreeIronBar", (obj) => { loadedNum++; });
             });
 
-            ants.Enqueue(() => {
-                LoadAnt<GameObject>("newprefabs/seciton4.prefab", "FourIronBar", (obj) => { loadedNum++; });
+            loadQueue.Enqueue(() => {
+                StartLoad<GameObject>("newprefabs/seciton4.prefab", "FourIronBar", (obj) => { loadedNum++; });
             });
 
-            ants.Enqueue(() => {
-                LoadAnt<GameObject>("newprefabs/seciton5.prefab", "FiveIronBar", (obj) => { loadedNum++; });
+            loadQueue.Enqueue(() => {
+                StartLoad<GameObject>("newprefabs/seciton5.prefab", "FiveIronBar", (obj) => { loadedNum++; });
             });
 
-            ants.Enqueue(() => {
-                LoadAnt<GameObject>("newprefabs/seciton6.prefab", "SixIronBar", (obj) => { loadedNum++; });
+            loadQueue.Enqueue(() => {
+                StartLoad<GameObject>("newprefabs/seciton6.prefab", "SixIronBar", (obj) => { loadedNum++; });
             });
 
-            ants.Enqueue(() => {
-                LoadAnt<GameObject>("newprefabs/seciton7.prefab", "SevenIronBar", (obj) => { loadedNum++; });
+            loadQueue.Enqueue(() => {
+                StartLoad<GameObject>("newprefabs/seciton7.prefab", "SevenIronBar", (obj) => { loadedNum++; });
             });
 
-            Debug.Log(ants.Count);
+            Debug.Log(loadQueue.Count);
             timeFlag = Time.time;
             LoadAll();
         }
