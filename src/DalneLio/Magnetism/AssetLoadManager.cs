@@ -11,7 +11,7 @@ namespace DalneLio.Magnetism
         public static AssetLoadManager Instance;
 
         Queue<System.Action> loadQueue;
-        DJAssetManager da;
+        DJAssetManager assetManager;
         bool isChecking = false;    //是否在检查 开始下载
 
         int preActionNum = 0;
@@ -57,12 +57,12 @@ namespace DalneLio.Magnetism
 
         protected IEnumerator LoadObj<T>(string assetBundleName, string objName, System.Action<T> ac) where T : Object
         {
-            IEnumerator c = da.LoadAssetAsync(assetBundleName, objName, typeof(T));
+            IEnumerator c = assetManager.LoadAssetAsync(assetBundleName, objName, typeof(T));
             yield return StartCoroutine(c);
 
             if (ac != null)
             {
-                T go = da.GetAsset<T>(assetBundleName, objName);
+                T go = assetManager.GetAsset<T>(assetBundleName, objName);
                 ac(go);
             }
 
@@ -80,7 +80,7 @@ namespace DalneLio.Magnetism
                     StartCoroutine(CoLoadOneByOne());
             };
 
-            da = DJAssetManager.DefaultAssetManager;
+            assetManager = DJAssetManager.DefaultAssetManager;
         }
 
         IEnumerator CoLoadOneByOne()
@@ -102,7 +102,7 @@ namespace DalneLio.Magnetism
             isChecking = false;
             loadQueue.Clear();
             preActionNum = 0;
-            Destroy(da.gameObject);
+            Destroy(assetManager.gameObject);
         }
 
 
