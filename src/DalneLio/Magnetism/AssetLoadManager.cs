@@ -50,9 +50,8 @@ namespace DalneLio.Magnetism
         void StartLoad<T>(string objPath, string objName, System.Action<T> setObjNotNullReturn) where T : Object
         {
             string[] pathArray = objPath.Split('/');
-            string ext = objPath.ToLower();
 
-            StartCoroutine(LoadObj(ext, objName, setObjNotNullReturn));
+            StartCoroutine(LoadObj(objPath.ToLower(), objName, setObjNotNullReturn));
         }
 
         protected IEnumerator LoadObj<T>(string assetBundleName, string objName, System.Action<T> ac) where T : Object
