@@ -17,24 +17,24 @@ namespace DalneLio.Magnetism
         public static AudioManager Instance;
         public bool SoundOff;
         private AudioClip[] sectionBGMs;
-        private AudioClip[] mapDayBGM_S;
+        private AudioClip[] mapDayBGMs;
         public AudioClip MapDayBGM
 		{
 			get
 			{
 				if (MapViewController.Instance != null)
 				{
-					return mapDayBGM_S [MapViewController.Instance.CurrentIndex];
+					return mapDayBGMs [MapViewController.Instance.CurrentIndex];
 				}
 				else
 				{
 					if (BattleManager.HasInstance)
 					{
-						return mapDayBGM_S[BattleManager.Instance.CurrentMap];
+						return mapDayBGMs[BattleManager.Instance.CurrentMap];
 					}
 					else
 					{
-						return mapDayBGM_S [0];
+						return mapDayBGMs [0];
 					}
 				}
 
@@ -112,12 +112,12 @@ namespace DalneLio.Magnetism
 
                 sectionBGMs[i] = audio;
             }
-            mapDayBGM_S = new AudioClip[8];
-            for (int i = 0; i < mapDayBGM_S.Length; i++)
+            mapDayBGMs = new AudioClip[8];
+            for (int i = 0; i < mapDayBGMs.Length; i++)
             {
                 ResourceRequest request = Resources.LoadAsync<AudioClip>(string.Format("Audios/BGMusic/MapDayBGM{0}_loop", i));
                 yield return request;
-                mapDayBGM_S [i] = request.asset as AudioClip;
+                mapDayBGMs [i] = request.asset as AudioClip;
             }
             ResourceRequest endlessRequest = Resources.LoadAsync<AudioClip>("Audios/BGMusic/bgm_endless_mode");
             yield return endlessRequest;
