@@ -294,7 +294,7 @@ namespace DalneLio.Magnetism
                 {
                     if (t.IsFaulted || t.IsCanceled)
                     {
-                        CoroutineUtil.StartMonoCoroutine(TryConnectAgin(CONNECT_TYPE.SAVE_TYPE, parseOb));
+                        CoroutineUtil.StartMonoCoroutine(TryConnectAgain(CONNECT_TYPE.SAVE_TYPE, parseOb));
                     }
                     else
                     {
@@ -319,7 +319,7 @@ namespace DalneLio.Magnetism
                 {
                     if (t.IsFaulted || t.IsCanceled)
                     {
-                        CoroutineUtil.StartMonoCoroutine(TryConnectAgin(CONNECT_TYPE.Load_TYPE));
+                        CoroutineUtil.StartMonoCoroutine(TryConnectAgain(CONNECT_TYPE.Load_TYPE));
                     }
                     else
                     {
@@ -364,7 +364,7 @@ namespace DalneLio.Magnetism
                 {
                     if (t.IsFaulted || t.IsCanceled)
                     {
-                        CoroutineUtil.StartMonoCoroutine(TryConnectAgin(CONNECT_TYPE.REGISTER_TYPE, null, username, password));
+                        CoroutineUtil.StartMonoCoroutine(TryConnectAgain(CONNECT_TYPE.REGISTER_TYPE, null, username, password));
                     }
                     else
                     {
@@ -392,7 +392,7 @@ namespace DalneLio.Magnetism
                 {
                     if (t.IsFaulted || t.IsCanceled)
                     {
-                        CoroutineUtil.StartMonoCoroutine(TryConnectAgin(CONNECT_TYPE.LOGIN_TYPE, null, username, password));
+                        CoroutineUtil.StartMonoCoroutine(TryConnectAgain(CONNECT_TYPE.LOGIN_TYPE, null, username, password));
                     }
                     else
                     {
@@ -402,7 +402,7 @@ namespace DalneLio.Magnetism
             );
         }
 
-        private IEnumerator TryConnectAgin(CONNECT_TYPE type, ParseObject parseOb = null, string username = null, string pass = null)
+        private IEnumerator TryConnectAgain(CONNECT_TYPE type, ParseObject parseOb = null, string username = null, string pass = null)
         {
             if (WaitTimes < WaitLimitTimes)
             {
