@@ -299,7 +299,7 @@ namespace DalneLio.Magnetism
                     else
                     {
                         WaitTimes = 0;
-                        HiddenBlock();
+                        HideBlock();
                         DisplayUtil.ShowOKWindow("Notify_UpdateSuc", null, null);
                     }
                 }, TaskScheduler.FromCurrentSynchronizationContext()
@@ -429,7 +429,7 @@ namespace DalneLio.Magnetism
             else
             {
                 WaitTimes = 0;
-                HiddenBlock();
+                HideBlock();
                 DisplayUtil.ShowOKWindow("Notify_RegisterOrLoginFaild", null, null);
             }
         }
@@ -456,7 +456,7 @@ namespace DalneLio.Magnetism
             EasyTouchObject.SetActive(false);
         }
 
-        private void HiddenBlock()
+        private void HideBlock()
         {
             if (EventSystemObject == null || EasyTouchObject == null)
             {
