@@ -278,14 +278,14 @@ namespace DalneLio.Magnetism
         /// 把本地数据保存到Parse 服务器中.
         /// </summary>
         /// <param name="parseOb">玩家对像.</param>
-        private void SaveToCloud(ParseObject parseOb = null, bool needbin = true)
+        private void SaveToCloud(ParseObject parseOb = null, bool needBinding = true)
         {
             if (parseOb == null)
             {
                 parseOb = new ParseObject(PlayerDataObject);
             }
 
-            if (needbin)
+            if (needBinding)
             {
                 BindingLocalDataToParse(parseOb);
             }
