@@ -118,7 +118,7 @@ namespace DalneLio.Magnetism
 			form.Add(field.act, "out");
 			form.Add(field.imei, deviceID);
 			form.Add(field.second, gameTime.ToString());
-            PostData_NotCorutine(form);
+            PostData_NotCoroutine(form);
 		}
 
 		/// <summary>
@@ -189,7 +189,7 @@ namespace DalneLio.Magnetism
 		}
 
         // 不能启动协助.
-        private void PostData_NotCorutine(Dictionary<string, string> post, string URL = null, Action<string> result = null)
+        private void PostData_NotCoroutine(Dictionary<string, string> post, string URL = null, Action<string> result = null)
         {
             WWWForm form = new WWWForm();
             foreach (KeyValuePair<string, string> post_arg in post)
