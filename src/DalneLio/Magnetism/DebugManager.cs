@@ -25,7 +25,7 @@ namespace DalneLio.Magnetism
 
         Coroutine co;
 
-        string cameraFileOfView = "60";
+        string cameraFieldOfView = "60";
 
         string resizeDeltaParaAdapter = "1";
 
