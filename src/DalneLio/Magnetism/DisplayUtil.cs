@@ -50,7 +50,7 @@ namespace DalneLio.Magnetism
         /// tween begins. The window therefore sits at full size for about 0.2 s before the close
         /// tween starts.
         /// </summary>
-        public const float WINDOW_ATOUKILL_TIME = 0.7f;
+        public const float WINDOW_AUTOKILL_TIME = 0.7f;
         /// <summary>
         /// Raised by every OpenWindow and lowered by every CloseWindow, with no clamping;
         /// CloseWindow treats any value of zero or below as no windows open.
@@ -124,7 +124,7 @@ namespace DalneLio.Magnetism
         }
         static IEnumerator AutoKillWindow(GameObject go)
         {
-            yield return new WaitForSeconds(WINDOW_ATOUKILL_TIME);
+            yield return new WaitForSeconds(WINDOW_AUTOKILL_TIME);
 
             // The BG image is made fully transparent before the close tween starts; CloseWindow is
             // given no callback here.
