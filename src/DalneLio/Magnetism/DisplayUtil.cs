@@ -182,7 +182,7 @@ namespace DalneLio.Magnetism
             {
                 go.transform.localScale = scale;
             },
-                       Vector3.zero, 0.5f).SetEase(Ease.InCubic).OnComplete(() =>
+                       Vector3.zero, WINDOW_CLOSE_TIME).SetEase(Ease.InCubic).OnComplete(() =>
             {
                 // The callback runs before the mask is released and before the window is
                 // destroyed, so it can still reach the window's objects.
