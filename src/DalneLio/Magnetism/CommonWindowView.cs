@@ -70,7 +70,7 @@ namespace DalneLio.Magnetism
 		{
             yield return CoroutineUtil.WaitForRealSeconds(0.5f);
 
-			BGImage.DOColor(DisplayUtil.MaskBgColor, 0.15f).OnComplete(() =>
+			BGImage.DOColor(DisplayUtil.MaskBgColor, DisplayUtil.WINDOW_BG_ANIMATION_TIME).OnComplete(() =>
 			{
 				locked = false;
 			});
