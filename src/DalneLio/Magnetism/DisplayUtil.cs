@@ -146,18 +146,18 @@ namespace DalneLio.Magnetism
 
 
         /// <summary>
-        /// sender runs right after the open starts, not after the window finishes animating.
+        /// callback runs right after the open starts, not after the window finishes animating.
         /// </summary>
-        public static void ShowDiamondShopWindow(Action sender = null)
+        public static void ShowDiamondShopWindow(Action callback = null)
         {
 			OpenWindow(Resources.Load<GameObject>("Global/BuyDiamondCanvas"));
-            if (sender != null) sender();
+            if (callback != null) callback();
         }
 
-        public static void ShowSkillPointShopWindow(Action sender = null)
+        public static void ShowSkillPointShopWindow(Action callback = null)
         {
 			OpenWindow(Resources.Load<GameObject>("Global/BuySkillPointCanvas"));
-            if (sender != null) sender();
+            if (callback != null) callback();
         }
 		
         /// <summary>
