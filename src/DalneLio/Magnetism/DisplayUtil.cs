@@ -116,8 +116,8 @@ namespace DalneLio.Magnetism
             // closes is the coroutine. Its BG child is shrunk to zero.
             var button = go.transform.FindChild("Panel/WindowBG/OKButton").gameObject;
             button.SetActive(false);
-            var m_Bg = go.transform.FindChild("BG");
-            m_Bg.localScale = Vector3.zero;
+            var bg = go.transform.FindChild("BG");
+            bg.localScale = Vector3.zero;
             // This class is not a MonoBehaviour, so the coroutine is started through
             // CoroutineUtil.
             CoroutineUtil.StartMonoCoroutine(AutoKillWindow(go));
