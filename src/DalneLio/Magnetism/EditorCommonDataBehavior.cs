@@ -47,7 +47,7 @@ namespace DalneLio.Magnetism
         /// in the scene.
         /// </summary>
         protected bool IsInit = false;
-        private Transform ParetntTransform;
+        private Transform ParentTransform;
         /// <summary>
         /// Last mirror state written to the transform. CheckRotation compares against it so that it
         /// rewrites the rotation only when the toggle changes, even though Update calls it every
@@ -57,7 +57,7 @@ namespace DalneLio.Magnetism
 
         public virtual void Start()
         {
-            ParetntTransform = this.transform.parent;
+            ParentTransform = this.transform.parent;
             if (!IsInit)
             {
                 return;
@@ -73,7 +73,7 @@ namespace DalneLio.Magnetism
             // position turns it into the parent-relative offset that the gizmo and
             // GetComponentCommonData add back. With the parent at (2,1), a saved centre of (5,3)
             // becomes (3,2).
-            环绕点 = new Vector3(环绕点.x - ParetntTransform.position.x,环绕点.y - ParetntTransform.position.y,0);
+            环绕点 = new Vector3(环绕点.x - ParentTransform.position.x,环绕点.y - ParentTransform.position.y,0);
         }
 
         void CheckRotation()
@@ -206,7 +206,7 @@ namespace DalneLio.Magnetism
             {
                 cd.CircleData = new CircleMovementData()
                 {
-                    FixedPoint = ParetntTransform.position +  new Vector3(环绕点.x,环绕点.y,0),
+                    FixedPoint = ParentTransform.position +  new Vector3(环绕点.x,环绕点.y,0),
                     Speed = 线圈运动速度,
                     IsClockwise = 是否是顺时针运动,
                     LoopType = (MovementLoopType)线圈循环类型
@@ -217,9 +217,9 @@ namespace DalneLio.Magnetism
 
         void OnDrawGizmos()
         {
-            if(ParetntTransform == null)
+            if(ParentTransform == null)
             {
-                ParetntTransform = this.transform.parent;
+                ParentTransform = this.transform.parent;
             }
 
             // In the editor, the path is drawn as a red line between the linear points or as a
@@ -228,12 +228,12 @@ namespace DalneLio.Magnetism
             {
                 //运动轨迹
                 Gizmos.color = Color.red;
-                Gizmos.DrawLine(ParetntTransform.position + new Vector3(运动的起点.x,运动的起点.y,0), ParetntTransform.position + new Vector3(运动的终点.x,运动的终点.y,0));
+                Gizmos.DrawLine(ParentTransform.position + new Vector3(运动的起点.x,运动的起点.y,0), ParentTransform.position + new Vector3(运动的终点.x,运动的终点.y,0));
             }
             else if(运动类型 == EditorMovementType.绕圈)
             {
                 Gizmos.color = Color.red;
-                Gizmos.DrawSphere(ParetntTransform.position + new Vector3(环绕点.x,环绕点.y,0), 0.1f);
+                Gizmos.DrawSphere(ParentTransform.position + new Vector3(环绕点.x,环绕点.y,0), 0.1f);
             }
         }
 
