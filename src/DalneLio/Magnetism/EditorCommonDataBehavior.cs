@@ -53,7 +53,7 @@ namespace DalneLio.Magnetism
         /// rewrites the rotation only when the toggle changes, even though Update calls it every
         /// frame in edit mode.
         /// </summary>
-        private bool IsMirro = false;
+        private bool IsMirrored = false;
 
         public virtual void Start()
         {
@@ -78,7 +78,7 @@ namespace DalneLio.Magnetism
 
         void CheckRotation()
         {
-            if (IsMirro == 是否镜像翻转)
+            if (IsMirrored == 是否镜像翻转)
             {
                 return;
             }
@@ -88,7 +88,7 @@ namespace DalneLio.Magnetism
             Quaternion q = this.transform.localRotation;
             q.eulerAngles = new Vector3(this.transform.localEulerAngles.x, rotation, this.transform.localEulerAngles.z);
             this.transform.localRotation = q;
-            IsMirro = 是否镜像翻转;
+            IsMirrored = 是否镜像翻转;
         }
 
         void Update()
