@@ -96,7 +96,7 @@ namespace DalneLio.Magnetism
             CheckRotation();
         }
 
-        public virtual IElementComponent GetComponontData()
+        public virtual IElementComponent GetComponentData()
         {
             return null;
         }

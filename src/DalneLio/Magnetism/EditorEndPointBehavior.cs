@@ -53,7 +53,7 @@ namespace DalneLio.Magnetism
             }
         }
 
-        public override IElementComponent GetComponontData()
+        public override IElementComponent GetComponentData()
         {
             EndPointData data = new EndPointData();
             switch (石块类型)

@@ -28,7 +28,7 @@ namespace DalneLio.Magnetism
             this.transform.localScale = new Vector3(scalex, scaley, 1);
         }
 
-        public override IElementComponent GetComponontData()
+        public override IElementComponent GetComponentData()
         {
             return new FlatBlockData()
             {

@@ -35,7 +35,7 @@ namespace DalneLio.Magnetism
             this.transform.localScale = new Vector3(scale, scale, 1);
         }
 
-        public override IElementComponent GetComponontData()
+        public override IElementComponent GetComponentData()
         {
             return new SectionHeroData()
             {

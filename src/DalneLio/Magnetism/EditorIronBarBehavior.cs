@@ -27,7 +27,7 @@ namespace DalneLio.Magnetism
             this.transform.localScale = new Vector3(scale, 1, 1);
         }
 
-        public override IElementComponent GetComponontData()
+        public override IElementComponent GetComponentData()
         {
             return new IronBarData()
             {

@@ -27,7 +27,7 @@ namespace DalneLio.Magnetism {
 			}
 		}
 
-		public override IElementComponent GetComponontData( ) {
+		public override IElementComponent GetComponentData( ) {
 			var data = new LinearBlockData() {
 				CommonData = GetComponentCommonData(),
 				LinearType = 一维障碍类型,

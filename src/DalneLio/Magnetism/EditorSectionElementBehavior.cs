@@ -55,7 +55,7 @@ namespace DalneLio.Magnetism {
 			var componentList = new List<IElementComponent>();
 			var behaviorList = GetComponentsInChildren<EditorCommonDataBehavior>();
 			for (int i = 0; i < behaviorList.Length; i++) {
-				componentList.Add(behaviorList[i].GetComponontData());
+				componentList.Add(behaviorList[i].GetComponentData());
 			}
 			data.Components = componentList.ToArray();
 			return data;

@@ -18,7 +18,7 @@ namespace DalneLio.Magnetism {
 			transform.localScale = new Vector3(scalex, 1, 1);
 		}
 
-		public override IElementComponent GetComponontData( ) {
+		public override IElementComponent GetComponentData( ) {
 			var data = new TrapData() {
 				CommonData = GetComponentCommonData(),
 				Length = GetCorrectFloat(transform.localScale.x, 2),
