@@ -125,8 +125,7 @@ namespace DalneLio.Magnetism {
 				case ElementComponentType.IronBar:
 					type = typeof(EditorIronBarBehavior);
 					for (int i = 0; i < list.Count; i++) {
-						const int store = 3;
-						if (store == (int?)list[i].ComponentType) {
+						if (list[i].ComponentType == ElementComponentType.IronBar) {
 							icon = list[i].IconString;
 							break;
 						}
