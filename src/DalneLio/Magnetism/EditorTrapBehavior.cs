@@ -19,12 +19,11 @@ namespace DalneLio.Magnetism {
 		}
 
 		public override IElementComponent GetComponentData( ) {
-			var data = new TrapData() {
+			return new TrapData() {
 				CommonData = GetComponentCommonData(),
 				Length = GetCorrectFloat(transform.localScale.x, 2),
 				TrapType = 陷阱类型
 			};
-			return data;
 		}
 
 
