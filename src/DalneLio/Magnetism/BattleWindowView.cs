@@ -125,7 +125,7 @@ namespace DalneLio.Magnetism
 
                     // Time is set almost to zero, not to zero, so scaled motion effectively stops.
                     // YieldSlideStar's wait is in real seconds and still runs.
-                    Time.timeScale = 0.00001f;
+                    Time.timeScale = Tags.PauseTimeScale;
 
                     AudioImage.sprite = AudioManager.Instance.SoundOff ? AudioOffSprite : AudioOnSprite;
                     break;

@@ -64,7 +64,7 @@ namespace DalneLio.Magnetism
 
             if (GameSceneManager.Instance.CurrentScene == GameScene.Battle)
             {
-                Time.timeScale = 0.00001f;
+                Time.timeScale = Tags.PauseTimeScale;
                 DalneLio.Magnetism.LoadingWait.Instance.ResetTimescale();
             }
         }
