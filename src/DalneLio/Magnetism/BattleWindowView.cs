@@ -186,7 +186,7 @@ namespace DalneLio.Magnetism
             // Maps 9 and up load the mark from the section's prefab asset. The path's second
             // segment names the asset, e.g. a win on map 10 gives "window/WinMapMarkCanvas10", so
             // "WinMapMarkCanvas10" is taken from "newprefabs/section{MapID}.prefab".
-            if (BattleManager.Instance.CurrentMap >= 9)
+            if (BattleManager.Instance.CurrentMap >= Tags.loadOnlineFromMapID)
             {
                 switch (OperateType)
                 {
