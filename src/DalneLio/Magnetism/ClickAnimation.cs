@@ -7,21 +7,21 @@ namespace DalneLio.Magnetism
     [RequireComponent(typeof(Button))]
     public class ClickAnimation : MonoBehaviour
     {
-        private const string aniParPath = "Animation/ItemScale";
+        private const string animatorControllerPath = "Animation/ItemScale";
         private Button btn;
         private Animator ani;
-        private RuntimeAnimatorController aniPar;
+        private RuntimeAnimatorController animatorController;
 
         void Awake()
         {
             btn = gameObject.GetComponent<Button>();
             ani = gameObject.GetComponent<Animator>();
-            aniPar = Resources.Load<RuntimeAnimatorController>(aniParPath);
+            animatorController = Resources.Load<RuntimeAnimatorController>(animatorControllerPath);
         }
 
         void Start()
         {
-            ani.runtimeAnimatorController = aniPar;
+            ani.runtimeAnimatorController = animatorController;
             btn.transition = Selectable.Transition.Animation;
         }
     }
