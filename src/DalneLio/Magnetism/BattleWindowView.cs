@@ -516,19 +516,19 @@ namespace DalneLio.Magnetism
         /// <param name="unlockNextMapMoneyNum">Money needed to unlock the next map.</param>
         private void ShowUnlockMapWindow(int unlockNextMapStarNum, int unlockNextMapMoneyNum)
         {
-            Action addListener = null;
+            Action okCallback = null;
             // If the player cannot afford the unlock, OK leads to the diamond shop. Otherwise OK
             // takes the money and moves the player's progress to the next section.
             if (PlayerModel.Instance.MoneyNum < unlockNextMapMoneyNum)
             {
-                addListener = () =>
+                okCallback = () =>
                 {
                     DisplayUtil.ShowDiamondShopWindow();
                 };
             }
             else
             {
-                addListener = () =>
+                okCallback = () =>
                 {
                     PlayerModel.Instance.MoneyNum -= unlockNextMapMoneyNum;
                     PlayerModel.Instance.NewDaySection = nextSectionId;
@@ -540,7 +540,7 @@ namespace DalneLio.Magnetism
             }
             // Money is passed before stars, the reverse of this method's parameter order.
             DisplayUtil.ShowOKCancelWindow("Notify_Consumption_Map",
-                                           addListener,
+                                           okCallback,
                                            null,
                                            null,
                                            unlockNextMapMoneyNum, unlockNextMapStarNum);
