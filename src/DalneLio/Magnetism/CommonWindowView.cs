@@ -28,7 +28,7 @@ namespace DalneLio.Magnetism
 
 		
 		
-		public GameObject InitCommonWindow(string contentKey, Action okCallback = null, Action cancelCallback = null, string titleKey=null, params object[] _text)
+		public GameObject InitCommonWindow(string contentKey, Action okCallback = null, Action cancelCallback = null, string titleKey=null, params object[] textArgs)
 		{
 
             TextLocalize.SetTerm(contentKey);
@@ -38,9 +38,9 @@ namespace DalneLio.Magnetism
                 TitleLocalize.SetTerm(titleKey);
             }
 
-            if (_text != null)
+            if (textArgs != null)
             {
-                text.text = string.Format(text.text, _text);
+                text.text = string.Format(text.text, textArgs);
             }
 
 
