@@ -50,7 +50,7 @@ namespace DalneLio.Magnetism
         {
             base.InitComponentData(idata);
             FlatBlockData data = (FlatBlockData)idata;
-            障碍类型 = (FlatBlockType)Convert.ToInt32(data.FlatType);
+            障碍类型 = data.FlatType;
             
             // The sizes are only kept here and reach the transform when Start runs, so a block
             // loaded as 2 by 0.5 is stretched to that scale there.
