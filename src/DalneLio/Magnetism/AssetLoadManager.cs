@@ -10,8 +10,8 @@ namespace DalneLio.Magnetism
     {
         public static AssetLoadManager Instance;
 
-        Queue<System.Action> ants;
-        DJAssetManager da;
+        Queue<System.Action> loadQueue;
+        DJAssetManager assetManager;
         bool isChecking = false;    //是否在检查 开始下载
 
         int preActionNum = 0;
@@ -19,50 +19,49 @@ namespace DalneLio.Magnetism
         void Awake()
         {
             Instance = this;
-            ants = new Queue<System.Action>();
+            loadQueue = new Queue<System.Action>();
         }
 
         public void LoadObject<T>(string objPath, string objName, System.Action<T> setObjNotNullReturn) where T : Object
         {
-            ants.Enqueue(() => {
-                LoadAnt<T>(objPath, objName, setObjNotNullReturn);
+            loadQueue.Enqueue(() => {
+                StartLoad<T>(objPath, objName, setObjNotNullReturn);
             });
 
             if (!isChecking)
             {
                 isChecking = true;
-                StartCoroutine(CoCheckShoudStart());
+                StartCoroutine(CoCheckShouldStart());
             }
         }
 
-        IEnumerator CoCheckShoudStart()
+        IEnumerator CoCheckShouldStart()
         {
             yield return null;
-            if (preActionNum < ants.Count)
+            if (preActionNum < loadQueue.Count)
             {
-                preActionNum = ants.Count;
-                StartCoroutine(CoCheckShoudStart());
+                preActionNum = loadQueue.Count;
+                StartCoroutine(CoCheckShouldStart());
             }
             else
                 LoadAll();
         }
 
-        void LoadAnt<T>(string objPath, string objName, System.Action<T> setObjNotNullReturn) where T : Object
+        void StartLoad<T>(string objPath, string objName, System.Action<T> setObjNotNullReturn) where T : Object
         {
             string[] pathArray = objPath.Split('/');
-            string ext = objPath.ToLower();
 
-            StartCoroutine(LoadObj(ext, objName, setObjNotNullReturn));
+            StartCoroutine(LoadObj(objPath.ToLower(), objName, setObjNotNullReturn));
         }
 
         protected IEnumerator LoadObj<T>(string assetBundleName, string objName, System.Action<T> ac) where T : Object
         {
-            IEnumerator c = da.LoadAssetAsync(assetBundleName, objName, typeof(T));
+            IEnumerator c = assetManager.LoadAssetAsync(assetBundleName, objName, typeof(T));
             yield return StartCoroutine(c);
 
             if (ac != null)
             {
-                T go = da.GetAsset<T>(assetBundleName, objName);
+                T go = assetManager.GetAsset<T>(assetBundleName, objName);
                 ac(go);
             }
 
@@ -80,15 +79,15 @@ namespace DalneLio.Magnetism
                     StartCoroutine(CoLoadOneByOne());
             };
 
-            da = DJAssetManager.DefaultAssetManager;
+            assetManager = DJAssetManager.DefaultAssetManager;
         }
 
         IEnumerator CoLoadOneByOne()
         {
             yield return null;
-            if (ants.Count > 0)
+            if (loadQueue.Count > 0)
             {
-                System.Action ac = ants.Dequeue();
+                System.Action ac = loadQueue.Dequeue();
                 ac();
             }
             else
@@ -100,9 +99,9 @@ namespace DalneLio.Magnetism
         void ClearManager()
         {
             isChecking = false;
-            ants.Clear();
+            loadQueue.Clear();
             preActionNum = 0;
-            Destroy(da.gameObject);
+            Destroy(assetManager.gameObject);
         }
 
 
@@ -111,34 +110,34 @@ namespace DalneLio.Magnetism
         /// </summary>
         public void LoadTarget()
         {
-            if (ants.Count > 0)
-                ants.Clear();
+            if (loadQueue.Count > 0)
+                loadQueue.Clear();
 
-            ants.Enqueue(() => {
-                LoadAnt<GameObject>("newprefabs/maps.prefab", "UIMap_Day_7", (obj) => { loadedNum++; });
+            loadQueue.Enqueue(() => {
+                StartLoad<GameObject>("newprefabs/maps.prefab", "UIMap_Day_7", (obj) => { loadedNum++; });
             });
 
-            ants.Enqueue(() => {
-                LoadAnt<GameObject>("newprefabs/seciton3.prefab", "ThreeIronBar", (obj) => { loadedNum++; });
+            loadQueue.Enqueue(() => {
+                StartLoad<GameObject>("newprefabs/seciton3.prefab", "ThreeIronBar", (obj) => { loadedNum++; });
             });
 
-            ants.Enqueue(() => {
-                LoadAnt<GameObject>("newprefabs/seciton4.prefab", "FourIronBar", (obj) => { loadedNum++; });
+            loadQueue.Enqueue(() => {
+                StartLoad<GameObject>("newprefabs/seciton4.prefab", "FourIronBar", (obj) => { loadedNum++; });
             });
 
-            ants.Enqueue(() => {
-                LoadAnt<GameObject>("newprefabs/seciton5.prefab", "FiveIronBar", (obj) => { loadedNum++; });
+            loadQueue.Enqueue(() => {
+                StartLoad<GameObject>("newprefabs/seciton5.prefab", "FiveIronBar", (obj) => { loadedNum++; });
             });
 
-            ants.Enqueue(() => {
-                LoadAnt<GameObject>("newprefabs/seciton6.prefab", "SixIronBar", (obj) => { loadedNum++; });
+            loadQueue.Enqueue(() => {
+                StartLoad<GameObject>("newprefabs/seciton6.prefab", "SixIronBar", (obj) => { loadedNum++; });
             });
 
-            ants.Enqueue(() => {
-                LoadAnt<GameObject>("newprefabs/seciton7.prefab", "SevenIronBar", (obj) => { loadedNum++; });
+            loadQueue.Enqueue(() => {
+                StartLoad<GameObject>("newprefabs/seciton7.prefab", "SevenIronBar", (obj) => { loadedNum++; });
             });
 
-            Debug.Log(ants.Count);
+            Debug.Log(loadQueue.Count);
             timeFlag = Time.time;
             LoadAll();
         }
@@ -175,7 +174,7 @@ namespace DalneLio.Magnetism
             }
         }
 
-        public DJAssetBundle[] GetAllBundleCachValue()
+        public DJAssetBundle[] GetAllBundleCacheValue()
         {
             DJAssetBundle[] values = new DJAssetBundle[DJAssetCache.BundleCache.Count];
             int index = 0;
@@ -187,7 +186,7 @@ namespace DalneLio.Magnetism
             return values;
         }
 
-        public string[] GetAllBundleCachKey()
+        public string[] GetAllBundleCacheKey()
         {
             string[] values = new string[DJAssetCache.BundleCache.Count];
             int index = 0;
@@ -199,7 +198,7 @@ namespace DalneLio.Magnetism
             return values;
         }
 
-        public Dictionary<string, DJAssetBundle> GetAllBundleCachWithDic()
+        public Dictionary<string, DJAssetBundle> GetAllBundleCacheWithDic()
         {
             return DJAssetCache.BundleCache;
         }

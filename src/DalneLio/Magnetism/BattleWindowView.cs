@@ -110,14 +110,14 @@ namespace DalneLio.Magnetism
             switch (OperateType)
             {
                 case OPERATE_TYPE.WIN_TYPE:
-                    SetTittleTextLanguage();
+                    SetTitleTextLanguage();
                     SavePassSection();
                     CreateMapMark();
                     ShowBestTime();
                     AudioManager.Instance.PlayWinSound();
                     break;
                 case OPERATE_TYPE.LOSE_TYPE:
-                    SetTittleTextLanguage();
+                    SetTitleTextLanguage();
                     CreateMapMark();
                     AudioManager.Instance.PlayLoseSound();
                     break;
@@ -125,7 +125,7 @@ namespace DalneLio.Magnetism
 
                     // Time is set almost to zero, not to zero, so scaled motion effectively stops.
                     // YieldSlideStar's wait is in real seconds and still runs.
-                    Time.timeScale = 0.00001f;
+                    Time.timeScale = Tags.PauseTimeScale;
 
                     AudioImage.sprite = AudioManager.Instance.SoundOff ? AudioOffSprite : AudioOnSprite;
                     break;
@@ -135,7 +135,7 @@ namespace DalneLio.Magnetism
             StartCoroutine(YieldSlideStar());
         }
 
-        private void SetTittleTextLanguage()
+        private void SetTitleTextLanguage()
         {
             Sprite spriteObj;
             string currLanguage = LocalizationManager.CurrentLanguageCode;
@@ -186,7 +186,7 @@ namespace DalneLio.Magnetism
             // Maps 9 and up load the mark from the section's prefab asset. The path's second
             // segment names the asset, e.g. a win on map 10 gives "window/WinMapMarkCanvas10", so
             // "WinMapMarkCanvas10" is taken from "newprefabs/section{MapID}.prefab".
-            if (BattleManager.Instance.CurrentMap >= 9)
+            if (BattleManager.Instance.CurrentMap >= Tags.loadOnlineFromMapID)
             {
                 switch (OperateType)
                 {
@@ -516,19 +516,19 @@ namespace DalneLio.Magnetism
         /// <param name="unlockNextMapMoneyNum">Money needed to unlock the next map.</param>
         private void ShowUnlockMapWindow(int unlockNextMapStarNum, int unlockNextMapMoneyNum)
         {
-            Action addListener = null;
+            Action okCallback = null;
             // If the player cannot afford the unlock, OK leads to the diamond shop. Otherwise OK
             // takes the money and moves the player's progress to the next section.
             if (PlayerModel.Instance.MoneyNum < unlockNextMapMoneyNum)
             {
-                addListener = () =>
+                okCallback = () =>
                 {
                     DisplayUtil.ShowDiamondShopWindow();
                 };
             }
             else
             {
-                addListener = () =>
+                okCallback = () =>
                 {
                     PlayerModel.Instance.MoneyNum -= unlockNextMapMoneyNum;
                     PlayerModel.Instance.NewDaySection = nextSectionId;
@@ -540,7 +540,7 @@ namespace DalneLio.Magnetism
             }
             // Money is passed before stars, the reverse of this method's parameter order.
             DisplayUtil.ShowOKCancelWindow("Notify_Consumption_Map",
-                                           addListener,
+                                           okCallback,
                                            null,
                                            null,
                                            unlockNextMapMoneyNum, unlockNextMapStarNum);

@@ -278,14 +278,14 @@ namespace DalneLio.Magnetism
         /// 把本地数据保存到Parse 服务器中.
         /// </summary>
         /// <param name="parseOb">玩家对像.</param>
-        private void SaveToCloud(ParseObject parseOb = null, bool needbin = true)
+        private void SaveToCloud(ParseObject parseOb = null, bool needBinding = true)
         {
             if (parseOb == null)
             {
                 parseOb = new ParseObject(PlayerDataObject);
             }
 
-            if (needbin)
+            if (needBinding)
             {
                 BindingLocalDataToParse(parseOb);
             }
@@ -294,12 +294,12 @@ namespace DalneLio.Magnetism
                 {
                     if (t.IsFaulted || t.IsCanceled)
                     {
-                        CoroutineUtil.StartMonoCoroutine(TryConnectAgin(CONNECT_TYPE.SAVE_TYPE, parseOb));
+                        CoroutineUtil.StartMonoCoroutine(TryConnectAgain(CONNECT_TYPE.SAVE_TYPE, parseOb));
                     }
                     else
                     {
                         WaitTimes = 0;
-                        HiddenBlock();
+                        HideBlock();
                         DisplayUtil.ShowOKWindow("Notify_UpdateSuc", null, null);
                     }
                 }, TaskScheduler.FromCurrentSynchronizationContext()
@@ -319,7 +319,7 @@ namespace DalneLio.Magnetism
                 {
                     if (t.IsFaulted || t.IsCanceled)
                     {
-                        CoroutineUtil.StartMonoCoroutine(TryConnectAgin(CONNECT_TYPE.Load_TYPE));
+                        CoroutineUtil.StartMonoCoroutine(TryConnectAgain(CONNECT_TYPE.Load_TYPE));
                     }
                     else
                     {
@@ -364,7 +364,7 @@ namespace DalneLio.Magnetism
                 {
                     if (t.IsFaulted || t.IsCanceled)
                     {
-                        CoroutineUtil.StartMonoCoroutine(TryConnectAgin(CONNECT_TYPE.REGISTER_TYPE, null, username, password));
+                        CoroutineUtil.StartMonoCoroutine(TryConnectAgain(CONNECT_TYPE.REGISTER_TYPE, null, username, password));
                     }
                     else
                     {
@@ -392,7 +392,7 @@ namespace DalneLio.Magnetism
                 {
                     if (t.IsFaulted || t.IsCanceled)
                     {
-                        CoroutineUtil.StartMonoCoroutine(TryConnectAgin(CONNECT_TYPE.LOGIN_TYPE, null, username, password));
+                        CoroutineUtil.StartMonoCoroutine(TryConnectAgain(CONNECT_TYPE.LOGIN_TYPE, null, username, password));
                     }
                     else
                     {
@@ -402,7 +402,7 @@ namespace DalneLio.Magnetism
             );
         }
 
-        private IEnumerator TryConnectAgin(CONNECT_TYPE type, ParseObject parseOb = null, string username = null, string pass = null)
+        private IEnumerator TryConnectAgain(CONNECT_TYPE type, ParseObject parseOb = null, string username = null, string pass = null)
         {
             if (WaitTimes < WaitLimitTimes)
             {
@@ -429,7 +429,7 @@ namespace DalneLio.Magnetism
             else
             {
                 WaitTimes = 0;
-                HiddenBlock();
+                HideBlock();
                 DisplayUtil.ShowOKWindow("Notify_RegisterOrLoginFaild", null, null);
             }
         }
@@ -456,7 +456,7 @@ namespace DalneLio.Magnetism
             EasyTouchObject.SetActive(false);
         }
 
-        private void HiddenBlock()
+        private void HideBlock()
         {
             if (EventSystemObject == null || EasyTouchObject == null)
             {

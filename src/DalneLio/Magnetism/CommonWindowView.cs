@@ -28,7 +28,7 @@ namespace DalneLio.Magnetism
 
 		
 		
-		public GameObject InitCommonWindow(string contentKey, Action okCallback = null, Action cancelCallback = null, string titleKey=null, params object[] _text)
+		public GameObject InitCommonWindow(string contentKey, Action okCallback = null, Action cancelCallback = null, string titleKey=null, params object[] textArgs)
 		{
 
             TextLocalize.SetTerm(contentKey);
@@ -38,9 +38,9 @@ namespace DalneLio.Magnetism
                 TitleLocalize.SetTerm(titleKey);
             }
 
-            if (_text != null)
+            if (textArgs != null)
             {
-                text.text = string.Format(text.text, _text);
+                text.text = string.Format(text.text, textArgs);
             }
 
 
@@ -70,7 +70,7 @@ namespace DalneLio.Magnetism
 		{
             yield return CoroutineUtil.WaitForRealSeconds(0.5f);
 
-			BGImage.DOColor(DisplayUtil.MaskBgColor, 0.15f).OnComplete(() =>
+			BGImage.DOColor(DisplayUtil.MaskBgColor, DisplayUtil.WINDOW_BG_ANIMATION_TIME).OnComplete(() =>
 			{
 				locked = false;
 			});

@@ -50,7 +50,7 @@ namespace DalneLio.Magnetism
         /// tween begins. The window therefore sits at full size for about 0.2 s before the close
         /// tween starts.
         /// </summary>
-        public const float WINDOW_ATOUKILL_TIME = 0.7f;
+        public const float WINDOW_AUTOKILL_TIME = 0.7f;
         /// <summary>
         /// Raised by every OpenWindow and lowered by every CloseWindow, with no clamping;
         /// CloseWindow treats any value of zero or below as no windows open.
@@ -116,15 +116,15 @@ namespace DalneLio.Magnetism
             // closes is the coroutine. Its BG child is shrunk to zero.
             var button = go.transform.FindChild("Panel/WindowBG/OKButton").gameObject;
             button.SetActive(false);
-            var m_Bg = go.transform.FindChild("BG");
-            m_Bg.localScale = Vector3.zero;
+            var bg = go.transform.FindChild("BG");
+            bg.localScale = Vector3.zero;
             // This class is not a MonoBehaviour, so the coroutine is started through
             // CoroutineUtil.
             CoroutineUtil.StartMonoCoroutine(AutoKillWindow(go));
         }
         static IEnumerator AutoKillWindow(GameObject go)
         {
-            yield return new WaitForSeconds(WINDOW_ATOUKILL_TIME);
+            yield return new WaitForSeconds(WINDOW_AUTOKILL_TIME);
 
             // The BG image is made fully transparent before the close tween starts; CloseWindow is
             // given no callback here.
@@ -146,18 +146,18 @@ namespace DalneLio.Magnetism
 
 
         /// <summary>
-        /// sender runs right after the open starts, not after the window finishes animating.
+        /// callback runs right after the open starts, not after the window finishes animating.
         /// </summary>
-        public static void ShowDiamondShopWindow(Action sender = null)
+        public static void ShowDiamondShopWindow(Action callback = null)
         {
 			OpenWindow(Resources.Load<GameObject>("Global/BuyDiamondCanvas"));
-            if (sender != null) sender();
+            if (callback != null) callback();
         }
 
-        public static void ShowSkillPointShopWindow(Action sender = null)
+        public static void ShowSkillPointShopWindow(Action callback = null)
         {
 			OpenWindow(Resources.Load<GameObject>("Global/BuySkillPointCanvas"));
-            if (sender != null) sender();
+            if (callback != null) callback();
         }
 		
         /// <summary>
@@ -182,7 +182,7 @@ namespace DalneLio.Magnetism
             {
                 go.transform.localScale = scale;
             },
-                       Vector3.zero, 0.5f).SetEase(Ease.InCubic).OnComplete(() =>
+                       Vector3.zero, WINDOW_CLOSE_TIME).SetEase(Ease.InCubic).OnComplete(() =>
             {
                 // The callback runs before the mask is released and before the window is
                 // destroyed, so it can still reach the window's objects.

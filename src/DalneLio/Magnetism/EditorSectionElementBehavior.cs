@@ -55,7 +55,7 @@ namespace DalneLio.Magnetism {
 			var componentList = new List<IElementComponent>();
 			var behaviorList = GetComponentsInChildren<EditorCommonDataBehavior>();
 			for (int i = 0; i < behaviorList.Length; i++) {
-				componentList.Add(behaviorList[i].GetComponontData());
+				componentList.Add(behaviorList[i].GetComponentData());
 			}
 			data.Components = componentList.ToArray();
 			return data;
@@ -125,8 +125,7 @@ namespace DalneLio.Magnetism {
 				case ElementComponentType.IronBar:
 					type = typeof(EditorIronBarBehavior);
 					for (int i = 0; i < list.Count; i++) {
-						const int store = 3;
-						if (store == (int?)list[i].ComponentType) {
+						if (list[i].ComponentType == ElementComponentType.IronBar) {
 							icon = list[i].IconString;
 							break;
 						}

@@ -18,13 +18,12 @@ namespace DalneLio.Magnetism {
 			transform.localScale = new Vector3(scalex, 1, 1);
 		}
 
-		public override IElementComponent GetComponontData( ) {
-			var data = new TrapData() {
+		public override IElementComponent GetComponentData( ) {
+			return new TrapData() {
 				CommonData = GetComponentCommonData(),
 				Length = GetCorrectFloat(transform.localScale.x, 2),
 				TrapType = 陷阱类型
 			};
-			return data;
 		}
 
 
