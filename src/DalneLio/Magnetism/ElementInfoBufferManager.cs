@@ -186,7 +186,7 @@ namespace DalneLio.Magnetism
                 endCollisionS = nativeRoot.GetComponentsInChildren<EndCollision>();
 
                 //单独处理设置可移动物体
-                ResetSetMoveObjWithoutRigibody(false);
+                ResetSetMoveObjWithoutRigidbody(false);
             }
         }
 
@@ -287,7 +287,7 @@ namespace DalneLio.Magnetism
             //还原磁力终点的碰撞
             for (int i = 0; i < endCollisionS.Length; i++)
                 endCollisionS[i].ResetColliderAndInEndHeroS();
-            ResetSetMoveObjWithoutRigibody(true);
+            ResetSetMoveObjWithoutRigidbody(true);
 
             // coroutine: 滑步完成重开无法磁吸问题.
             StartCoroutine(CoCompleteRestart());
@@ -351,7 +351,7 @@ namespace DalneLio.Magnetism
         /// 对现有的可运动物体在无Rigibody组件下进行复位重置
         /// </summary>
         /// <param name="reset">If set to <c>true</c> reset.</param>
-        void ResetSetMoveObjWithoutRigibody(bool reset)
+        void ResetSetMoveObjWithoutRigidbody(bool reset)
         {
             //如果当前对象中不包含需要改变的对象id 则返回
             if (!Array.Exists<int>(moverList, (secid) => { return secid == BattleController.Instance.SectionConfig.ID; })) return;
