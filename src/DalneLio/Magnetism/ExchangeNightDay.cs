@@ -12,15 +12,15 @@ namespace DalneLio.Magnetism
 
         public void Awake()
         {
-            SignalManager.ExChangeModeSignal.AddListener(OnExChangeMode);
+            SignalManager.ExChangeModeSignal.AddListener(OnExchangeMode);
         }
 
         private void Start()
         {
-            OnExChangeMode(BattleManager.Instance.CurrentPlayMode);
+            OnExchangeMode(BattleManager.Instance.CurrentPlayMode);
         }
 
-        private void OnExChangeMode(PlayMode mode)
+        private void OnExchangeMode(PlayMode mode)
         {
             switch (mode)
             {
@@ -36,7 +36,7 @@ namespace DalneLio.Magnetism
 
         private void OnDestroy()
         {
-            SignalManager.ExChangeModeSignal.RemoveListener(OnExChangeMode);
+            SignalManager.ExChangeModeSignal.RemoveListener(OnExchangeMode);
         }
     }
 }
