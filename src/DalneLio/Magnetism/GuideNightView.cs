@@ -28,7 +28,7 @@ namespace DalneLio.Magnetism
 
         bool DetectClick = false;
         bool openedMenu = false;
-        MenuLeftTopView menuScritp;
+        MenuLeftTopView menuScript;
 
         Area clickModel;
         Area clickNight;
@@ -70,7 +70,7 @@ namespace DalneLio.Magnetism
         {
             if (cur_map == 1)
             {
-                menuScritp = GameObject.Find("LeftTopAnchor").GetComponent<MenuLeftTopView>();
+                menuScript = GameObject.Find("LeftTopAnchor").GetComponent<MenuLeftTopView>();
 
                 TouchMask.Instance.SwitchTouchMask(true, true);
                 DetectClick = true;
@@ -81,7 +81,7 @@ namespace DalneLio.Magnetism
         void GuideComplete()
         {
             DetectClick = false;
-            menuScritp.ModelButtonAction();
+            menuScript.ModelButtonAction();
             TouchMask.Instance.SwitchTouchMask(false);
             DalneLio.Magnetism.SignalManager.EnterMapSignal.RemoveListener(NightGuideWorkerInMap);
             PlayerPrefs.SetInt("isGuidedNightModel", 1);
@@ -102,14 +102,14 @@ namespace DalneLio.Magnetism
             {
                 if (Input.GetMouseButtonDown(0) && CheckMousePos(clickModel) && !openedMenu)
                 {
-                    menuScritp.ModelButtonAction();
+                    menuScript.ModelButtonAction();
                     openedMenu = true;
                     DisplayFinger(new Vector3(-0.6f, 0.2f));
                 }
                 else if (Input.GetMouseButtonDown(0) && CheckMousePos(clickNight) && openedMenu)
                 {
                     Destroy(finger);
-                    menuScritp.NightButtonAction();
+                    menuScript.NightButtonAction();
                     GuideComplete();
                 }
             }
