@@ -42,7 +42,7 @@ namespace DalneLio.Magnetism
         public static string logout_url { get { return Server("MAGNETISM_KAKAO_API_URL", "https://kapi.kakao.com") + "/v1/user/logout"; } }
         public static string unLink_url { get { return Server("MAGNETISM_KAKAO_API_URL", "https://kapi.kakao.com") + "/v1/user/unlink"; } }
         public static string userInfo_url { get { return Server("MAGNETISM_KAKAO_API_URL", "https://kapi.kakao.com") + "/v1/user/me?"; } }
-        public static string isStoyUser_url { get { return Server("MAGNETISM_KAKAO_API_URL", "https://kapi.kakao.com") + "/v1/api/story/isstoryuser"; } }
+        public static string isStoryUser_url { get { return Server("MAGNETISM_KAKAO_API_URL", "https://kapi.kakao.com") + "/v1/api/story/isstoryuser"; } }
         public static string shareNote_url { get { return Server("MAGNETISM_KAKAO_API_URL", "https://kapi.kakao.com") + "/v1/api/story/post/note"; } }
         public static string shareLink_url { get { return Server("MAGNETISM_KAKAO_API_URL", "https://kapi.kakao.com") + "/v1/api/story/post/link"; } }
         public static string uploadImg_url { get { return Server("MAGNETISM_KAKAO_API_URL", "https://kapi.kakao.com") + "/v1/api/story/upload/multi"; } }
@@ -51,7 +51,7 @@ namespace DalneLio.Magnetism
         /// <summary>
         /// Filled from Tags.appURL in Start; used as both url and requested_url of the shared link.
         /// </summary>
-        public static string ourSahreContentWeb_url;
+        public static string ourShareContentWeb_url;
         private const string OriginSpritePath = "Global/mrqimg";
         /// <summary>
         /// Seconds CoCheckRequestOutTime waits before giving up on a share.
@@ -108,7 +108,7 @@ namespace DalneLio.Magnetism
         /// and access_token joined by a space, for example "bearer abc"; every story API call sends
         /// it.
         /// </summary>
-        private Dictionary<string, string> tokenAuthrizeHeader = new Dictionary<string, string>();
+        private Dictionary<string, string> tokenAuthorizeHeader = new Dictionary<string, string>();
         private Sprite originSprite;
         /// <summary>
         /// Filled on first use from contentPanel's children, so controls added later are not
@@ -152,7 +152,7 @@ namespace DalneLio.Magnetism
                     break;
             }
 
-            EnableButtonAndIpnut(true);
+            EnableButtonAndInput(true);
         }
 
         private IEnumerator CoSetScreenShotView()
@@ -266,7 +266,7 @@ namespace DalneLio.Magnetism
         // Use this for initialization
         void Start()
         {
-            ourSahreContentWeb_url = Tags.appURL;
+            ourShareContentWeb_url = Tags.appURL;
             // Login messages arrive either as the redirect URL itself or with "url:" in front of
             // it; in both forms, whatever follows the prefix is the authorization code, so the
             // prefix followed by "abc" yields "abc". Once IsLogined is true, later redirects are
@@ -319,7 +319,7 @@ namespace DalneLio.Magnetism
             // the web view and re-enables the controls that StartLogin disabled.
             if (Input.GetKeyDown(KeyCode.Escape))
             {
-                EnableButtonAndIpnut(true);
+                EnableButtonAndInput(true);
                 webview.SetVisibility(false);
             }
         }
@@ -340,7 +340,7 @@ namespace DalneLio.Magnetism
             webview.SetVisibility(true);
             isLoaded = true;
 
-            EnableButtonAndIpnut(false);
+            EnableButtonAndInput(false);
         }
 
         /// <summary>
@@ -372,7 +372,7 @@ namespace DalneLio.Magnetism
                 token_type = strToken;
                 access_token = strAccessToken;
                 header.Add("Authorization", string.Format("{0} {1}", strToken, strAccessToken));
-                tokenAuthrizeHeader = header;
+                tokenAuthorizeHeader = header;
                 if (IsLogined)
                 {
                     return;
@@ -388,14 +388,14 @@ namespace DalneLio.Magnetism
 
                     OnClickShareButton();
 
-                    EnableButtonAndIpnut(true);
+                    EnableButtonAndInput(true);
                     webview.SetVisibility(false);
                 }
             }));
         }
         #endregion
 
-        void EnableButtonAndIpnut(bool enabled)
+        void EnableButtonAndInput(bool enabled)
         {
             if (arrayOfInputAndButton == null)
             {
@@ -431,7 +431,7 @@ namespace DalneLio.Magnetism
                 return canShare;
             }
             //check if we has some authorize to share story
-            StartCoroutine(HttpCommunicator.getInstance().sendGetRequest(isStoyUser_url, (result) =>
+            StartCoroutine(HttpCommunicator.getInstance().sendGetRequest(isStoryUser_url, (result) =>
             {
                 if (result == null)
                 {
@@ -460,7 +460,7 @@ namespace DalneLio.Magnetism
                     isStoryUserChecked = true;
                     OnClickShareButton();
                 }
-            }, tokenAuthrizeHeader));
+            }, tokenAuthorizeHeader));
             canShare = false;
             return canShare;
         }
@@ -473,7 +473,7 @@ namespace DalneLio.Magnetism
             Dictionary<string, string> dicToSend = new Dictionary<string, string>();
             dicToSend.Add("content", "hahaha. this cafe is awsome!");
             //보내기
-            StartCoroutine(HttpCommunicator.getInstance().sendPostRequestWithHeader(shareNote_url, tokenAuthrizeHeader, dicToSend, (shareResult) =>
+            StartCoroutine(HttpCommunicator.getInstance().sendPostRequestWithHeader(shareNote_url, tokenAuthorizeHeader, dicToSend, (shareResult) =>
             {
             }));
         }
@@ -496,12 +496,12 @@ namespace DalneLio.Magnetism
             // Two requests run in a chain: the upload's reply string goes unchanged into the image
             // list field of the photo post, together with the description text. A non-empty reply
             // to the post counts as success, and CompleteShare runs in either case.
-            StartCoroutine(HttpCommunicator.getInstance().UploadPNG(uploadImg_url, tokenAuthrizeHeader, texture, (result) =>
+            StartCoroutine(HttpCommunicator.getInstance().UploadPNG(uploadImg_url, tokenAuthorizeHeader, texture, (result) =>
             {
                 Dictionary<string, string> dicToSend = new Dictionary<string, string>();
                 dicToSend.Add(HttpCommunicator.SEND_KEYWORD_IMAGEURLLIST, result);
                 dicToSend.Add(HttpCommunicator.SEND_KEYWORD_CONTENT, descriptionInput.text);
-                StartCoroutine(HttpCommunicator.getInstance().sendPostRequestWithHeader(sharePhoto_url, tokenAuthrizeHeader, dicToSend, (shareMsg) =>
+                StartCoroutine(HttpCommunicator.getInstance().sendPostRequestWithHeader(sharePhoto_url, tokenAuthorizeHeader, dicToSend, (shareMsg) =>
                 {
                     if (!String.IsNullOrEmpty(shareMsg))
                     {
@@ -543,8 +543,8 @@ namespace DalneLio.Magnetism
             // The preview JSON is assembled by hand; only the typed title and description pass
             // through EscapeJson.
             string linkJson = "{";
-			linkJson += "\"url\":\""+ourSahreContentWeb_url+"\",";
-			linkJson += "\"requested_url\":\""+ourSahreContentWeb_url+"\",";
+			linkJson += "\"url\":\""+ourShareContentWeb_url+"\",";
+			linkJson += "\"requested_url\":\""+ourShareContentWeb_url+"\",";
 			linkJson += "\"host\":\"www.dalnelio.com\",";
 			linkJson += "\"title\":\"" + EscapeJson(titleInput.text) + "\",";
             linkJson += "\"image\":[\"" + ourShareContentImg_url + "\"],";
@@ -556,7 +556,7 @@ namespace DalneLio.Magnetism
             Dictionary<string, string> dicToSend = new Dictionary<string, string>();
             dicToSend.Add("link_info", linkJson);
             //스토리에 보내기(스토리정보)
-            StartCoroutine(HttpCommunicator.getInstance().sendPostRequestWithHeader(shareLink_url, tokenAuthrizeHeader, dicToSend, (shareMsg) =>
+            StartCoroutine(HttpCommunicator.getInstance().sendPostRequestWithHeader(shareLink_url, tokenAuthorizeHeader, dicToSend, (shareMsg) =>
             {
                 if (!String.IsNullOrEmpty(shareMsg))
                 {
@@ -613,7 +613,7 @@ namespace DalneLio.Magnetism
                 return;
             }
             //logout
-            StartCoroutine(HttpCommunicator.getInstance().sendPostRequestWithHeader(logout_url, tokenAuthrizeHeader, null, (result) =>
+            StartCoroutine(HttpCommunicator.getInstance().sendPostRequestWithHeader(logout_url, tokenAuthorizeHeader, null, (result) =>
             {
             }));
             IsLogined = false;
@@ -629,7 +629,7 @@ namespace DalneLio.Magnetism
                 return;
             }
             //unlinkApp
-            StartCoroutine(HttpCommunicator.getInstance().sendPostRequestWithHeader(unLink_url, tokenAuthrizeHeader, null, (result) =>
+            StartCoroutine(HttpCommunicator.getInstance().sendPostRequestWithHeader(unLink_url, tokenAuthorizeHeader, null, (result) =>
             {
             }));
             IsLogined = false;
