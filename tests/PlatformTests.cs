@@ -195,7 +195,7 @@ namespace Tests
                     Assert.Equal(2, server.Requests.Count(r => r.path == "/oauth/token"));
 
                     // After a logout, the next share logs in again.
-                    kakao.LoginOut();
+                    kakao.Logout();
                     kakao.KakaoShare(KakaoSDKMgr.SHARE_TYPE.LINK, "title", "line", ok => shared = ok);
                     Assert.True(EventSystem.Tap(kakao.shareBtn.gameObject));
                     Assert.True(kakao.webview.Visibility);

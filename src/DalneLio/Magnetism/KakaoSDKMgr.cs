@@ -606,7 +606,7 @@ namespace DalneLio.Magnetism
         /// Does nothing unless logged in; the reply is ignored, and IsLogined turns false, so the
         /// next share logs in again.
         /// </summary>
-        public void LoginOut()
+        public void Logout()
         {
             if (!IsLogined)
             {
@@ -620,7 +620,7 @@ namespace DalneLio.Magnetism
         }
 
         /// <summary>
-        /// Like LoginOut, this runs only when logged in, ignores the reply and turns IsLogined false.
+        /// Like Logout, this runs only when logged in, ignores the reply and turns IsLogined false.
         /// </summary>
         public void UnLinkApp()
         {
