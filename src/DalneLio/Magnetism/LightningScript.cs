@@ -11,7 +11,7 @@ namespace DalneLio.Magnetism
 
         private int _vertexNumFlag = 0;
 
-        private int verTextNum = 5;
+        private int vertexNum = 5;
 
         private float randomScope = 0.2f;
 
@@ -87,12 +87,12 @@ namespace DalneLio.Magnetism
             EasyTouch.On_TouchUp += this.Hide;
         }
 
-        public void SetVertxNewPos(Vector3 startPos, Vector3 endPos)
+        public void SetVertexNewPos(Vector3 startPos, Vector3 endPos)
         {
-            for (int i = 0; i < this.verTextNum; i++)
+            for (int i = 0; i < this.vertexNum; i++)
             {
-                directPos = Vector3.Lerp(startPos, endPos, (float)i / (this.verTextNum - 1));
-                if (i != 0 && i != this.verTextNum - 1)
+                directPos = Vector3.Lerp(startPos, endPos, (float)i / (this.vertexNum - 1));
+                if (i != 0 && i != this.vertexNum - 1)
                 {
                     //中间补增随机偏移量
                     randomFixPos = directPos + (Vector3)Random.insideUnitCircle * this.randomScope;
@@ -125,7 +125,7 @@ namespace DalneLio.Magnetism
 
         public void Show()
         {
-            SetVertexNum(this.verTextNum);
+            SetVertexNum(this.vertexNum);
         }
 
         void OnDestroy()

@@ -281,7 +281,7 @@ namespace DalneLio.Magnetism.Battle
                         {
                             fx.Show();
                         }
-                        fx.SetVertxNewPos(touchPosition, this.transform.position);
+                        fx.SetVertexNewPos(touchPosition, this.transform.position);
                     }
                 }
             }

@@ -254,7 +254,7 @@ namespace DalneLio.Magnetism.Battle
                         {
                             lightning.Show();
                         }
-                        lightning.SetVertxNewPos(touchPosition, this.transform.position);
+                        lightning.SetVertexNewPos(touchPosition, this.transform.position);
                     }
                 }
             }
