@@ -32,21 +32,21 @@ namespace DalneLio.Magnetism
         private const string lightningName = "Common/Lightning";
         private GameObject LightningPref;
 
-        public Dictionary<GameObject, Dictionary<int, LightningScript>> HeroSLightingS;
+        public Dictionary<GameObject, Dictionary<int, LightningScript>> HeroSLightningS;
         #endregion
 
         private static GameObject nativeRoot;
 
         public void InitLightnings()
         {
-            HeroSLightingS = new Dictionary<GameObject, Dictionary<int, LightningScript>>();
+            HeroSLightningS = new Dictionary<GameObject, Dictionary<int, LightningScript>>();
 
             nativeRoot = GameObject.Find("NativeRoot");
 
             sectionHeros = ElementInfoBufferManager.Instance.sectionHeroS;
             for (int i = 0; i < sectionHeros.Length; i++)
             {
-                HeroSLightingS.Add(sectionHeros[i].gameObject, new Dictionary<int, LightningScript>());
+                HeroSLightningS.Add(sectionHeros[i].gameObject, new Dictionary<int, LightningScript>());
             }
             IsInited = true;
         }
@@ -74,7 +74,7 @@ namespace DalneLio.Magnetism
                 newLightning.transform.SetParent(sectionHeros[i].transform);
                 newLightning.GetComponent<LightningScript>().InitLightning(sectionHeros[i].SelfHeroType);
 
-                HeroSLightingS[sectionHeros[i].gameObject].Add(gesture.fingerIndex, newLightning.GetComponent<LightningScript>());
+                HeroSLightningS[sectionHeros[i].gameObject].Add(gesture.fingerIndex, newLightning.GetComponent<LightningScript>());
             }
         }
 
@@ -100,11 +100,11 @@ namespace DalneLio.Magnetism
 
         public void DestroyAllLightning()
         {
-            if (HeroSLightingS == null)
+            if (HeroSLightningS == null)
             {
                 return;
             }
-            foreach (var item in HeroSLightingS)
+            foreach (var item in HeroSLightningS)
             {
                 foreach (var item2 in item.Value)
                 {

@@ -270,11 +270,11 @@ namespace DalneLio.Magnetism.Battle
                     {
                         return;
                     }
-                    if (!LightningsController.Instance.HeroSLightingS[gameObject].ContainsKey(gesture.fingerIndex))
+                    if (!LightningsController.Instance.HeroSLightningS[gameObject].ContainsKey(gesture.fingerIndex))
                     {
                         LightningsController.Instance.SpawnAGroupLightning(gesture);
                     }
-                    fx = LightningsController.Instance.HeroSLightingS[gameObject][gesture.fingerIndex];
+                    fx = LightningsController.Instance.HeroSLightningS[gameObject][gesture.fingerIndex];
                     if (fx != null)
                     {
                         if (!fx.IsShowed())
@@ -290,9 +290,9 @@ namespace DalneLio.Magnetism.Battle
                 if (_isHero && gesture.fingerIndex < 2)
                 {
                     //射线处理
-                    if (LightningsController.Instance.IsInited && LightningsController.Instance.HeroSLightingS[gameObject].ContainsKey(gesture.fingerIndex))
+                    if (LightningsController.Instance.IsInited && LightningsController.Instance.HeroSLightningS[gameObject].ContainsKey(gesture.fingerIndex))
                     {
-                        LightningScript fx = LightningsController.Instance.HeroSLightingS[gameObject][gesture.fingerIndex];
+                        LightningScript fx = LightningsController.Instance.HeroSLightningS[gameObject][gesture.fingerIndex];
                         if (fx.IsShowed())
                         {
                             fx.Hide(null);

@@ -243,11 +243,11 @@ namespace DalneLio.Magnetism.Battle
                     {
                         return;
                     }
-                    if (!LightningsController.Instance.HeroSLightingS[gameObject].ContainsKey(gesture.fingerIndex))
+                    if (!LightningsController.Instance.HeroSLightningS[gameObject].ContainsKey(gesture.fingerIndex))
                     {
                         LightningsController.Instance.SpawnAGroupLightning(gesture);
                     }
-                    lightning = LightningsController.Instance.HeroSLightingS[gameObject][gesture.fingerIndex];
+                    lightning = LightningsController.Instance.HeroSLightningS[gameObject][gesture.fingerIndex];
                     if (lightning != null)
                     {
                         if (!lightning.IsShowed())
@@ -264,9 +264,9 @@ namespace DalneLio.Magnetism.Battle
                 if (_isHero && gesture.fingerIndex < 2)
                 {
                     //射线处理
-                    if (LightningsController.Instance.IsInited && LightningsController.Instance.HeroSLightingS[gameObject].ContainsKey(gesture.fingerIndex))
+                    if (LightningsController.Instance.IsInited && LightningsController.Instance.HeroSLightningS[gameObject].ContainsKey(gesture.fingerIndex))
                     {
-                        LightningScript lightning = LightningsController.Instance.HeroSLightingS[gameObject][gesture.fingerIndex];
+                        LightningScript lightning = LightningsController.Instance.HeroSLightningS[gameObject][gesture.fingerIndex];
                         if (lightning.IsShowed())
                         {
                             lightning.Hide(null);
