@@ -13,10 +13,10 @@ namespace DalneLio.Magnetism
 		
 		private void Start()
 		{
-			StartCoroutine(CoEmiision());
+			StartCoroutine(CoEmission());
 		}
 		
-		private IEnumerator CoEmiision()
+		private IEnumerator CoEmission()
 		{
 			yield return new WaitForEndOfFrame();
 			
