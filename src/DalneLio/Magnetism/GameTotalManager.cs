@@ -255,7 +255,7 @@ namespace DalneLio.Magnetism
 
         public GameObject AddWindow(GameObject prefab)
         {
-            GameObject newWindow = Instantiate(prefab) as GameObject;
+            GameObject newWindow = Instantiate(prefab);
             newWindow.transform.SetParent(windowRoot, false);
             return newWindow;
         }

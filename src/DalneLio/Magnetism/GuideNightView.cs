@@ -141,7 +141,7 @@ namespace DalneLio.Magnetism
         {
             if (finger == null)
             {
-                finger = GameObject.Instantiate(fingerPref) as GameObject;
+                finger = GameObject.Instantiate(fingerPref);
             }
             finger.transform.SetParent(transform, false);
             finger.transform.localPosition = pos;

@@ -129,7 +129,7 @@ namespace DalneLio.Magnetism
             this.ufoSA.enabled = true;
             yield return new WaitForSeconds(1.5f);
 
-            GameObject finger = Instantiate(fingerPref) as GameObject;
+            GameObject finger = Instantiate(fingerPref);
             finger.transform.SetParent(this.transform, false);
             this.meshRenderer = finger.GetComponent<MeshRenderer>();
             this.skeletonAnim = finger.GetComponent<SkeletonAnimation>();

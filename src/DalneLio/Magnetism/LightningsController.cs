@@ -69,7 +69,7 @@ namespace DalneLio.Magnetism
                 {
                     LightningPref = Resources.Load<GameObject>(lightningName);
                 }
-                GameObject newLightning = Object.Instantiate(LightningPref) as GameObject;
+                GameObject newLightning = Object.Instantiate(LightningPref);
 
                 newLightning.transform.SetParent(sectionHeros[i].transform);
                 newLightning.GetComponent<LightningScript>().InitLightning(sectionHeros[i].SelfHeroType);
