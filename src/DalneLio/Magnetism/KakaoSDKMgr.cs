@@ -169,7 +169,7 @@ namespace DalneLio.Magnetism
             //important to use texture.Apply(), or the texture will can't be updated
             texture.Apply();
             //change texture details to sprite
-            Rect r = new Rect(0f, 0f, (float)texture.width, (float)texture.height);
+            Rect r = new Rect(0f, 0f, texture.width, texture.height);
             // A pivot of (0, 0) puts the sprite's origin at its bottom-left corner.
             Sprite sp = Sprite.Create(texture, r, new Vector2(0f, 0f));
             reviewImg.sprite = sp;
