@@ -106,7 +106,7 @@ namespace DalneLio.Magnetism
         }
 
         public void  ResetTimescale() {
-            if (Time.timeScale == 0.00001f)
+            if (Time.timeScale == Tags.PauseTimeScale)
             {
                 this.loadingWaitAnin.timeScale = 100000f;
             }
