@@ -336,7 +336,7 @@ namespace DalneLio.Magnetism
                     });
                 }
             });
-            }, 0.5f);
+            }, DisplayUtil.WINDOW_OPEN_TIME);
         }
 
         private IEnumerator CoCloseGuideWindowAndStartGame(GameObject go, Image bg)
