@@ -315,14 +315,14 @@ namespace DalneLio.Magnetism
             DisplayUtil.OpenWindow(Resources.Load<GameObject>(windowPrefPath), delegate (GameObject obj)
             {
                 Image bg = obj.transform.GetChild(0).GetComponent<Image>();
-                bg.DOFade(DisplayUtil.MaskBgColor.a, 0.15f).SetAutoKill(true).OnComplete(delegate
+                bg.DOFade(DisplayUtil.MaskBgColor.a, DisplayUtil.WINDOW_BG_ANIMATION_TIME).SetAutoKill(true).OnComplete(delegate
             {
                 TimerUtil timeUtil = obj.GetComponentInChildren<TimerUtil>();
                 if (timeUtil != null)
                 {
                     timeUtil.CountDown(3, delegate
                 {
-                    bg.DOFade(0f, 0.15f).SetAutoKill(true).OnComplete(delegate
+                    bg.DOFade(0f, DisplayUtil.WINDOW_BG_ANIMATION_TIME).SetAutoKill(true).OnComplete(delegate
                         {
                              DisplayUtil.CloseWindow(obj, delegate
                             {
@@ -343,7 +343,7 @@ namespace DalneLio.Magnetism
         {
             yield return new WaitForSeconds(4f);
 
-            bg.DOFade(0f, 0.15f).SetAutoKill(true).OnComplete(delegate
+            bg.DOFade(0f, DisplayUtil.WINDOW_BG_ANIMATION_TIME).SetAutoKill(true).OnComplete(delegate
             {
                 DisplayUtil.CloseWindow(go, delegate
                 {
