@@ -184,8 +184,7 @@ namespace DalneLio.Magnetism
         /// </summary>
         private void Guide100_102_101()
         {
-            string localLang = I2.Loc.LocalizationManager.CurrentLanguageCode;
-            switch (localLang)
+            switch (I2.Loc.LocalizationManager.CurrentLanguageCode)
             {
                 case "zh-CN":
                     stepIndex = 0;
