@@ -43,9 +43,7 @@ namespace DalneLio.Magnetism
 
             ResizeKoreaFillAllFontSize();
 
-            Transform t = this.transform.FindChild("TitleText");
-
-			LocalizationManager.AdjustTextPosition(t,new Vector3(0f,71,0f), 
+			LocalizationManager.AdjustTextPosition(this.transform.FindChild("TitleText"),new Vector3(0f,71,0f), 
 			                                       new Vector3(0f,71,0f),new Vector3(0f,59,0f),new Vector3(0f,71,0f),new Vector3(0f,71,0f));
 
             if (PlayerModel.Instance.CurrentHealth == GameConfigModel.Instance.HealthMax)
