@@ -141,8 +141,7 @@ namespace DalneLio.Magnetism
 				// Never called here, Exist function ensure
 				return;
 			}
-			GameObject go = _itemGos[CurIndex];
-			go.transform.localScale = scale;
+			_itemGos[CurIndex].transform.localScale = scale;
 		}
 
 		#region Tweener
