@@ -171,8 +171,7 @@ namespace DalneLio.Magnetism
             //change texture details to sprite
             Rect r = new Rect(0f, 0f, texture.width, texture.height);
             // A pivot of (0, 0) puts the sprite's origin at its bottom-left corner.
-            Sprite sp = Sprite.Create(texture, r, new Vector2(0f, 0f));
-            reviewImg.sprite = sp;
+            reviewImg.sprite = Sprite.Create(texture, r, new Vector2(0f, 0f));
             transform.localScale = Vector3.one;
         }
 
@@ -334,9 +333,7 @@ namespace DalneLio.Magnetism
                     + "&redirect_uri=" + callbackUrl
                     + "&response_type=" + "code";
 
-            string loginUrl = authorize_url + parameters;
-
-            webview.LoadURL(loginUrl);
+            webview.LoadURL(authorize_url + parameters);
             webview.SetVisibility(true);
             isLoaded = true;
 
