@@ -129,7 +129,7 @@ namespace DalneLio.Magnetism
             this.ufoSA.enabled = true;
             yield return new WaitForSeconds(1.5f);
 
-            GameObject finger = Instantiate(fingerPref) as GameObject;
+            GameObject finger = Instantiate(fingerPref);
             finger.transform.SetParent(this.transform, false);
             this.meshRenderer = finger.GetComponent<MeshRenderer>();
             this.skeletonAnim = finger.GetComponent<SkeletonAnimation>();
@@ -184,8 +184,7 @@ namespace DalneLio.Magnetism
         /// </summary>
         private void Guide100_102_101()
         {
-            string localLang = I2.Loc.LocalizationManager.CurrentLanguageCode;
-            switch (localLang)
+            switch (I2.Loc.LocalizationManager.CurrentLanguageCode)
             {
                 case "zh-CN":
                     stepIndex = 0;
@@ -315,14 +314,14 @@ namespace DalneLio.Magnetism
             DisplayUtil.OpenWindow(Resources.Load<GameObject>(windowPrefPath), delegate (GameObject obj)
             {
                 Image bg = obj.transform.GetChild(0).GetComponent<Image>();
-                bg.DOFade(DisplayUtil.MaskBgColor.a, 0.15f).SetAutoKill(true).OnComplete(delegate
+                bg.DOFade(DisplayUtil.MaskBgColor.a, DisplayUtil.WINDOW_BG_ANIMATION_TIME).SetAutoKill(true).OnComplete(delegate
             {
                 TimerUtil timeUtil = obj.GetComponentInChildren<TimerUtil>();
                 if (timeUtil != null)
                 {
                     timeUtil.CountDown(3, delegate
                 {
-                    bg.DOFade(0f, 0.15f).SetAutoKill(true).OnComplete(delegate
+                    bg.DOFade(0f, DisplayUtil.WINDOW_BG_ANIMATION_TIME).SetAutoKill(true).OnComplete(delegate
                         {
                              DisplayUtil.CloseWindow(obj, delegate
                             {
@@ -336,14 +335,14 @@ namespace DalneLio.Magnetism
                     });
                 }
             });
-            }, 0.5f);
+            }, DisplayUtil.WINDOW_OPEN_TIME);
         }
 
         private IEnumerator CoCloseGuideWindowAndStartGame(GameObject go, Image bg)
         {
             yield return new WaitForSeconds(4f);
 
-            bg.DOFade(0f, 0.15f).SetAutoKill(true).OnComplete(delegate
+            bg.DOFade(0f, DisplayUtil.WINDOW_BG_ANIMATION_TIME).SetAutoKill(true).OnComplete(delegate
             {
                 DisplayUtil.CloseWindow(go, delegate
                 {
