@@ -25,7 +25,7 @@ namespace DalneLio.Magnetism
 
 #region section images
 
-		public static string[] ReadImages = new string[8]{"Assets/Textures/Map0/zero_end_red.png","Assets/Textures/Map1/one_end_red.png","Assets/Textures/Map2/two_end_red.png","Assets/Textures/Map3/three_end_red.png","Assets/Textures/Map4/four_end_red.png","Assets/Textures/Map5/five_end_red.png","Assets/Textures/Map6/six_end_red.png","Assets/Textures/Map7/seven_end_red.png"};
+		public static string[] RedImages = new string[8]{"Assets/Textures/Map0/zero_end_red.png","Assets/Textures/Map1/one_end_red.png","Assets/Textures/Map2/two_end_red.png","Assets/Textures/Map3/three_end_red.png","Assets/Textures/Map4/four_end_red.png","Assets/Textures/Map5/five_end_red.png","Assets/Textures/Map6/six_end_red.png","Assets/Textures/Map7/seven_end_red.png"};
 
 		//蓝色的终点文件名--根据地图的关卡号取出不同的图片
 		public static string[] BlueImages = new string[8]{"Assets/Textures/Map0/zero_end_blue.png","Assets/Textures/Map1/one_end_blue.png","Assets/Textures/Map2/two_end_blue.png","Assets/Textures/Map3/three_end_blue.png","Assets/Textures/Map4/four_end_blue.png","Assets/Textures/Map5/five_end_blue.png","Assets/Textures/Map6/six_end_blue.png","Assets/Textures/Map7/seven_end_blue.png"};
