@@ -70,13 +70,13 @@ namespace DalneLio.Magnetism
 				InsertMapTwoData();
 				break;
 				case 3:
-				InsertMapThrData();
+				InsertMapThreeData();
 				break;
 				case 4:
 				InsertMapFourData();
 				break;
 				case 5:
-				InsertMapFivData();
+				InsertMapFiveData();
 				break;
 				case 6:
 				InsertMapSixData();
@@ -233,7 +233,7 @@ namespace DalneLio.Magnetism
 				new LinearBlockType[2]{LinearBlockType.TwoStick	,LinearBlockType.Floor});
 		}
 
-		void InsertMapThrData(){
+		void InsertMapThreeData(){
 			AddFlatBlockType(new string[12]{"Assets/Textures/Map3/three_floor.png",	"Assets/Textures/Map3/three_block_0.png",	"Assets/Textures/Map3/three_block_1.png",	"Assets/Textures/Map3/three_block_2.png",	"Assets/Textures/Map3/three_block_3.png",	"Assets/Textures/Map3/three_block_4.png",	"Assets/Textures/Map3/three_block_5.png",	"Assets/Textures/Map3/three_decoration_0.png",	"Assets/Textures/Map3/three_decoration_1.png",	"Assets/Textures/Map3/three_decoration_2.png",	"Assets/Textures/Map3/three_decoration_3.png",	"Assets/Textures/Map3/three_decoration_4.png"},	
 				new FlatBlockType[12]{FlatBlockType.ThreeDecoration5,	FlatBlockType.ThreeBlock0,	FlatBlockType.ThreeBlock1,	FlatBlockType.ThreeBlock2	,FlatBlockType.ThreeBlock3	,FlatBlockType.ThreeBlock4	,FlatBlockType.ThreeBlock5	,FlatBlockType.ThreeDecoration0	,FlatBlockType.ThreeDecoration1	,FlatBlockType.ThreeDecoration2	,FlatBlockType.ThreeDecoration3	,FlatBlockType.ThreeDecoration4});
 			
@@ -257,7 +257,7 @@ namespace DalneLio.Magnetism
 			ElementModelList.Add(boxWoodDataModel);
 		}
 
-		void InsertMapFivData(){
+		void InsertMapFiveData(){
 			AddFlatBlockType(new string[13]{"Assets/Textures/Map5/five_block_0.png",	"Assets/Textures/Map5/five_block_1.png",	"Assets/Textures/Map5/five_block_2.png",	"Assets/Textures/Map5/five_block_3.png",	"Assets/Textures/Map5/five_decoration_0.png",	"Assets/Textures/Map5/five_decoration_1.png",	"Assets/Textures/Map5/five_decoration_2.png",	"Assets/Textures/Map5/five_decoration_3.png",	"Assets/Textures/Map5/five_decoration_4.png",	"Assets/Textures/Map5/five_decoration_5.png",	"Assets/Textures/Map5/five_decoration_6.png",	"Assets/Textures/Map5/five_decoration_7.png",	"Assets/Textures/Map5/five_decoration_8.png"},
 				new FlatBlockType[13]{FlatBlockType.FiveBlock0,	FlatBlockType.FiveBlock1,	FlatBlockType.FiveBlock2,	FlatBlockType.FiveBlock3,	FlatBlockType.FiveDecoration0,	FlatBlockType.FiveDecoration1,	FlatBlockType.FiveDecoration2,	FlatBlockType.FiveDecoration3,	FlatBlockType.FiveDecoration4,	FlatBlockType.FiveDecoration5,	FlatBlockType.FiveDecoration6,	FlatBlockType.FiveDecoration7,	FlatBlockType.FiveDecoration8});
 
