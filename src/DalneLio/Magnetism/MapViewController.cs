@@ -64,7 +64,7 @@ namespace DalneLio.Magnetism
         private float _randomPlayInterval = 3f;
         private List<SingleSpineAnimator> _animationList;
 
-        private bool minimonDragGapKeeper;
+        private bool minimumDragGapKeeper;
         
         #endregion
 
@@ -496,7 +496,7 @@ namespace DalneLio.Magnetism
             {
                 return;
             }
-            if (minimonDragGapKeeper)
+            if (minimumDragGapKeeper)
             {
                 return;
             }
@@ -510,7 +510,7 @@ namespace DalneLio.Magnetism
             {
                 return;
             }
-            if (minimonDragGapKeeper)
+            if (minimumDragGapKeeper)
             {
                 return;
             }
@@ -548,7 +548,7 @@ namespace DalneLio.Magnetism
             {
                 return;
             }
-            if (minimonDragGapKeeper)
+            if (minimumDragGapKeeper)
             {
                 return;
             }
@@ -576,13 +576,13 @@ namespace DalneLio.Magnetism
 
             SignalManager.SlideMapSignal.Dispatch(CurrentIndex);
             //跑完一轮需要设置最小禁用时间
-            minimonDragGapKeeper = true;
+            minimumDragGapKeeper = true;
             DOVirtual.DelayedCall(SlipDuration + pullDuration + 0.1f, IvDisableKeeper);
         }
 
         private void IvDisableKeeper()
         {
-            minimonDragGapKeeper = false;
+            minimumDragGapKeeper = false;
         }
 
         private void DisableDragable()
