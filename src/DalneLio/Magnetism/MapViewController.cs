@@ -504,7 +504,7 @@ namespace DalneLio.Magnetism
             StartMousePosition = Input.mousePosition;
         }
 
-        private void DragIng(Gesture gesture)
+        private void Dragging(Gesture gesture)
         {
             if (!CanDrag)
             {
@@ -955,7 +955,7 @@ namespace DalneLio.Magnetism
             GameSceneManager.Instance.SceneTransedEvent += ReleaseControll;
             Instance = this;
             EasyTouch.On_DragStart += DragStart;
-            EasyTouch.On_Drag += DragIng;
+            EasyTouch.On_Drag += Dragging;
             EasyTouch.On_DragEnd += DragEnd;
             SignalManager.TouchMapIndexSignal.AddListener(SlideToMapByIndex);
             SignalManager.ExChangeModeSignal.AddListener(ExchangeNightDay);
@@ -1042,7 +1042,7 @@ namespace DalneLio.Magnetism
             }
 
             EasyTouch.On_DragStart -= DragStart;
-            EasyTouch.On_Drag -= DragIng;
+            EasyTouch.On_Drag -= Dragging;
             EasyTouch.On_DragEnd -= DragEnd;
             SignalManager.TouchMapIndexSignal.RemoveListener(SlideToMapByIndex);
             SignalManager.ExChangeModeSignal.RemoveListener(ExchangeNightDay);
