@@ -939,9 +939,9 @@ namespace DalneLio.Magnetism
         }
         #endregion
         #region Function backs
-        private void ReleaseControll(GameScene scene)
+        private void ReleaseControl(GameScene scene)
         {
-            GameSceneManager.Instance.SceneTransedEvent -= new System.Action<GameScene>(ReleaseControll);
+            GameSceneManager.Instance.SceneTransedEvent -= new System.Action<GameScene>(ReleaseControl);
             TouchMask.Instance.SwitchTouchMask(false);
         }
         #endregion function backs
@@ -952,7 +952,7 @@ namespace DalneLio.Magnetism
         void Awake()
         {
             TouchMask.Instance.SwitchTouchMask(true, true);
-            GameSceneManager.Instance.SceneTransedEvent += ReleaseControll;
+            GameSceneManager.Instance.SceneTransedEvent += ReleaseControl;
             Instance = this;
             EasyTouch.On_DragStart += DragStart;
             EasyTouch.On_Drag += Dragging;
@@ -1048,7 +1048,7 @@ namespace DalneLio.Magnetism
             SignalManager.ExChangeModeSignal.RemoveListener(ExchangeNightDay);
             SignalManager.EnterMapSignal.RemoveListener(RandomPlayAnim);
 
-            GameSceneManager.Instance.SceneTransedEvent -= ReleaseControll;
+            GameSceneManager.Instance.SceneTransedEvent -= ReleaseControl;
         }
 
         #endregion
