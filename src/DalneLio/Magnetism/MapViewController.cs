@@ -678,7 +678,7 @@ namespace DalneLio.Magnetism
                 CurrentIndex = targetMapIndex;
                 if (targetMapIndex > originIndex)
                 {
-                    ChangeLocalPositon(0, targetMapIndex - 1);
+                    ChangeLocalPosition(0, targetMapIndex - 1);
 
                     StartCoroutine(CreateMapByIndex(targetMapIndex, true, () =>
                     {
@@ -706,7 +706,7 @@ namespace DalneLio.Magnetism
                 }
                 else
                 {
-                    ChangeLocalPositon(0, targetMapIndex + 1);
+                    ChangeLocalPosition(0, targetMapIndex + 1);
 
                     StartCoroutine(CreateMapByIndex(targetMapIndex, false, () =>
                     {
@@ -758,7 +758,7 @@ namespace DalneLio.Magnetism
             }
         }
 
-        private void ChangeLocalPositon(int listIndex, int mapIndex)
+        private void ChangeLocalPosition(int listIndex, int mapIndex)
         {
             if (CurrentMapDic.Count == MapsNum)
             {
