@@ -983,15 +983,15 @@ namespace DalneLio.Magnetism
             ReportScoreIfNeed();
         }
 
-        private int _lastReportStartNum;
+        private int _lastReportStarNum;
         private int _lastReportMoneyNum;
         private int _lastReportEndScore;
 
         private void ReportScoreIfNeed()
         {
-            if (PlayerModel.Instance.StarNum > _lastReportStartNum)
+            if (PlayerModel.Instance.StarNum > _lastReportStarNum)
             {
-                _lastReportStartNum = PlayerModel.Instance.StarNum;
+                _lastReportStarNum = PlayerModel.Instance.StarNum;
                 GameCenterManager.GetInstance().ReportScore(Tags.score_StarsID, PlayerModel.Instance.StarNum);
 
             }
