@@ -560,7 +560,7 @@ namespace DalneLio.Magnetism
                     DragEndTowardLeft();
                     return;
                 }
-                DisableDragable();
+                DisableDraggable();
                 DragEndTowardLeft();
             }
             else if (tempVec.x > 0f)
@@ -570,7 +570,7 @@ namespace DalneLio.Magnetism
                     DragEndTowardRight();
                     return;
                 }
-                DisableDragable();
+                DisableDraggable();
                 DragEndTowardRight();
             }
 
@@ -585,7 +585,7 @@ namespace DalneLio.Magnetism
             minimumDragGapKeeper = false;
         }
 
-        private void DisableDragable()
+        private void DisableDraggable()
         {
             CanDrag = false;
         }
@@ -659,7 +659,7 @@ namespace DalneLio.Magnetism
             {
                 return;
             }
-            DisableDragable();
+            DisableDraggable();
             if (Mathf.Abs(targetMapIndex - CurrentIndex) == 1)
             {
                 if (targetMapIndex > CurrentIndex)
