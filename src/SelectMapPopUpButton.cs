@@ -129,7 +129,7 @@ public class SelectMapPopUpButton : ForceTouchButtonBase
 
 		int targetMapIndex = CurIndex;
 
-		if(targetMapIndex >= 0 && !MapViewController.Instance.IsMaplocked(targetMapIndex, -1))
+		if(targetMapIndex >= 0 && !MapViewController.Instance.IsMapLocked(targetMapIndex, -1))
 		{
 			SignalManager.TouchMapIndexSignal.Dispatch(targetMapIndex);
 		}

@@ -267,7 +267,7 @@ namespace DalneLio.Magnetism
         /// </summary>
         /// <param name="targetMapId"></param>
         /// <returns></returns>
-        public bool IsMaplocked(int targetMapId = -1,int targetSectionID = -1)
+        public bool IsMapLocked(int targetMapId = -1,int targetSectionID = -1)
         {
             if(targetSectionID != -1)
                 targetMapId = targetSectionID / 100 - 1;
@@ -397,7 +397,7 @@ namespace DalneLio.Magnetism
             }
 
             ResetCloudPos(GetEndMapIndex());
-            if (this.IsMaplocked(CurrentIndex + 1))
+            if (this.IsMapLocked(CurrentIndex + 1))
             {
                 _mapCreateProgress = 2;
                 Slip(LoadingMapComplete);

@@ -34,7 +34,7 @@ namespace DalneLio.Magnetism
 				return;
 			}
 
-			if (index >= 0 && MapViewController.CanDrag && !MapViewController.Instance.IsMaplocked (index)) {
+			if (index >= 0 && MapViewController.CanDrag && !MapViewController.Instance.IsMapLocked (index)) {
 				SignalManager.TouchMapIndexSignal.Dispatch (index);
 
 				SlideNumMark (index);
