@@ -12,7 +12,7 @@ namespace DalneLio.Magnetism
 
         public void Awake()
         {
-            SignalManager.ExChangeModeSignal.AddListener(OnExChangeMode);
+            SignalManager.ExchangeModeSignal.AddListener(OnExChangeMode);
         }
 
         private void Start()
@@ -36,7 +36,7 @@ namespace DalneLio.Magnetism
 
         private void OnDestroy()
         {
-            SignalManager.ExChangeModeSignal.RemoveListener(OnExChangeMode);
+            SignalManager.ExchangeModeSignal.RemoveListener(OnExChangeMode);
         }
     }
 }

@@ -958,7 +958,7 @@ namespace DalneLio.Magnetism
             EasyTouch.On_Drag += Dragging;
             EasyTouch.On_DragEnd += DragEnd;
             SignalManager.TouchMapIndexSignal.AddListener(SlideToMapByIndex);
-            SignalManager.ExChangeModeSignal.AddListener(ExchangeNightDay);
+            SignalManager.ExchangeModeSignal.AddListener(ExchangeNightDay);
             SignalManager.EnterMapSignal.AddListener(RandomPlayAnim);
 
             cloudPref = Resources.Load<GameObject>(CloudPath);
@@ -1045,7 +1045,7 @@ namespace DalneLio.Magnetism
             EasyTouch.On_Drag -= Dragging;
             EasyTouch.On_DragEnd -= DragEnd;
             SignalManager.TouchMapIndexSignal.RemoveListener(SlideToMapByIndex);
-            SignalManager.ExChangeModeSignal.RemoveListener(ExchangeNightDay);
+            SignalManager.ExchangeModeSignal.RemoveListener(ExchangeNightDay);
             SignalManager.EnterMapSignal.RemoveListener(RandomPlayAnim);
 
             GameSceneManager.Instance.SceneTransedEvent -= ReleaseControl;

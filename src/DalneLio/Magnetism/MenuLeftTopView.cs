@@ -82,7 +82,7 @@ namespace DalneLio.Magnetism
 
 			PlayMode playmode = PlayMode.Day;
 
-			SignalManager.ExChangeModeSignal.Dispatch (playmode);
+			SignalManager.ExchangeModeSignal.Dispatch (playmode);
 
 			AudioManager.Instance.ChangePlayModeBGM (playmode);
 
@@ -126,7 +126,7 @@ namespace DalneLio.Magnetism
 
 			PlayMode playmode = PlayMode.Night;
 
-			SignalManager.ExChangeModeSignal.Dispatch (playmode);
+			SignalManager.ExchangeModeSignal.Dispatch (playmode);
 
 			AudioManager.Instance.ChangePlayModeBGM (playmode);
 

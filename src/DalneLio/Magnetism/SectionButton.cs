@@ -27,13 +27,13 @@ namespace DalneLio.Magnetism
         void Start()
         {
             UpdateButtonState(BattleManager.Instance.CurrentPlayMode);
-            SignalManager.ExChangeModeSignal.AddListener(UpdateButtonState);
+            SignalManager.ExchangeModeSignal.AddListener(UpdateButtonState);
             EasyTouch.On_SimpleTap += OnTap;
         }
 
         void OnDestroy()
         {
-            SignalManager.ExChangeModeSignal.RemoveListener(UpdateButtonState);
+            SignalManager.ExchangeModeSignal.RemoveListener(UpdateButtonState);
             EasyTouch.On_SimpleTap -= OnTap;
         }
 

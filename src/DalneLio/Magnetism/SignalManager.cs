@@ -8,7 +8,7 @@ namespace DalneLio.Magnetism
 
         public static Signal<int> TouchMapIndexSignal = new Signal<int>();
 
-        public static Signal<PlayMode> ExChangeModeSignal = new Signal<PlayMode>();
+        public static Signal<PlayMode> ExchangeModeSignal = new Signal<PlayMode>();
 
         public static Signal<int> EnterMapSignal = new Signal<int>();
 

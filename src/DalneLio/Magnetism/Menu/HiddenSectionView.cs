@@ -31,7 +31,7 @@ namespace DalneLio.Magnetism.Menu
                     break;
             }
 
-            SignalManager.ExChangeModeSignal.AddListener(OnChangeMode);
+            SignalManager.ExchangeModeSignal.AddListener(OnChangeMode);
         }
 
         private void OnChangeMode(PlayMode mode)
@@ -98,7 +98,7 @@ namespace DalneLio.Magnetism.Menu
 
         void OnDestroy()
         {
-            SignalManager.ExChangeModeSignal.RemoveListener(OnChangeMode);
+            SignalManager.ExchangeModeSignal.RemoveListener(OnChangeMode);
         }
     }
 }
