@@ -19,13 +19,13 @@ namespace DalneLio.Magnetism
 		bool settingOpen;
 		private Vector3 originVec = Vector3.zero;
 		private Vector3 targetVec = Vector3.zero;
-		private const string archieveWindowPrefPath = "Window/GooglePlayWindow";
+		private const string achievementWindowPrefPath = "Window/GooglePlayWindow";
 
 		GameObject achievementWindowPref;
 
 		void Awake ()
 		{
-			achievementWindowPref = Resources.Load<GameObject> (archieveWindowPrefPath);
+			achievementWindowPref = Resources.Load<GameObject> (achievementWindowPrefPath);
 		}
 
 		void Start()
