@@ -14,8 +14,8 @@ namespace DalneLio.Magnetism
 		public Image AudioImage;
 		
 		const int SETTING_MENU_ID = 1;
-		DG.Tweening.Tweener settingBackTweener;
 		DG.Tweening.Tweener settingPopTweener;
+		DG.Tweening.Tweener settingBackTweener;
 		bool settingOpen;
 		private Vector3 originVec = Vector3.zero;
 		private Vector3 targetVec = Vector3.zero;
@@ -65,23 +65,23 @@ namespace DalneLio.Magnetism
 
 		void SettingMenuBack()
 		{
-			if(settingPopTweener == null){
-				settingPopTweener = MenuUIController.CreateDoTweenMove (SettingListTransform.localPosition, SettingListTransform, originVec, 0.25f);
+			if(settingBackTweener == null){
+				settingBackTweener = MenuUIController.CreateDoTweenMove (SettingListTransform.localPosition, SettingListTransform, originVec, 0.25f);
 			}
 			else{
-				settingPopTweener.ChangeStartValue(SettingListTransform.localPosition);
+				settingBackTweener.ChangeStartValue(SettingListTransform.localPosition);
 				
-				settingPopTweener.Restart();
+				settingBackTweener.Restart();
 			}
 		}
 
 		void SettingMenuPop()
 		{
-			if(settingBackTweener == null){
-				settingBackTweener = MenuUIController.CreateDoTweenMove (SettingListTransform.localPosition, SettingListTransform, targetVec, 0.25f);
+			if(settingPopTweener == null){
+				settingPopTweener = MenuUIController.CreateDoTweenMove (SettingListTransform.localPosition, SettingListTransform, targetVec, 0.25f);
 			}
 			else{
-				settingBackTweener.Restart();
+				settingPopTweener.Restart();
 			}
 
 		}

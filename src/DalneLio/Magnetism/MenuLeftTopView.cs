@@ -11,8 +11,8 @@ namespace DalneLio.Magnetism
 		bool modeOpen;
 
 		const int MODE_MENU_ID = 0;
-		DG.Tweening.Tweener modeBackTweener;
 		DG.Tweening.Tweener modePopTweener;
+		DG.Tweening.Tweener modeBackTweener;
 		
 		private Vector3 targetVec = Vector3.zero;
 		private Vector3 originVec = Vector3.zero;
@@ -54,23 +54,23 @@ namespace DalneLio.Magnetism
 		void ModeMenuBack()
 		{
 			
-			if(modePopTweener == null){
-				modePopTweener = MenuUIController.CreateDoTweenMove (MenuListTransform.localPosition, MenuListTransform, originVec, 0.25f);
+			if(modeBackTweener == null){
+				modeBackTweener = MenuUIController.CreateDoTweenMove (MenuListTransform.localPosition, MenuListTransform, originVec, 0.25f);
 			}
 			else{
-				modePopTweener.ChangeStartValue(MenuListTransform.localPosition);
+				modeBackTweener.ChangeStartValue(MenuListTransform.localPosition);
 				
-				modePopTweener.Restart();
+				modeBackTweener.Restart();
 			}
 		}
 		
 		void ModelMenuPop()
 		{
-			if(modeBackTweener == null){
-				modeBackTweener = MenuUIController.CreateDoTweenMove (MenuListTransform.localPosition, MenuListTransform, targetVec, 0.25f);
+			if(modePopTweener == null){
+				modePopTweener = MenuUIController.CreateDoTweenMove (MenuListTransform.localPosition, MenuListTransform, targetVec, 0.25f);
 			}
 			else{
-				modeBackTweener.Restart();
+				modePopTweener.Restart();
 			}
 		}
 
