@@ -45,7 +45,7 @@ namespace DalneLio.Magnetism
 			{
 				SignalManager.MenuPopUpSignal.Dispatch(MODE_MENU_ID);
 				
-				ModelMenuPop ();
+				ModeMenuPop ();
 			}
 
 			modeOpen = !modeOpen;
@@ -64,7 +64,7 @@ namespace DalneLio.Magnetism
 			}
 		}
 		
-		void ModelMenuPop()
+		void ModeMenuPop()
 		{
 			if(modePopTweener == null){
 				modePopTweener = MenuUIController.CreateDoTweenMove (MenuListTransform.localPosition, MenuListTransform, targetVec, 0.25f);
