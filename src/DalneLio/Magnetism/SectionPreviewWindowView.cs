@@ -11,7 +11,7 @@ namespace DalneLio.Magnetism
     public class SectionPreviewWindowView : MonoBehaviour
     {
         private const float PreviewWindowFullScale = 1f;
-        private const float PreviewWindowScaleDuation = 0.2f;
+        private const float PreviewWindowScaleDuration = 0.2f;
         // 资源路径配置
         private const string PreviewSpritePathFormatStr = "PreviewShots/Section_{0}";
 
@@ -33,7 +33,7 @@ namespace DalneLio.Magnetism
             var sprite = Resources.Load<Sprite>(string.Format(PreviewSpritePathFormatStr, sectionId.ToString("000")));
             _previewImg.sprite = sprite;
 
-            _windowTweener = _windowRt.DOScale(PreviewWindowFullScale, PreviewWindowScaleDuation);
+            _windowTweener = _windowRt.DOScale(PreviewWindowFullScale, PreviewWindowScaleDuration);
         }
 
         public void OnClickClose()
