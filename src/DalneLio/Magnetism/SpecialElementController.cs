@@ -95,7 +95,7 @@ namespace DalneLio.Magnetism
             {
                 //reset move obj size
                 targetSize = new Vector2(1.5f, 1);
-                appendBlock += RestOtherPosition;
+                appendBlock += ResetOtherPosition;
                 BattleController.Instance.GameStartEvent += ResetEndState;
             }
             else if (mapID == 501)
@@ -259,7 +259,7 @@ namespace DalneLio.Magnetism
 
         Vector2 targetOffset = Vector2.zero;
 
-        void RestOtherPosition()
+        void ResetOtherPosition()
         {
             for (int i = 0; i < endStone.Length; i++)
             {
