@@ -11,7 +11,7 @@ namespace DalneLio.Magnetism
             AntiClockWise = -1
         }
 
-        private const string stoperName = "ElementRootStop";
+        private const string stopperName = "ElementRootStop";
 
         public float rotateSpeed = 15f;
         public bool canRotate = true;
@@ -27,7 +27,7 @@ namespace DalneLio.Magnetism
 
         void OnTriggerEnter2D(Collider2D other)
         {
-            if (other.name.Equals(stoperName))
+            if (other.name.Equals(stopperName))
             {
                 canRotate = false;
             }
@@ -35,7 +35,7 @@ namespace DalneLio.Magnetism
 
         void OnTriggerExit2D(Collider2D other)
         {
-            if (other.name.Equals(stoperName))
+            if (other.name.Equals(stopperName))
             {
                 canRotate = true;
             }
