@@ -63,7 +63,7 @@ namespace DalneLio.Magnetism
 				if(currentHealth < GameConfigModel.Instance.HealthMax)
 				{
 					// start count time
-					TimeManager.StatrCountTime();
+					TimeManager.StartCountTime();
 				}
 				else
 				{

@@ -61,7 +61,7 @@ namespace DalneLio.Magnetism
         /**
          * 使用体力
          **/
-        public static void StatrCountTime()
+        public static void StartCountTime()
         {
             if(instance == null)
             {
@@ -86,7 +86,7 @@ namespace DalneLio.Magnetism
             {
                 if (PlayerModel.Instance.CurrentHealth < GameConfigModel.Instance.HealthMax)
                 {
-                    StatrCountTime();
+                    StartCountTime();
                 }
                 else
                 {
