@@ -19,7 +19,7 @@ namespace DalneLio.Magnetism
 
 		public const string elementOnlinePrefix = "prefabs";
 
-		public const string sprecialSectionOnlinePrefix = "specials";
+		public const string specialSectionOnlinePrefix = "specials";
 
 		public const string winWindowPrefix = "window/WinMapMarkCanvas";
 
@@ -87,7 +87,7 @@ namespace DalneLio.Magnetism
 		public static string achieve_ALLSTARS = "achievement_all_stars";
 		public static string achieve_AllStars_ID = "ACHIEVEMENT_ALL_STARS_ID_PLACEHOLDER";
 		public static string achieve_EveryPenny = "achievement_every_penny";
-		public static string achieve_EveyPenny_ID = "ACHIEVEMENT_EVERY_PENNY_ID_PLACEHOLDER";
+		public static string achieve_EveryPenny_ID = "ACHIEVEMENT_EVERY_PENNY_ID_PLACEHOLDER";
 
 		public static float[] productPrices = new float[] { 0.99f, 1.99f, 6.99f, 9.99f, 19.99f, 29.99f, 0.99f, 5.99f };
 
