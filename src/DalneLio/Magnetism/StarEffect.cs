@@ -8,7 +8,7 @@ namespace DalneLio.Magnetism
     {
         public float MiddleY = 90f;
         float MoveTime = 0.5f;
-        float RotaTime = 0.5f;
+        float RotateTime = 0.5f;
         Image StarImage;
         Sequence MySequence;
         public Texture2D HightStar;
@@ -24,13 +24,13 @@ namespace DalneLio.Magnetism
 
             MySequence.Append(transform.DOMoveZ(5, MoveTime));
 
-            MySequence.Append(transform.DORotate(new Vector3(0, MiddleY, 0), RotaTime).OnComplete(delegate ()
+            MySequence.Append(transform.DORotate(new Vector3(0, MiddleY, 0), RotateTime).OnComplete(delegate ()
             {
                 Sprite NewStar = Sprite.Create(HightStar, new Rect(0, 0, HightStar.width, HightStar.height), new Vector2(0.5f, 0.5f));
                 StarImage.sprite = NewStar;
             }));
 
-            MySequence.Append(transform.DORotate(Vector3.zero, RotaTime));
+            MySequence.Append(transform.DORotate(Vector3.zero, RotateTime));
 
             MySequence.Append(transform.DOMoveZ(0, MoveTime).OnComplete(delegate ()
             {
