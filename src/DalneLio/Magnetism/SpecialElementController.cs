@@ -163,11 +163,11 @@ namespace DalneLio.Magnetism
 
         void AddGuideSpine()
         {
-            GameObject tttRes = Resources.Load<GameObject>(guidePrefix + currentMapID);
-            if (tttRes != null)
+            GameObject guidePref = Resources.Load<GameObject>(guidePrefix + currentMapID);
+            if (guidePref != null)
             {
-                GameObject tttIns = Instantiate<GameObject>(tttRes);
-                tttIns.transform.SetParent(transform, false);
+                GameObject guideGo = Instantiate<GameObject>(guidePref);
+                guideGo.transform.SetParent(transform, false);
             }
         }
 
