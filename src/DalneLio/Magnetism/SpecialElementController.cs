@@ -14,21 +14,21 @@ namespace DalneLio.Magnetism
 
         GameObject LightningPref;
 
-        public void InitSpecialElement(int mapID)
+        public void InitSpecialElement(int sectionID)
         {
-            currentMapID = mapID;
+            currentSectionID = sectionID;
             if (BattleManager.Instance.CurrentPlayMode == PlayMode.FirstPlay)
             {
                 BattleController.Instance.GameStartEvent += AddGuideSpine;
             }
-            if (mapID == 407)
+            if (sectionID == 407)
             {
                 //reset move obj size
                 targetSize = new Vector2(1.5f, 3);
                 targetOffset = new Vector2(0, 0.5f);
                 BattleController.Instance.GameStartEvent += ResetEndState;
             }
-            else if (mapID == 502)
+            else if (sectionID == 502)
             {
                 GameObject _zeroIronBar = GameObject.Find("ZeroIronBar(Clone)");
                 if (_zeroIronBar != null)
@@ -37,25 +37,25 @@ namespace DalneLio.Magnetism
                 }
                 DoneAndClear();
             }
-            else if (mapID == 305)
+            else if (sectionID == 305)
             {
                 //reset move obj size
                 targetSize = new Vector2(2, 1);
                 BattleController.Instance.GameStartEvent += ResetEndState;
             }
-            else if (mapID == 406)
+            else if (sectionID == 406)
             {
                 //reset move obj size
                 targetSize = new Vector2(0.8f, 1);
                 BattleController.Instance.GameStartEvent += ResetEndState;
             }
-            else if (mapID == 207)
+            else if (sectionID == 207)
             {
                 //reset move obj size
                 targetSize = new Vector2(1, 2.5f);
                 BattleController.Instance.GameStartEvent += ResetEndState;
             }
-            else if (mapID == 411)
+            else if (sectionID == 411)
             {
                 NegativeIron _nIron = transform.GetComponentInChildren<NegativeIron>();
                 if (_nIron != null)
@@ -65,69 +65,69 @@ namespace DalneLio.Magnetism
                 }
                 DoneAndClear();
             }
-            else if (mapID == 105)
+            else if (sectionID == 105)
             {
                 //reset move obj size
                 targetSize = new Vector2(1.9f, 2.9f);
                 targetOffset = new Vector2(0, 0.5f);
                 BattleController.Instance.GameStartEvent += ResetEndState;
             }
-            else if (mapID == 704)
+            else if (sectionID == 704)
             {
                 //reset move obj size
                 targetSize = new Vector2(1, 4);
                 targetOffset = new Vector2(0, 0.6f);
                 BattleController.Instance.GameStartEvent += ResetEndState;
             }
-            else if (mapID == 203)
+            else if (sectionID == 203)
             {
                 //reset move obj size
                 targetSize = new Vector2(1, 2);
                 targetOffset = new Vector2(0, 0.4f);
                 BattleController.Instance.GameStartEvent += ResetEndState;
             }
-            else if (mapID == 204)
+            else if (sectionID == 204)
             {
                 targetSize = new Vector2(2, 1.1f);
                 BattleController.Instance.GameStartEvent += ResetEndState;
             }
-            else if (mapID == 306)
+            else if (sectionID == 306)
             {
                 //reset move obj size
                 targetSize = new Vector2(1.5f, 1);
                 appendBlock += ResetOtherPosition;
                 BattleController.Instance.GameStartEvent += ResetEndState;
             }
-            else if (mapID == 501)
+            else if (sectionID == 501)
             {
                 objName = "FourIronBar(Clone)";
                 BattleController.Instance.GameStartEvent += FreezeRotation;
             }
-            else if (mapID == 801)
+            else if (sectionID == 801)
             {
                 targetSize = new Vector2(1f, 0.9f);
                 objName = "SevenIronBar(Clone)";
                 BattleController.Instance.GameStartEvent += ResetOtherObjState;
             }
-            else if (mapID == 607)
+            else if (sectionID == 607)
             {
                 objName = "ElementRoot";
                 _angularDrag = 3.5f;
                 _mass = 3.0f;
                 BattleController.Instance.GameStartEvent += AddAngDrag;
             }
-            else if (mapID == 810)
+            else if (sectionID == 810)
             {
                 objName = "ElementRoot";
                 _angularDrag = 3f;
                 _mass = 1f;
                 BattleController.Instance.GameStartEvent += AddAngDragRootChild;
             }
-            else if (mapID == 609 || mapID == 214)
+            else if (sectionID == 609 || sectionID == 214)
             {
                 BattleController.Instance.GameStartEvent += KillNeedHorizontal;
             }
-            else if (mapID == 600)
+            else if (sectionID == 600)
             {
                 HingeJoint2D _hj2d = transform.GetComponentInChildren<HingeJoint2D>();
                 _hj2d.useLimits = true;
@@ -137,21 +137,21 @@ namespace DalneLio.Magnetism
                 _hj2d.limits = _tempLimits;
                 DoneAndClear();
             }
-            else if (mapID == 701)
+            else if (sectionID == 701)
             {
                 HingeJoint2D[] _hj2d = transform.GetComponentsInChildren<HingeJoint2D>();
                 int[] _rotateMinus90To0 = new int[] { 0, 1, 5 };
                 SetRotateLimits(_hj2d, _rotateMinus90To0);
                 DoneAndClear();
             }
-            else if (mapID == 709)
+            else if (sectionID == 709)
             {
                 HingeJoint2D[] _hj2d = transform.GetComponentsInChildren<HingeJoint2D>();
                 int[] _rotateMinus90To0 = new int[] { 1, 2, 4 };
                 SetRotateLimits(_hj2d, _rotateMinus90To0);
                 DoneAndClear();
             }
-            else if(mapID == 109)
+            else if(sectionID == 109)
             {
                 CannotRotate109();
             }
@@ -163,7 +163,7 @@ namespace DalneLio.Magnetism
 
         void AddGuideSpine()
         {
-            GameObject guidePref = Resources.Load<GameObject>(guidePrefix + currentMapID);
+            GameObject guidePref = Resources.Load<GameObject>(guidePrefix + currentSectionID);
             if (guidePref != null)
             {
                 GameObject guideGo = Instantiate<GameObject>(guidePref);
@@ -243,7 +243,7 @@ namespace DalneLio.Magnetism
 
         float _angularDrag;
         float _mass;
-        int currentMapID;
+        int currentSectionID;
         string objName;
         string guidePrefix = "Guide/Guide";
 
