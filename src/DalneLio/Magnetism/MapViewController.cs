@@ -870,7 +870,7 @@ namespace DalneLio.Magnetism
 
         private void MakeMaskCloud(bool isRight = false)
         {
-            maskCloud = Instantiate(cloudPref, Vector3.down * 10, Quaternion.identity) as GameObject;
+            maskCloud = Instantiate(cloudPref, Vector3.down * 10, Quaternion.identity);
             maskCloud.transform.SetParent(CurrentMapDic[CurrentIndex].transform, false);
             if (!isRight)
             {

@@ -40,7 +40,7 @@ namespace DalneLio.Magnetism
 
 		public void ShopButtonAction()
 		{
-			GameObject shopGo = GameObject.Instantiate (ShopPrefab) as GameObject;
+			GameObject shopGo = GameObject.Instantiate (ShopPrefab);
 			
 			shopGo.transform.SetParent (menuGo.transform, false);
 		}
