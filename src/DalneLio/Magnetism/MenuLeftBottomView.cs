@@ -66,7 +66,7 @@ namespace DalneLio.Magnetism
 		void SettingMenuBack()
 		{
 			if(settingBackTweener == null){
-				settingBackTweener = MenuUIController.CreateDoTweenMove (SettingListTransform.localPosition, SettingListTransform, originVec, 0.25f);
+				settingBackTweener = MenuUIController.CreateDoTweenMove (SettingListTransform.localPosition, SettingListTransform, originVec, MenuUIController.PopListDuration);
 			}
 			else{
 				settingBackTweener.ChangeStartValue(SettingListTransform.localPosition);
@@ -78,7 +78,7 @@ namespace DalneLio.Magnetism
 		void SettingMenuPop()
 		{
 			if(settingPopTweener == null){
-				settingPopTweener = MenuUIController.CreateDoTweenMove (SettingListTransform.localPosition, SettingListTransform, targetVec, 0.25f);
+				settingPopTweener = MenuUIController.CreateDoTweenMove (SettingListTransform.localPosition, SettingListTransform, targetVec, MenuUIController.PopListDuration);
 			}
 			else{
 				settingPopTweener.Restart();

@@ -55,7 +55,7 @@ namespace DalneLio.Magnetism
 		{
 			
 			if(modeBackTweener == null){
-				modeBackTweener = MenuUIController.CreateDoTweenMove (MenuListTransform.localPosition, MenuListTransform, originVec, 0.25f);
+				modeBackTweener = MenuUIController.CreateDoTweenMove (MenuListTransform.localPosition, MenuListTransform, originVec, MenuUIController.PopListDuration);
 			}
 			else{
 				modeBackTweener.ChangeStartValue(MenuListTransform.localPosition);
@@ -67,7 +67,7 @@ namespace DalneLio.Magnetism
 		void ModeMenuPop()
 		{
 			if(modePopTweener == null){
-				modePopTweener = MenuUIController.CreateDoTweenMove (MenuListTransform.localPosition, MenuListTransform, targetVec, 0.25f);
+				modePopTweener = MenuUIController.CreateDoTweenMove (MenuListTransform.localPosition, MenuListTransform, targetVec, MenuUIController.PopListDuration);
 			}
 			else{
 				modePopTweener.Restart();
