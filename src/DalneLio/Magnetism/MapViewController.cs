@@ -108,7 +108,7 @@ namespace DalneLio.Magnetism
                 yield break;
             }
             string filepath = DayMapsPath + index.ToString();
-            if (index >= 9)
+            if (index >= Tags.loadOnlineFromMapID)
             {
                 AssetLoadManager.Instance.LoadObject<GameObject>(
                     "newprefabs/maps.prefab",
