@@ -107,7 +107,6 @@ namespace DalneLio.Magnetism
                 AddProgressAndCheckIsAllMapLoaded();
                 yield break;
             }
-            string filepath = DayMapsPath + index.ToString();
             if (index >= Tags.loadOnlineFromMapID)
             {
                 AssetLoadManager.Instance.LoadObject<GameObject>(

@@ -27,8 +27,7 @@ namespace DalneLio.Magnetism
 
 		public void SectionIndexButtonAction(GameObject button)
 		{
-			string name = button.name;
-			int index = int.Parse (name);
+			int index = int.Parse (button.name);
 
 			if (MapViewController.Instance == null) {
 				return;

@@ -35,7 +35,7 @@ namespace DalneLio.Magnetism
 
 		public void NotifyButtonAction()
 		{
-			GameObject notifyGo = DisplayUtil.OpenWindow (MissionPrefab);
+			DisplayUtil.OpenWindow (MissionPrefab);
 		}
 
 		public void ShopButtonAction()

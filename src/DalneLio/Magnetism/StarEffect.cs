@@ -26,8 +26,7 @@ namespace DalneLio.Magnetism
 
             MySequence.Append(transform.DORotate(new Vector3(0, MiddleY, 0), RotateTime).OnComplete(delegate ()
             {
-                Sprite NewStar = Sprite.Create(HightStar, new Rect(0, 0, HightStar.width, HightStar.height), new Vector2(0.5f, 0.5f));
-                StarImage.sprite = NewStar;
+                StarImage.sprite = Sprite.Create(HightStar, new Rect(0, 0, HightStar.width, HightStar.height), new Vector2(0.5f, 0.5f));
             }));
 
             MySequence.Append(transform.DORotate(Vector3.zero, RotateTime));
