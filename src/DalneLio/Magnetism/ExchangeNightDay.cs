@@ -12,7 +12,7 @@ namespace DalneLio.Magnetism
 
         public void Awake()
         {
-            SignalManager.ExChangeModeSignal.AddListener(OnExchangeMode);
+            SignalManager.ExchangeModeSignal.AddListener(OnExchangeMode);
         }
 
         private void Start()
@@ -36,7 +36,7 @@ namespace DalneLio.Magnetism
 
         private void OnDestroy()
         {
-            SignalManager.ExChangeModeSignal.RemoveListener(OnExchangeMode);
+            SignalManager.ExchangeModeSignal.RemoveListener(OnExchangeMode);
         }
     }
 }

@@ -64,7 +64,7 @@ namespace DalneLio.Magnetism
         private float _randomPlayInterval = 3f;
         private List<SingleSpineAnimator> _animationList;
 
-        private bool minimonDragGapKeeper;
+        private bool minimumDragGapKeeper;
         
         #endregion
 
@@ -107,8 +107,7 @@ namespace DalneLio.Magnetism
                 AddProgressAndCheckIsAllMapLoaded();
                 yield break;
             }
-            string filepath = DayMapsPath + index.ToString();
-            if (index >= 9)
+            if (index >= Tags.loadOnlineFromMapID)
             {
                 AssetLoadManager.Instance.LoadObject<GameObject>(
                     "newprefabs/maps.prefab",
@@ -267,7 +266,7 @@ namespace DalneLio.Magnetism
         /// </summary>
         /// <param name="targetMapId"></param>
         /// <returns></returns>
-        public bool IsMaplocked(int targetMapId = -1,int targetSectionID = -1)
+        public bool IsMapLocked(int targetMapId = -1,int targetSectionID = -1)
         {
             if(targetSectionID != -1)
                 targetMapId = targetSectionID / 100 - 1;
@@ -397,7 +396,7 @@ namespace DalneLio.Magnetism
             }
 
             ResetCloudPos(GetEndMapIndex());
-            if (this.IsMaplocked(CurrentIndex + 1))
+            if (this.IsMapLocked(CurrentIndex + 1))
             {
                 _mapCreateProgress = 2;
                 Slip(LoadingMapComplete);
@@ -496,7 +495,7 @@ namespace DalneLio.Magnetism
             {
                 return;
             }
-            if (minimonDragGapKeeper)
+            if (minimumDragGapKeeper)
             {
                 return;
             }
@@ -504,13 +503,13 @@ namespace DalneLio.Magnetism
             StartMousePosition = Input.mousePosition;
         }
 
-        private void DragIng(Gesture gesture)
+        private void Dragging(Gesture gesture)
         {
             if (!CanDrag)
             {
                 return;
             }
-            if (minimonDragGapKeeper)
+            if (minimumDragGapKeeper)
             {
                 return;
             }
@@ -548,7 +547,7 @@ namespace DalneLio.Magnetism
             {
                 return;
             }
-            if (minimonDragGapKeeper)
+            if (minimumDragGapKeeper)
             {
                 return;
             }
@@ -560,7 +559,7 @@ namespace DalneLio.Magnetism
                     DragEndTowardLeft();
                     return;
                 }
-                DisableDragable();
+                DisableDraggable();
                 DragEndTowardLeft();
             }
             else if (tempVec.x > 0f)
@@ -570,22 +569,22 @@ namespace DalneLio.Magnetism
                     DragEndTowardRight();
                     return;
                 }
-                DisableDragable();
+                DisableDraggable();
                 DragEndTowardRight();
             }
 
             SignalManager.SlideMapSignal.Dispatch(CurrentIndex);
             //跑完一轮需要设置最小禁用时间
-            minimonDragGapKeeper = true;
+            minimumDragGapKeeper = true;
             DOVirtual.DelayedCall(SlipDuration + pullDuration + 0.1f, IvDisableKeeper);
         }
 
         private void IvDisableKeeper()
         {
-            minimonDragGapKeeper = false;
+            minimumDragGapKeeper = false;
         }
 
-        private void DisableDragable()
+        private void DisableDraggable()
         {
             CanDrag = false;
         }
@@ -659,7 +658,7 @@ namespace DalneLio.Magnetism
             {
                 return;
             }
-            DisableDragable();
+            DisableDraggable();
             if (Mathf.Abs(targetMapIndex - CurrentIndex) == 1)
             {
                 if (targetMapIndex > CurrentIndex)
@@ -678,7 +677,7 @@ namespace DalneLio.Magnetism
                 CurrentIndex = targetMapIndex;
                 if (targetMapIndex > originIndex)
                 {
-                    ChangeLocalPositon(0, targetMapIndex - 1);
+                    ChangeLocalPosition(0, targetMapIndex - 1);
 
                     StartCoroutine(CreateMapByIndex(targetMapIndex, true, () =>
                     {
@@ -706,7 +705,7 @@ namespace DalneLio.Magnetism
                 }
                 else
                 {
-                    ChangeLocalPositon(0, targetMapIndex + 1);
+                    ChangeLocalPosition(0, targetMapIndex + 1);
 
                     StartCoroutine(CreateMapByIndex(targetMapIndex, false, () =>
                     {
@@ -758,7 +757,7 @@ namespace DalneLio.Magnetism
             }
         }
 
-        private void ChangeLocalPositon(int listIndex, int mapIndex)
+        private void ChangeLocalPosition(int listIndex, int mapIndex)
         {
             if (CurrentMapDic.Count == MapsNum)
             {
@@ -870,7 +869,7 @@ namespace DalneLio.Magnetism
 
         private void MakeMaskCloud(bool isRight = false)
         {
-            maskCloud = Instantiate(cloudPref, Vector3.down * 10, Quaternion.identity) as GameObject;
+            maskCloud = Instantiate(cloudPref, Vector3.down * 10, Quaternion.identity);
             maskCloud.transform.SetParent(CurrentMapDic[CurrentIndex].transform, false);
             if (!isRight)
             {
@@ -939,9 +938,9 @@ namespace DalneLio.Magnetism
         }
         #endregion
         #region Function backs
-        private void ReleaseControll(GameScene scene)
+        private void ReleaseControl(GameScene scene)
         {
-            GameSceneManager.Instance.SceneTransedEvent -= new System.Action<GameScene>(ReleaseControll);
+            GameSceneManager.Instance.SceneTransedEvent -= new System.Action<GameScene>(ReleaseControl);
             TouchMask.Instance.SwitchTouchMask(false);
         }
         #endregion function backs
@@ -952,13 +951,13 @@ namespace DalneLio.Magnetism
         void Awake()
         {
             TouchMask.Instance.SwitchTouchMask(true, true);
-            GameSceneManager.Instance.SceneTransedEvent += ReleaseControll;
+            GameSceneManager.Instance.SceneTransedEvent += ReleaseControl;
             Instance = this;
             EasyTouch.On_DragStart += DragStart;
-            EasyTouch.On_Drag += DragIng;
+            EasyTouch.On_Drag += Dragging;
             EasyTouch.On_DragEnd += DragEnd;
             SignalManager.TouchMapIndexSignal.AddListener(SlideToMapByIndex);
-            SignalManager.ExChangeModeSignal.AddListener(ExchangeNightDay);
+            SignalManager.ExchangeModeSignal.AddListener(ExchangeNightDay);
             SignalManager.EnterMapSignal.AddListener(RandomPlayAnim);
 
             cloudPref = Resources.Load<GameObject>(CloudPath);
@@ -983,15 +982,15 @@ namespace DalneLio.Magnetism
             ReportScoreIfNeed();
         }
 
-        private int _lastReportStartNum;
+        private int _lastReportStarNum;
         private int _lastReportMoneyNum;
         private int _lastReportEndScore;
 
         private void ReportScoreIfNeed()
         {
-            if (PlayerModel.Instance.StarNum > _lastReportStartNum)
+            if (PlayerModel.Instance.StarNum > _lastReportStarNum)
             {
-                _lastReportStartNum = PlayerModel.Instance.StarNum;
+                _lastReportStarNum = PlayerModel.Instance.StarNum;
                 GameCenterManager.GetInstance().ReportScore(Tags.score_StarsID, PlayerModel.Instance.StarNum);
 
             }
@@ -1042,13 +1041,13 @@ namespace DalneLio.Magnetism
             }
 
             EasyTouch.On_DragStart -= DragStart;
-            EasyTouch.On_Drag -= DragIng;
+            EasyTouch.On_Drag -= Dragging;
             EasyTouch.On_DragEnd -= DragEnd;
             SignalManager.TouchMapIndexSignal.RemoveListener(SlideToMapByIndex);
-            SignalManager.ExChangeModeSignal.RemoveListener(ExchangeNightDay);
+            SignalManager.ExchangeModeSignal.RemoveListener(ExchangeNightDay);
             SignalManager.EnterMapSignal.RemoveListener(RandomPlayAnim);
 
-            GameSceneManager.Instance.SceneTransedEvent -= ReleaseControll;
+            GameSceneManager.Instance.SceneTransedEvent -= ReleaseControl;
         }
 
         #endregion

@@ -27,14 +27,13 @@ namespace DalneLio.Magnetism
 
 		public void SectionIndexButtonAction(GameObject button)
 		{
-			string name = button.name;
-			int index = int.Parse (name);
+			int index = int.Parse (button.name);
 
 			if (MapViewController.Instance == null) {
 				return;
 			}
 
-			if (index >= 0 && MapViewController.CanDrag && !MapViewController.Instance.IsMaplocked (index)) {
+			if (index >= 0 && MapViewController.CanDrag && !MapViewController.Instance.IsMapLocked (index)) {
 				SignalManager.TouchMapIndexSignal.Dispatch (index);
 
 				SlideNumMark (index);

@@ -11,8 +11,8 @@ namespace DalneLio.Magnetism
 		bool modeOpen;
 
 		const int MODE_MENU_ID = 0;
-		DG.Tweening.Tweener modeBackTweener;
 		DG.Tweening.Tweener modePopTweener;
+		DG.Tweening.Tweener modeBackTweener;
 		
 		private Vector3 targetVec = Vector3.zero;
 		private Vector3 originVec = Vector3.zero;
@@ -45,7 +45,7 @@ namespace DalneLio.Magnetism
 			{
 				SignalManager.MenuPopUpSignal.Dispatch(MODE_MENU_ID);
 				
-				ModelMenuPop ();
+				ModeMenuPop ();
 			}
 
 			modeOpen = !modeOpen;
@@ -54,23 +54,23 @@ namespace DalneLio.Magnetism
 		void ModeMenuBack()
 		{
 			
-			if(modePopTweener == null){
-				modePopTweener = MenuUIController.CreateDoTweenMove (MenuListTransform.localPosition, MenuListTransform, originVec, 0.25f);
+			if(modeBackTweener == null){
+				modeBackTweener = MenuUIController.CreateDoTweenMove (MenuListTransform.localPosition, MenuListTransform, originVec, MenuUIController.PopListDuration);
 			}
 			else{
-				modePopTweener.ChangeStartValue(MenuListTransform.localPosition);
+				modeBackTweener.ChangeStartValue(MenuListTransform.localPosition);
 				
-				modePopTweener.Restart();
+				modeBackTweener.Restart();
 			}
 		}
 		
-		void ModelMenuPop()
+		void ModeMenuPop()
 		{
-			if(modeBackTweener == null){
-				modeBackTweener = MenuUIController.CreateDoTweenMove (MenuListTransform.localPosition, MenuListTransform, targetVec, 0.25f);
+			if(modePopTweener == null){
+				modePopTweener = MenuUIController.CreateDoTweenMove (MenuListTransform.localPosition, MenuListTransform, targetVec, MenuUIController.PopListDuration);
 			}
 			else{
-				modeBackTweener.Restart();
+				modePopTweener.Restart();
 			}
 		}
 
@@ -82,7 +82,7 @@ namespace DalneLio.Magnetism
 
 			PlayMode playmode = PlayMode.Day;
 
-			SignalManager.ExChangeModeSignal.Dispatch (playmode);
+			SignalManager.ExchangeModeSignal.Dispatch (playmode);
 
 			AudioManager.Instance.ChangePlayModeBGM (playmode);
 
@@ -126,7 +126,7 @@ namespace DalneLio.Magnetism
 
 			PlayMode playmode = PlayMode.Night;
 
-			SignalManager.ExChangeModeSignal.Dispatch (playmode);
+			SignalManager.ExchangeModeSignal.Dispatch (playmode);
 
 			AudioManager.Instance.ChangePlayModeBGM (playmode);
 

@@ -35,12 +35,12 @@ namespace DalneLio.Magnetism
 
 		public void NotifyButtonAction()
 		{
-			GameObject notifyGo = DisplayUtil.OpenWindow (MissionPrefab);
+			DisplayUtil.OpenWindow (MissionPrefab);
 		}
 
 		public void ShopButtonAction()
 		{
-			GameObject shopGo = GameObject.Instantiate (ShopPrefab) as GameObject;
+			GameObject shopGo = GameObject.Instantiate (ShopPrefab);
 			
 			shopGo.transform.SetParent (menuGo.transform, false);
 		}
